@@ -1,0 +1,29 @@
+using UnityEngine;
+
+
+public class HideSliceWheelAction : BaseAction
+{
+    public ProgressWheelControl mWheel;
+
+    public HideSliceWheelAction(ProgressWheelControl wheel)
+    {
+        mWheel = wheel;
+    }
+
+    public override bool CanStart()
+    {
+        return true;
+    }
+
+    public override bool Start()
+    {
+        TweenSequence hideSequence = Tween.CreateSequence("Scale", mWheel.gameObject);
+        hideSequence.AddClip(Tween.MoveTo(new Vector3(0, -20, 0), 1f, EaseType.EaseInBack));
+        hideSequence.Play();
+        DialogManager.Instance.Remove("SliceCompleteDialog");
+
+        Wait.For(0.75f, End);
+
+        return true;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TileClearObjective : Objective
+{
+	public TileClearObjective()
+		: base()
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class MoveResolveEffect : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+
+    void Update()
+    {
+
+    }
+}

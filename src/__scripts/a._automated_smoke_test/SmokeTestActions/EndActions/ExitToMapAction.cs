@@ -1,0 +1,52 @@
+using Red;
+using UnityEngine;
+using VikingCrewTools.UI;
+
+public class ExitToMapAction : BaseAction {
+    private LevelCompleteController _lcc;
+    public ExitToMapAction() {
+        Name = "Exit To Map Action";
+    }
+
+    public override bool CanStart() {
+                   /*Get the level complete dialog*/
+        _lcc = DialogManager.Instance.GetActiveDialog<LevelCompleteController>("LevelCompleteDialog");
+        if (_lcc != null) return true;
+
+        return false;
+    }
+
+    public override void StartOverride() {
+        SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Exiting to Map");
+                    
+        if(_lcc != null)
+        {
+            _lcc.GoToMap();
+            Signal.AddListener(SigType.LevelEndSequenceComplete, HandleExitToMapComplete, true);
+        }
+        else
+        {
+            Debug.LogWarning("Could not find an appropriate Dialog for exiting to the map.");
+            Game.Instance.ExitToMain(null);
+            Signal.AddListener<int>(SigType.MapLoaded, HandleMapLoaded, true);
+        }      
+    }
+
+    public override void InterruptOverride(ActionFailType type) {
+        
+    }
+
+    private void HandleExitToMapComplete()
+    {
+        SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Transition to Chapter Map Complete.");
+        Signal.RemoveListener(SigType.LevelEndSequenceComplete, HandleExitToMapComplete);
+        End();
+    }
+
+    private void HandleMapLoaded(int chapter)
+    {
+        SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Transition to Chapter Map Complete.");
+        Signal.RemoveListener<int>(SigType.MapLoaded, HandleMapLoaded);
+        End();
+    }   
+}

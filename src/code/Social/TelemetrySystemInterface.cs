@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class TelemetrySystemInterface
+{
+    public abstract void SendEvents();
+}

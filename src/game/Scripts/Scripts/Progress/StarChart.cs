@@ -1,0 +1,6 @@
+using System;
+[Serializable]
+public class StarChart
+{
+    public int[] Stars = new int[3];
+}

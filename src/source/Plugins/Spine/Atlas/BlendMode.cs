@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Spine {
+	public enum BlendMode {
+		normal, additive, multiply, screen
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace Spine {
+	public enum TextureWrap { MirroredRepeat, ClampToEdge, Repeat }
+}

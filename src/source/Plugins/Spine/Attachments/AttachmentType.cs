@@ -1,0 +1,8 @@
+using Spine;
+
+
+namespace Spine {
+	public enum AttachmentType {
+		region, boundingbox, mesh, skinnedmesh
+	}
+}
