@@ -508,7 +508,7 @@ public class DataManager
             data = GetFromResources< T >( type );
         }
 
-        if( mData.ContainsKey( type ) )
+        if( data != null && !mData.ContainsKey( type ) )
         {
             mData.Add( type, data );
         }
@@ -1124,7 +1124,7 @@ public class DataManager
 	}
 
 
-	public bool Deserialize<T>(string fileName, Stream stream, ref T data)
+	public bool Deserialize<T>(string fileName, Stream stream, out T data)
     {
         bool isBinary = true;
 		//Get Binary out of file by name.  Can also do by type but this works

@@ -18,7 +18,7 @@ public class FireFlyManager
 
     for ( int i = 0; i < level.Grid.Count; i++ )
     {
-      EditorLevelTile tile = level.Grid[i];
+      GameTileData tile = level.Grid[i];
       if ( tile.Board == BoardTileType.FireFly )
       {
         FireFlies.Add( i );

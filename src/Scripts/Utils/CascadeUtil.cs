@@ -60,7 +60,7 @@ public static class CascadeUtil
 
     public static bool CascadeTiles(System.Action end = null)
     {
-        if(Game.Instance.CurrentLevel.LevelState == MiniLocGameState.Stopped)
+        if(Game.Instance.CurrentLevel.LevelState == "Stopped")
         {
             if (end != null)
             {
@@ -131,7 +131,7 @@ public static class CascadeUtil
         mCascadeInProgress = true;
         Logger.Log("Start Cascade", Logger.Level.Default, LogTag.Cascade);
 
-        if(Game.Instance.CurrentLevel.LevelState == MiniLocGameState.Stopped)
+        if(Game.Instance.CurrentLevel.LevelState == "Stopped")
         {
             Logger.Log("Game Over, Cancel Cascade");
             return false;
@@ -373,7 +373,7 @@ public static class CascadeUtil
         }
         
         //use ItemDropManager to get items to drop (hero items)
-        if (allowSpecialTiles && Game.Instance.CurrentLevel.States.CurrentState != LevelState.States.MoveResolve)
+        if (allowSpecialTiles && Game.Instance.CurrentLevel.States.CurrentState != "MoveResolve")
         {
             List<GameTileType> specialTiles = Game.Instance.CurrentLevel.DropItemManager.GetItemsToDrop(count);
             if (specialTiles.Count > 0)
@@ -1080,7 +1080,7 @@ public static class CascadeUtil
     public static void EndCascade()
     {
         if(Game.Instance.CurrentLevel == null ||
-           Game.Instance.CurrentLevel.LevelState == MiniLocGameState.Stopped)
+           Game.Instance.CurrentLevel.LevelState == "Stopped")
         {
             Logger.Log("Game Over, Stop Cascades", Logger.Level.Default, LogTag.Cascade);
             return;
@@ -1160,7 +1160,7 @@ public static class CascadeUtil
         }
         
         if(Game.Instance.CurrentLevel == null ||
-           Game.Instance.CurrentLevel.LevelState == MiniLocGameState.Stopped)
+           Game.Instance.CurrentLevel.LevelState == "Stopped")
         {
             EndCascade();
             return;

@@ -78,14 +78,14 @@ public class AudioManager
     this.mUnique.Clear();
   }
 
-  public int PlayCue(string cueName, int delay, bool allowMultiple)
+  public int PlayCue(string cueName, int delay = 0, bool allowMultiple = true)
   {
     if (!allowMultiple && this.IsCuePlaying(cueName))
       return -1;
     return this.PlayCue(this.GetCue(cueName), delay, (GameObject) null, allowMultiple);
   }
 
-  public int PlayCue(string cueName, int delay, GameObject obj, bool allowMultiple)
+  public int PlayCue(string cueName, int delay, GameObject obj, bool allowMultiple = true)
   {
     if (!allowMultiple && this.IsCuePlaying(cueName))
       return -1;

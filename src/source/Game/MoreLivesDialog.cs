@@ -107,7 +107,7 @@ public class MoreLivesController : DialogController
 
     private bool AdPossible()
     {
-        if (!Utils.CanWatchAds())
+        if (!Analytics.Utils.CanWatchAds())
             return false;
         if (!AdIntegration.RewardVideoAvailable())
             return false;

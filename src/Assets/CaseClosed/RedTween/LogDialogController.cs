@@ -228,7 +228,7 @@ public class LogDialogController : DialogController
 
 		if(mHolding == true)
 		{
-			Vector2 diff = InputManager.Instance.InputPosition - mStartTouchPos + mStartDialogPos;
+			Vector2 diff = (Vector2)InputManager.Instance.InputPosition - mStartTouchPos + mStartDialogPos;
 			Content.anchoredPosition = diff;
 		}
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Globals;
+using static Globals;
 
 public class KoiPondGroup : BaseTileGroup
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Globals;
+using static Globals;
 
 public class VolcanoGroup : BaseTileGroup
 {

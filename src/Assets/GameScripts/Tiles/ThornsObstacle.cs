@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Globals;
+using static Globals;
 
 public class ThornsObstacle : ObstacleTile
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-using Globals;
+using static Globals;
 
 public class WildCardTile : GameTile
 {

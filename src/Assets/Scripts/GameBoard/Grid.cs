@@ -1182,7 +1182,7 @@ public class Grid
         }
         return instants;
     }
-    public List<GameTile> GetInstantTilesAtV(int index, int radius)
+    public List<GameTile> GetInstantTilesAtV(int index, int radius = 9)
     {
         List<GameTile> instants = new List<GameTile>();
         for (int i = 0; i < 9; ++i)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Utils;
 using UnityEngine;
 
 public class StoreManager
@@ -348,7 +347,7 @@ public class StoreManager
         // Loop through the events and return whichever bundle is currently active.
         for ( int i = 0; i < Shop.Events.Count; i ++ )
         {
-            if (Utils.Utils.StringToLong(Shop.Events[i].StartTime) < now && Utils.Utils.StringToLong(Shop.Events[i].EndTime) > now)
+            if (Utils.StringToLong(Shop.Events[i].StartTime) < now && Utils.StringToLong(Shop.Events[i].EndTime) > now)
             {
                 // The event has not expired, so check to see if the player has dismissed it yet.
                 if (SaveUtils.LastEventPurchased() != Shop.Events[i].EventName)

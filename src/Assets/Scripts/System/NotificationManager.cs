@@ -403,7 +403,7 @@ public class NotificationManager
                 _notificationValues.Add(data.Key.ToLower(), data.Value);
             }
         }
-        if (Game.Instance.CurrentState == StateTransitionManager.GameState.Play)
+        if (Game.Instance.CurrentState == GameState.Level)
         {
             ShowNotification();
         }

@@ -71,6 +71,7 @@ public partial class CardGeneratorManager : MonoBehaviour
     public void QuoteChange(int value)
     {
         DestroyCard();
+        if (value < 0) { return; }
         _currentQuoteID = _quoteDropdown.options[value].text;
         FetchQuote(_currentQuoteID);
     }

@@ -1,10 +1,8 @@
-public delegate void DownloadRequestCallback(bool result, DataType type);
 public delegate void DownloaderCallback(bool success, byte[] data);
 public delegate float EaseFuntion(float t, float b, float c, float d);
 public delegate void FBGETRequestText(string i_textResult);
 public delegate void FBGETRequestTexture(UnityEngine.Texture2D i_texture);
 public delegate void FacebookCallback(bool success);
-public delegate void GameEventDelegate(int eventId, int intArg);
 public delegate void HighestVersionDelegate(bool success, DataType type, int highest);
 public delegate void HotManifestDelegate(bool success, ManifestData data);
 public delegate void ListCopyDelegate(bool success, System.Collections.Generic.List<string> missingprod, System.Collections.Generic.List<string> missingdev);
@@ -15,7 +13,6 @@ public delegate void PurchaseDelegate(StoreItem item, PurchaseRequestResult resu
 public delegate void SaveDelegate(SaveLoadManager.SaveLoadFile saveFile);
 public delegate void ServerRequestCallback(bool result);
 public delegate void ServerResponse(string code, string details);
-public delegate void SpecificDataDownloadCallback(DataType type, string name, DataFile file, bool success);
 public delegate void StateFunc();
 public delegate void StoreButtonDelegate();
 public delegate void TweenFunction(float value);

@@ -936,6 +936,7 @@ public enum TypeSetterStyle
 	LetterCard = 0,
 	SimpleLetter = 1,
 	SimpleTextBox = 2,
+	LetterTile = 3,
 }
 
 public enum VFXSpace

@@ -10,7 +10,7 @@ using Pathfinding.Serialization.JsonFx;
 public class LoginDetails
 {
     public string username;
-    public ProfileDetails profile;
+    public ProfileResponse profile;
     public int timestamp;
     public string sessionid;
     public string tag;
@@ -25,8 +25,8 @@ public class LoginDetails
     public LoginDetails()
     {
         gamefiles = new Dictionary<string, int>();
-        profile = new ProfileDetails();
-        profile.Initialize();
+        profile = new ProfileResponse();
+        profile.New();
     }
 
     #region - Helper Propeties

@@ -802,7 +802,7 @@ public class Layout
     /// <summary>
     /// Add GameObject and place on grid.
     /// </summary>
-    public ObstacleTile CreateObstacleOnGrid(int index, BoardTileType type, int settings)
+    public ObstacleTile CreateObstacleOnGrid(int index, BoardTileType type, int settings = 0)
     {
         GameTileData data = new GameTileData(type, GameTileType.None, BoardTileType.Normal, BoostType.Normal, false, settings, 0);
 
@@ -886,7 +886,7 @@ public class Layout
     /// <summary>
     /// Creates a game tile and places it on the grid
     /// </summary>
-    public GameTile CreateTileOnGrid(GameTileType t, int i, BoostType boost, bool rand)
+    public GameTile CreateTileOnGrid(GameTileType t, int i, BoostType boost = BoostType.Normal, bool rand = false)
     {
         GameTile tile = CreateTile(t, mGrid.GetPositionOf(i), i, boost, rand);
         tile.Arm();

@@ -2,7 +2,7 @@ using Red;
 using UnityEngine;
 using VikingCrewTools.UI;
 
-public class ExitToMapAction : BaseAction {
+public class ExitToMapAction : Red.BaseAction {
     private LevelCompleteController _lcc;
     public ExitToMapAction() {
         Name = "Exit To Map Action";

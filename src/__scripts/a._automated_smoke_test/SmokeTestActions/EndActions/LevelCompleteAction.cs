@@ -2,7 +2,7 @@ using UnityEngine;
 using VikingCrewTools.UI;
 using Red;
 
-public class LevelCompleteAction : BaseAction {
+public class LevelCompleteAction : Red.BaseAction {
     public LevelCompleteAction() {
 		Name = "Level Complete Action";
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 using VikingCrewTools.UI;
 using Red;
 
-public class PlayNextOnLevelComplete : BaseAction {
+public class PlayNextOnLevelComplete : Red.BaseAction {
     public PlayNextOnLevelComplete() {
 
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 using VikingCrewTools.UI;
 using Red;
 
-public class RestartOnLevelCompleteAction : BaseAction {
+public class RestartOnLevelCompleteAction : Red.BaseAction {
     public RestartOnLevelCompleteAction() {
 
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class LoadChapterMapAction : BaseAction
+public class LoadChapterMapAction : Red.BaseAction
 {
     int Chapter;
     public LoadChapterMapAction(int chapterId) 

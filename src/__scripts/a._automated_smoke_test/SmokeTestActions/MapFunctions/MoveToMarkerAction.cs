@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class MoveToMarkerAction : BaseAction {
+public class MoveToMarkerAction : Red.BaseAction {
     long _levelId;
     public MoveToMarkerAction(long id) {
         Name = "MoveMapToMarker Action";

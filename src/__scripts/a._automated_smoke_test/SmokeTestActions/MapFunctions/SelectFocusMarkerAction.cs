@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class SelectFocusMarkerAction : BaseAction {
+public class SelectFocusMarkerAction : Red.BaseAction {
     long _levelId;
     public SelectFocusMarkerAction(long id) {
         Name = "SelectFocusMarker Action";

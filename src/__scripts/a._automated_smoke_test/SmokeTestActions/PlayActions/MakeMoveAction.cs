@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class MakeMoveAction : BaseAction {
+public class MakeMoveAction : Red.BaseAction {
     Vector2 _touch;
     Vector2 _direction;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class PlayLevelLoopAction : BaseAction {
+public class PlayLevelLoopAction : Red.BaseAction {
     long _levelId;
     bool _purchaseBoosts;
     bool _usePreGameBoosts;

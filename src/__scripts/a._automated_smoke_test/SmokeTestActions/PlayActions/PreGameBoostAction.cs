@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class PreGameBoostAction : BaseAction {
+public class PreGameBoostAction : Red.BaseAction {
 	public PreGameBoostAction() {
         Name = "PurchasePreGameBoost Action";
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class PreGamePlayAction : BaseAction {
+public class PreGamePlayAction : Red.BaseAction {
 	public PreGamePlayAction() {
         Name = "PreGamePressPlay Action";
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class SetLevelProgressAction : BaseAction {
+public class SetLevelProgressAction : Red.BaseAction {
     public SetLevelProgressAction() {
         Name = "Set Level Progress Action";
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class SolveQuoteLoopAction : BaseAction {
+public class SolveQuoteLoopAction : Red.BaseAction {
     int _seqId;
     public SolveQuoteLoopAction() {
         Name = "SolveQuoteLoop Action";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class UsePreGameBoostAction : BaseAction {
+public class UsePreGameBoostAction : Red.BaseAction {
 	public UsePreGameBoostAction() {
         Name = "UsePreGameBoost Action";
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class SelectSolveAction : BaseAction {
+public class SelectSolveAction : Red.BaseAction {
     public SelectSolveAction() {
         Name = "Select Solve Action";
     }

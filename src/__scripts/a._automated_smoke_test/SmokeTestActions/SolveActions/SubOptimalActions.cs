@@ -1,7 +1,7 @@
 using UnityEngine;
 using Red;
 
-public class BuySolveTriesAction : BaseAction {
+public class BuySolveTriesAction : Red.BaseAction {
     public BuySolveTriesAction() {
         Name = "Buy Solve Tries Action";
     }
@@ -19,7 +19,7 @@ public class BuySolveTriesAction : BaseAction {
     }
 }
 
-public class UseHintAction : BaseAction {
+public class UseHintAction : Red.BaseAction {
     public UseHintAction() {
         Name = "Use Hint Action";
     }
@@ -37,7 +37,7 @@ public class UseHintAction : BaseAction {
     }
 }
 
-public class MakeLetterGuessAction : BaseAction {
+public class MakeLetterGuessAction : Red.BaseAction {
     SolveHudController _dialog;
     public MakeLetterGuessAction() {
         Name = "Make Letter Guess Action";
@@ -76,7 +76,7 @@ public class MakeLetterGuessAction : BaseAction {
     }
 }
 
-public class BuyMoreHintsAction : BaseAction {
+public class BuyMoreHintsAction : Red.BaseAction {
     public BuyMoreHintsAction() {
         Name = "Buy More Hints Action";
     }
@@ -94,7 +94,7 @@ public class BuyMoreHintsAction : BaseAction {
     }
 }
 
-public class UseInGameBoostAction : BaseAction {
+public class UseInGameBoostAction : Red.BaseAction {
     public UseInGameBoostAction() {
 
 	}

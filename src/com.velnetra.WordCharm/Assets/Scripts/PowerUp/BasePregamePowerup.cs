@@ -60,7 +60,7 @@ public class BasePregamePowerup : BasePowerUp
             random = Game.Instance.CurrentLevel.Board.Grid.GetGameTileAt(list[randomIndex]);
 
             if (random.IsColorTile &&
-            random.Letter == TileLetters.NONE &&
+            random.Letter == LetterType.None &&
             !random.Trapped)
             {
                 done = true;
@@ -86,7 +86,7 @@ public class BasePregamePowerup : BasePowerUp
             if(!tiles.Contains(random))
             {
                 if ( random.IsColorTile &&
-                     random.Letter == TileLetters.NONE &&
+                     random.Letter == LetterType.None &&
                      !random.Trapped)
                 {
                     tiles.Add(random);

@@ -22,6 +22,7 @@ public class ProfileResponse
     public Dictionary<string, int> packs;
     public int gems;
     public Dictionary<string, List<string>> friends_max_levels;
+    public string blob;
 
     public DateTime server_time = new DateTime();
 
@@ -58,6 +59,7 @@ public class ProfileResponse
         packs = new Dictionary<string, int>();
         friends_max_levels = new Dictionary<string, List<string>>();
         gems = 0;
+        blob = null;
         Empty = true;
     }
 
@@ -73,6 +75,7 @@ public class ProfileResponse
             friends_max_levels.Clear();
 
         gems = 0;
+        blob = null;
         Empty = true;
     }
     #endregion
@@ -167,6 +170,12 @@ public class ProfileResponse
                 json += ",";
 
             json += Restful.JsonDictionary<string, int>("\"packs\"", packs);
+            flag = true;
+        }
+
+        if (!string.IsNullOrEmpty(blob))
+        {
+            json += (flag ? "," : string.Empty) + "\"blob\":\"" + blob + "\"";
         }
 
         json += "}";
@@ -174,6 +183,25 @@ public class ProfileResponse
         Logger.Log("Json to pass -- " + json, (int)Logger.eType.Info, LogTag.Default);
 
         return json;
+    }
+
+    // Highest level order with a score (the server keeps its own records from 10300 up).
+    public int MaxLevelComplete
+    {
+        get
+        {
+            int max = 0;
+            if (level_scores != null)
+            {
+                foreach (KeyValuePair<string, int> kvp in level_scores)
+                {
+                    int level;
+                    if (int.TryParse(kvp.Key, out level) && level < 10300 && kvp.Value > 0 && level > max)
+                        max = level;
+                }
+            }
+            return max;
+        }
     }
 
     public override string ToString()

@@ -4,7 +4,7 @@ using Stores;
 using Pathfinding.Serialization.JsonFx;
 
 [System.Serializable]
-public class PurchaseRestRequest
+public class PurchaseRestRequest : ServerRequest
 {
     public int ItemID;
     public string Certificate;
@@ -15,6 +15,14 @@ public class PurchaseRestRequest
         ItemID = -1;
         Certificate = null;
         TransactionID = null;
+    }
+
+    public PurchaseRestRequest(REST.Restful.eRequestType i_type, ServerRequestCallback i_callback, int i_item, string i_cert, string i_trans)
+        : base(i_type, i_callback)
+    {
+        ItemID = i_item;
+        Certificate = i_cert;
+        TransactionID = i_trans;
     }
 
     public PurchaseRestRequest(int i_item, string i_cert, string i_trans)

@@ -38,7 +38,7 @@ namespace REST
         //=======================================
     
         private const float cRequestTimeout = 10.0f;
-        static private string sURL = "https://game-server.example";
+        static private string sURL = (Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://game-server.example").TrimEnd('/');
         static private string sNetworkUser = "<network-user>";
         static private string sNetworkPass = "<network-password>";
         static private int sTimeout = 4000;
@@ -61,7 +61,7 @@ namespace REST
             public HttpWebRequest HttpRequest;
             public HttpWebResponse HttpResponse;
             public RequestLoginContainer LoginRequest;
-            public ProfileDetails ProfileResponseData;
+            public ProfileResponse ProfileResponseData;
             public PurchaseRestRequest PurchaseData;
             public LeaderBoardResponse LeaderBoard;
             public AppsFlyerResponse AppsFlyerData;
@@ -407,7 +407,7 @@ namespace REST
             HttpWebRequest("/api/v1/leaderboard/" + leaderBoard.ToREST(), "GET", "application/json", "application/json", Restful.eRequestType.LEADERBOARD, i_csrf, i_session, leaderBoard);
         }
 
-        public void UpdateCurrentUser(ProfileDetails i_data, Cookie i_csrf, Cookie i_session, ProfileResponse.eInclude i_include = ProfileResponse.eInclude.FULL)
+        public void UpdateCurrentUser(ProfileResponse i_data, Cookie i_csrf, Cookie i_session, ProfileResponse.eInclude i_include = ProfileResponse.eInclude.FULL)
         {
             if (mRequestState != null && mRequestState.Finished == false)
             {
@@ -431,7 +431,7 @@ namespace REST
             HttpWebRequest("/api/v1/purchase/", "POST", "application/json", "application/json", Restful.eRequestType.PURCHASE, i_csrf, i_session, purchase);
         }
 
-        public int NonAsyncUpdateProfile(REST.ProfileDetails i_data, System.Net.Cookie i_csrf, System.Net.Cookie i_session, REST.ProfileResponse.eInclude i_include)
+        public int NonAsyncUpdateProfile(ProfileResponse i_data, System.Net.Cookie i_csrf, System.Net.Cookie i_session, ProfileResponse.eInclude i_include)
         {
             HttpWebRequest request = CreateHttpWebRequest("/api/v1/profile/", "PUT", "application/json", "application/json");
             CookieContainer container = new CookieContainer();
@@ -642,7 +642,7 @@ namespace REST
                         container.Add(new Uri(sURL), i_session);
                         request.CookieContainer = container;
                         request.Headers.Add("X-CSRFToken", i_csrf.Value);
-                        mRequestState.ProfileResponseData = i_otherData as ProfileDetails;
+                        mRequestState.ProfileResponseData = i_otherData as ProfileResponse;
                     }
                     break;
 

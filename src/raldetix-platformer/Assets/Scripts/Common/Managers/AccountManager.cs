@@ -19,7 +19,7 @@ public class AccountManager
 
 	LoginDetails mLoginDetails = null;
 	LeaderBoardResponse mLeaderboardDetails = null;
-	ProfileDetails mDirtyProfileData = new ProfileDetails();
+	ProfileResponse mDirtyProfileData = new ProfileResponse();
 	ServerManager.UserSaveData mUserIDs = null;
 
 	private List<ServerRequest> RequestQueue = new List<ServerRequest>();
@@ -103,10 +103,10 @@ public class AccountManager
 			mLoginDetails = new LoginDetails();
 			Logger.Log("[AccountManager]: LogIn Details set to new Details", Logger.Verbosity.DEBUG, LogTag.Data);
 			mUserIDs = new ServerManager.UserSaveData();
-			mPurchaseDetailsQueue = new Queue<PurchaseRequest>();
+			mPurchaseDetailsQueue = new Queue<PurchaseRestRequest>();
 			mCanMoveOn = false;
-			mDirtyProfileData = new ProfileDetails();
-			mDirtyProfileData.Initialize();
+			mDirtyProfileData = new ProfileResponse();
+			mDirtyProfileData.New();
 			_history = new LoginHistory();
 			if(!LoadUserIDs(ref mUserIDs))
 			{
@@ -671,11 +671,11 @@ public class AccountManager
 		{
 			i_certificate = i_certificate.Replace("\\", string.Empty);
 		}
-		PurchaseRequest purchaseRequest = new PurchaseRequest(Restful.eRequestType.PURCHASE, i_callback, i_itemID, i_certificate, i_transactionID);
+		PurchaseRestRequest purchaseRequest = new PurchaseRestRequest(Restful.eRequestType.PURCHASE, i_callback, i_itemID, i_certificate, i_transactionID);
 		StartProcessServerRequest(purchaseRequest);
 	}
 	
-	public bool PostPurchaseInternal(PurchaseRequest request)
+	public bool PostPurchaseInternal(PurchaseRestRequest request)
 	{
 
 		Logger.Log("[AccountManager]: Start Purchase, setting Progress to TRUE", Logger.Verbosity.DEBUG, LogTag.Server);
@@ -698,7 +698,7 @@ public class AccountManager
 		return retry;
 	}
 
-	private Queue<PurchaseRequest> mPurchaseDetailsQueue = null;
+	private Queue<PurchaseRestRequest> mPurchaseDetailsQueue = null;
 	#endregion
 	#region LEADER_BOARD
 	public void GetLeaderboard(int level, ServerRequestCallback i_callback=null)
@@ -787,7 +787,7 @@ public class AccountManager
 				success = GetLeaderboardInternal(request as LeadersRequest);
 				break;
 			case Restful.eRequestType.PURCHASE:
-				success = PostPurchaseInternal(request as PurchaseRequest);
+				success = PostPurchaseInternal(request as PurchaseRestRequest);
 				break;
 			case Restful.eRequestType.PUTDATA:
 				success = PutProfileDataInternal(request);
@@ -1163,7 +1163,7 @@ public class AccountManager
 
 	private void ProcessFailedPurchases()
 	{
-		PurchaseRequest request = mCurrentRequest as PurchaseRequest;
+		PurchaseRestRequest request = mCurrentRequest as PurchaseRestRequest;
 		if(request == null)
 		{
 			Restful.Instance.SetConnectionDetails("700", "Purchase in Queue is null");
@@ -1214,7 +1214,7 @@ public class AccountManager
 		{
 			while(mPurchaseDetailsQueue.Count>0)
 			{
-				PurchaseRequest pr = mPurchaseDetailsQueue.Dequeue();
+				PurchaseRestRequest pr = mPurchaseDetailsQueue.Dequeue();
 				if(pr.ItemID != 0)
 				{
 					Logger.Log("[AccountManager]: Failing purchse "+pr.ItemID,
@@ -1319,7 +1319,7 @@ public class AccountManager
 			return false;
 		}
 
-		PurchaseRequest purchaseRequest = (PurchaseRequest)mCurrentRequest;
+		PurchaseRestRequest purchaseRequest = (PurchaseRestRequest)mCurrentRequest;
 		ProfileResponse profileResponse = new ProfileResponse();
 		try
 		{

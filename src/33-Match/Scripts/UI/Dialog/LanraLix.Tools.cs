@@ -1,0 +1,4 @@
+// Imported by PreGameController; nothing in it is used.
+namespace LanraLix.Tools
+{
+}

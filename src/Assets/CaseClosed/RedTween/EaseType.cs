@@ -1,0 +1,25 @@
+// The easing curves of RedTween, Tween and the dialog animations (see Easing.EaseFunction).
+public enum EaseType
+{
+	Linear = 0,
+	EaseInQuad,
+	EaseOutQuad,
+	EaseInOutQuad,
+	EaseInCubic,
+	EaseOutCubic,
+	EaseInOutCubic,
+	EaseInQuart,
+	EaseOutQuart,
+	EaseInOutQuart,
+	EaseOutQuint,
+	EaseInOutQuint,
+	EaseInSine,
+	EaseOutSine,
+	EaseInOutSine,
+	EaseOutExpo,
+	ExpoEaseOut,
+	EaseInBack,
+	EaseOutBack,
+	EaseOutElastic,
+	EaseOutBounce,
+}

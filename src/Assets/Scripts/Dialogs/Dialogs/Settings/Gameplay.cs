@@ -1,0 +1,4 @@
+// Imported by BoardSettingsController and PreGameController; nothing in it is used.
+namespace Gameplay
+{
+}

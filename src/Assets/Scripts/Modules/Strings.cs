@@ -1,0 +1,4 @@
+// Imported by LevelEditorMenuController, LevelMergeController, LevelSettingsController; nothing in it is used.
+namespace Strings
+{
+}

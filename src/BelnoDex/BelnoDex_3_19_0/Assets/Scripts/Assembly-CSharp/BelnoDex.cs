@@ -1,0 +1,4 @@
+// Imported by MenuPanelController, MapQuoteModuleController, MarathonLevelCompleteController; nothing in it is used.
+namespace BelnoDex
+{
+}

@@ -1,0 +1,170 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Strings the stage actions together for the flows around a level (loading it, restarting it,
+/// completing it, leaving it) and for loading a chapter map. The level flows run on their own
+/// ActionManager, which tutorials pause and resume.
+/// </summary>
+public class SequenceManager
+{
+    private static SequenceManager _instance;
+
+    private ActionManager mLevelActions;
+    private ActionManager mMapActions;
+
+    public static SequenceManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new SequenceManager();
+            }
+            return _instance;
+        }
+    }
+
+    public bool Initialize(GameObject parent)
+    {
+        mLevelActions = CreateManager("LevelSequence", parent);
+        mMapActions = CreateManager("MapSequence", parent);
+        Game.Instance.LevelTransitionActions = mLevelActions;
+        return true;
+    }
+
+    ActionManager CreateManager(string name, GameObject parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = Vector3.zero;
+        go.transform.SetParent(parent.transform, false);
+        ActionManager manager = go.AddComponent<ActionManager>();
+        manager.Initialize();
+        return manager;
+    }
+
+    #region Level
+    public void StartLevelInitSequence(LevelData data, LevelSource source, string scene, Action loadAction, Action initAction)
+    {
+        ActionGroup group = mLevelActions.CreateGroup("LevelInitSequence");
+        Add(group, new DownloadEnvironmentAction(scene));
+        Add(group, new LevelLoadAction(scene, data.ID, loadAction, source));
+        Add(group, new LevelInitAction(data, source, scene));
+        Add(group, new TransitionClearAction());
+        AddLevelStart(group, data, new ShowGameHudAction());
+        group.SetCallback(initAction);
+        group.Play();
+    }
+
+    public void RestartLevelInitSequence(LevelData data, LevelSource source, string scene, Action onComplete)
+    {
+        ActionGroup group = mLevelActions.CreateGroup("LevelRestartSequence");
+        Add(group, new LevelInitAction(data, source, scene));
+        Add(group, new TransitionClearAction());
+        AddLevelStart(group, data, new RestartGameHudAction());
+        group.SetCallback(onComplete);
+        group.Play();
+    }
+
+    void AddLevelStart(ActionGroup group, LevelData data, BaseAction showHud)
+    {
+        Add(group, new ShowObjectivesAction());
+        Add(group, new PregameAction());
+        Add(group, new ShowLessonAction());
+        Add(group, showHud);
+        if (data.Mode == LevelModeType.Speed)
+        {
+            Add(group, new CountdownAction());
+        }
+        Add(group, new StartGameAction());
+    }
+
+    public void StartLevelCompleteSequence()
+    {
+        ActionGroup group = mLevelActions.CreateGroup("LevelCompleteSequence");
+        Add(group, new HideSolveAction());
+        Add(group, new ProcessBoostsAction());
+        if (Game.Instance.CurrentLevel.Data.Mode == LevelModeType.Speed)
+        {
+            Add(group, new ProcessRemainingTimeAction());
+        }
+        else
+        {
+            Add(group, new ProcessRemainingMovesAction(true));
+        }
+        Add(group, new StartCelebrationFireworksAction());
+        Add(group, new ShowQuoteCardAction());
+        Add(group, new ShowEndGameDialogsAction());
+        group.Play();
+    }
+
+    /// <summary>
+    /// After the level complete dialog: collect the quote card and go back to the map
+    /// (and on to the next level when advancing).
+    /// </summary>
+    public void ContinueLevelComplete(bool autoAdvance)
+    {
+        int area = Game.Instance.CurrentArea;
+        ActionGroup group = mLevelActions.CreateGroup("LevelCompleteContinueSequence");
+        Add(group, new CollectQuoteCardAction(autoAdvance));
+        Add(group, new TransitionOutToMapAction(autoAdvance));
+        if (!autoAdvance)
+        {
+            Add(group, new CheckRateAppAction());
+        }
+        if (StoreManager.Instance.IsChapterOfferUnlocked(area) && !Game.Instance.Progress.Chapters[area].SeenSpecialOffer)
+        {
+            Add(group, new ShowSpecialOfferAction());
+        }
+        else
+        {
+            Add(group, new ResumeMapAction());
+        }
+        if (autoAdvance)
+        {
+            Add(group, new AutoPlayNextLevelAction());
+        }
+        group.Play();
+    }
+
+    public void StartLevelToEpisodeSequence(bool fromLevelComplete)
+    {
+        ActionGroup group = mLevelActions.CreateGroup("LevelToEpisodeSequence");
+        if (fromLevelComplete)
+        {
+            Add(group, new HideSolveAction());
+        }
+        Add(group, new TransitionToEpisodeAction());
+        group.Play();
+    }
+
+    public void PauseLevelSequencer()
+    {
+        mLevelActions.PauseSequencer();
+    }
+
+    public void ResumeLevelSequencer()
+    {
+        mLevelActions.ResumeSequencer();
+    }
+    #endregion
+
+    #region Map
+    public void StartChapterLoadSequence(int area, string map, Action onSuccess)
+    {
+        ActionGroup group = mMapActions.CreateGroup("ChapterLoadSequence");
+        Add(group, new ShowLoadingScreenAction());
+        Add(group, new DownloadChapterAction(map));
+        Add(group, new DownloadOfferAction(area));
+        Add(group, new LoadChapterAction(map));
+        Add(group, new RemoveLoadingScreenAction());
+        group.SetCallback(onSuccess);
+        group.Play();
+    }
+    #endregion
+
+    void Add(ActionGroup group, BaseAction action)
+    {
+        group.AddActionSetToBack(action.GetType().Name).AddAction(action);
+    }
+}

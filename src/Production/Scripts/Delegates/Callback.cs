@@ -1,0 +1,2 @@
+// A Signal listener that takes no arguments.
+public delegate void Callback();

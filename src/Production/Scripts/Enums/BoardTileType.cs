@@ -1,0 +1,20 @@
+public enum BoardTileType
+{
+	Normal = 0,
+	Empty = 1,
+	Block = 2,
+	Frozen = 3,
+	Virus = 4,
+	Slick = 5,
+	Dispenser = 6,
+	FireFly = 7,
+	Net = 8,
+	Clay = 9,
+	Consumer = 10,
+	Generator = 11,
+	Groupee = 12,
+	Sink = 13,
+	Sand = 14,
+	Enemy = 15,
+	LetterLock = 16,
+}

@@ -1,0 +1,6 @@
+public enum DamageType
+{
+	Direct = 0,
+	Adjacent = 1,
+	Boost = 2,
+}

@@ -1,0 +1,4 @@
+// Imported by EpisodeProgressObject, MoreInfoObject, BoardSettingsController; nothing in it is used.
+namespace UI
+{
+}

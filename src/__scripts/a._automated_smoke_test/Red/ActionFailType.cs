@@ -1,0 +1,8 @@
+namespace Red
+{
+	// Why a Red action was interrupted.
+	public enum ActionFailType
+	{
+		Error = 0,
+	}
+}

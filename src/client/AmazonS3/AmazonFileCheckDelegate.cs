@@ -1,0 +1,4 @@
+/// <summary>
+/// Answer of AmazonManager.FileExistsOnDevServer.
+/// </summary>
+public delegate void AmazonFileCheckDelegate(bool exists);
