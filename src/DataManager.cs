@@ -1047,7 +1047,7 @@ public class DataManager
 
             using ( Stream stream = new MemoryStream( textAsset.bytes ) )
             {
-                data = DeserializeData< T >( fileName, stream );
+                data = DeserializeData< T >( fileName + ".txt", stream ); // Resources data ships as JSON text
             }
         }
         catch ( Exception e )
@@ -1324,7 +1324,7 @@ public class DataManager
     /// <param name="dataObject">Data object.</param>
     /// <param name="tag">Tag.</param>
     /// <param name="saveToServer">If set to <c>true</c> save to server.</param>
-    public bool SerializeAndSave<T>( DataType type, DataFile dataObject, string tag = "1", bool saveToServer = true, System.Action onSuccess = null ) where T : DataFile
+    public bool SerializeAndSave<T>( DataType type, T dataObject, string tag = "1", bool saveToServer = true, System.Action onSuccess = null ) where T : DataFile
     {
         int version = SerializeAndSaveNewVersion< T >( type, tag, dataObject, !saveToServer ); // this returns version to save to
 		SaveUnversionedData< DataFile >( type, dataObject, !saveToServer );

@@ -141,7 +141,7 @@ public class ManifestManager
 			return;
 		}
 
-		Downloader.Instance.Download(Globals.URL + GetRedirectFolder(), "RedirectData_" + mRedirectTag + ".txt", delegate(bool success, byte[] data)
+		global::Downloader.Instance.Download(Globals.URL + GetRedirectFolder(), "RedirectData_" + mRedirectTag + ".txt", delegate(bool success, byte[] data)
 		{
 			// No redirect file for the tag means the tag plays the plain manifest.
 			mRedirect = success ? Data.DeserializeData<RedirectData>(data, false) : null;
@@ -156,7 +156,7 @@ public class ManifestManager
 	/// </summary>
 	public void GetHottestAsync(BuildType type, HotManifestDelegate callback)
 	{
-		Downloader.Instance.Download(BuildURL(type), ManifestFileName(type), delegate(bool success, byte[] data)
+		global::Downloader.Instance.Download(BuildURL(type), ManifestFileName(type), delegate(bool success, byte[] data)
 		{
 			ManifestData manifest = success ? GetClientManifest(Data.DeserializeData<ManifestsData>(data, false)) : null;
 			if (manifest != null)

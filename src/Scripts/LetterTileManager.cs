@@ -7,14 +7,13 @@ public class LetterTileManager
 {
     const int kMaxColorLetters = 3;
 
-    private Level mLevel;
+    private Level mLevel { get { return Globals.Level; } }
     private PhraseData mPhrase;
     private List<GameTile> mLetterTiles = new List<GameTile>();
     private bool mActive = false;
 
-    public void Initialize(Level level, PhraseData phrase)
+    public void Initialize(LevelData level, PhraseData phrase)
     {
-        mLevel = level;
         mPhrase = phrase;
         mLetterTiles.Clear();
         mActive = true;

@@ -733,7 +733,7 @@ public class Level
 
     #region Color Goal
 
-    public void CollectColor(GameTileType type, int count)
+    public void CollectColor(GameTileType type, int count = 1)
     {
         if (GamePlay == null || (LevelState != "Playing" && LevelState != "Locked")) return;
     }

@@ -299,7 +299,7 @@ public class RedFacebookAnalyticsHandle : TelemetrySystemInterface
             {
                 sourceCredit = "Purchased";
             }
-            else if(evt.Source != ItemSource.None)
+            else if(evt.Source != ItemSource.Unknown)
             {
                 sourceCredit = "Rewarded";
             }

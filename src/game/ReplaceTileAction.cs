@@ -17,7 +17,7 @@ public class ReplaceTileAction : BaseAction
 	}
 	
 	public int Index = -1;
-	public MatchType Match = MatchType.ColorHorz;
+	public MatchType Match = MatchType.VFour;
 	public GameTileType FromType;
 	public GameTileType ToType;
 	public BoostType ToBoost;

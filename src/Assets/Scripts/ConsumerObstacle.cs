@@ -205,7 +205,7 @@ public class ConsumerObstacle : ObstacleTile
 
         List<int> actions = new List<int>();
         actions = ActionGetters.GetConsumerRewardActions(this, rewardSet);
-        actions = ActionGetters.GetChainReactionActions(1, actions);
+        ActionGetters.GetChainReactionActions(1, actions);
 
         rewardSet.SetCallback(() =>
         {

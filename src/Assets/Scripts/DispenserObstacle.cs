@@ -73,7 +73,7 @@ public class DispenserObstacle : ObstacleTile
 
         if(Settings != null)
         {
-            if (Settings.MaxAtOnce == 0 || Settings.PayloadType == GameTileType.None)
+            if (Settings.MaxAtOnce == 0 || Settings.PayloadType == DispenseType.None)
             {
                 if(Fill != null)
                 {
@@ -175,7 +175,7 @@ public class DispenserObstacle : ObstacleTile
         Settings = data;
         TileCount = data.StartDispenserFull ? data.GrossTileInterval : 0;
 
-        if(Settings.MaxAtOnce == 0 || Settings.PayloadType == GameTileType.None)
+        if(Settings.MaxAtOnce == 0 || Settings.PayloadType == DispenseType.None)
         {
             IconSprite.gameObject.SetActive(false);
         }
@@ -278,7 +278,7 @@ public class DispenserObstacle : ObstacleTile
     
     public void Dispense(int qty)
     {
-        if(Settings.GrossTileInterval == 0 || Settings.PayloadType == GameTileType.None)
+        if(Settings.GrossTileInterval == 0 || Settings.PayloadType == DispenseType.None)
         {
             return;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// DataType.Likes file, held by Game.
@@ -6,4 +7,5 @@ using System;
 [Serializable]
 public class LikesData : DataFile
 {
+    public Dictionary<string, int> Likes = new Dictionary<string, int>();
 }

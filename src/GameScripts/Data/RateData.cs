@@ -6,4 +6,8 @@ using System;
 [Serializable]
 public class RateData : DataFile
 {
+    public int FirstPromptLevel = 12;
+    public int LevelsBetweenPrompts = 20;
+    public int HoursBetweenPrompts = 72;
+    public int QuoteBrowserVisits = 3;
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// DataType.Retention file (daily login calendar).
@@ -6,4 +7,7 @@ using System;
 [Serializable]
 public class RetentionData : DataFile
 {
+    public List<RetentionReward> Rewards = new List<RetentionReward>();
+    public List<string> PresentNames = new List<string>();
+    public Dictionary<string, float> PresentOffsets = new Dictionary<string, float>();
 }

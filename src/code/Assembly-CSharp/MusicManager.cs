@@ -187,13 +187,13 @@ public class MusicManager
     MusicManager.Instance.FadeToCue(name, fadeTime);
   }
 
-  public void InterruptLevelMusic(string newMusic, float fadeTime)
+  public void InterruptLevelMusic(string newMusic, float fadeTime = 0.5f)
   {
     this.mLevelMusicStack.Push(newMusic);
     MusicManager.Instance.FadeToCue(newMusic, fadeTime);
   }
 
-  public void ResumeLevelMusic(float fadeTime)
+  public void ResumeLevelMusic(float fadeTime = 0.5f)
   {
     if (this.mLevelMusicStack.Count > 0)
       this.mLevelMusicStack.Pop();

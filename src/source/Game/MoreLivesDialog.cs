@@ -100,7 +100,7 @@ public class MoreLivesController : DialogController
         {
             Title.text = title;
         }
-        SpendPath path = (Game.Instance.CurrentState == GameState.Level) ? SpendPath.OutOfLivesLevel : SpendPath.ChooseLevelMoreLives;
+        SpendPath path = (Game.Instance.CurrentState == GameState.Level) ? SpendPath.OutOfLivesGame : SpendPath.OutOfLivesMap;
         PurchaseButtonController buy = (PurchaseButtonController)DialogManager.Instance.AddModuleOld("PurchaseButtonModule", this, ButtonArea);
         buy.SetData(mItem, path, PurchaseCallBack);
     }
@@ -121,7 +121,7 @@ public class MoreLivesController : DialogController
         DialogManager.Instance.Remove("MoreLivesDialog");
         if (result == PurchaseRequestResult.UnableToFindProduct)
         {
-            TelemetryManager.ProcessSpendGemEvent(mItem, (Game.Instance.CurrentState == GameState.Level) ? SpendPath.OutOfLivesLevel : SpendPath.ChooseLevelMoreLives, -1);
+            TelemetryManager.ProcessSpendGemEvent(mItem, (Game.Instance.CurrentState == GameState.Level) ? SpendPath.OutOfLivesGame : SpendPath.OutOfLivesMap, -1);
 
             PurchaseReviewController review = (PurchaseReviewController)DialogManager.Instance.Show("PurchaseReviewDialog");
             review.SetData(mItem, mSuccessDelegate);

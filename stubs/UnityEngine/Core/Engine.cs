@@ -116,7 +116,9 @@ namespace UnityEngine
         {
             if (c.mRegistered) return;
             c.mRegistered = true;
-            sComponents.Add(c);
+            Messages m = For(c.GetType());
+            if (m.Update != null || m.LateUpdate != null || m.OnApplicationPause != null || m.OnApplicationFocus != null || m.OnApplicationQuit != null)
+                sComponents.Add(c);
         }
 
         // Awake (once) and OnEnable for a component whose object is active in the hierarchy.

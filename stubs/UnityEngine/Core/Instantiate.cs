@@ -138,7 +138,7 @@ namespace UnityEngine
 
         static bool ShouldCopy(FieldInfo f)
         {
-            if (f.IsStatic || f.IsLiteral) return false;
+            if (f.IsStatic || f.IsLiteral || f.IsNotSerialized) return false;
             if (IsEngineType(f.DeclaringType)) return !typeof(Delegate).IsAssignableFrom(f.FieldType) && !IsDelegateList(f.FieldType);
             return IsSerialized(f);
         }

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         static void Write(string kind, object message)
         {
             string text = message == null ? "Null" : message.ToString();
@@ -23,9 +21,7 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write("Error", message); }
         public static void LogException(Exception exception) { Write("Exception", exception); }
         public static void LogException(Exception exception, Object context) { Write("Exception", exception); }
-        public static void LogFormat(string format, params object[] args) { Write(null, string.Format(format, args)); }
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning", string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args)); }
     }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
@@ -42,9 +38,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get { return PlayerHost.PersistentDataPath; } }
-        public static string dataPath { get { return Path.GetDirectoryName(PlayerHost.ResourcesPath.TrimEnd('/', '\\')); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+        public static string persistentDataPath { get { PlayerHost.EnsureInitialized(); return PlayerHost.PersistentDataPath; } }
+        public static string dataPath { get { PlayerHost.EnsureInitialized(); return Path.GetDirectoryName(PlayerHost.ResourcesPath.TrimEnd('/', '\\')); } }
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
@@ -52,7 +47,6 @@ namespace UnityEngine
         public static string version { get { return PlayerHost.Version; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return PlayerHost.Reachability; } }
-        public static int targetFrameRate { get; set; } = -1;
 
         // Every scene name is loadable: the host builds it or it loads as a prefab file or an empty scene.
         public static bool CanStreamedLevelBeLoaded(string levelName) { return !string.IsNullOrEmpty(levelName); }
@@ -64,14 +58,12 @@ namespace UnityEngine
     {
         public static int width { get { return 1080; } }
         public static int height { get { return 1920; } }
-        public static float dpi { get { return 420f; } }
     }
 
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in Phone"; } }
         public static string operatingSystem { get { return "Android OS 9 / API-28 (stand-in)"; } }
-        public static string deviceUniqueIdentifier { get { return "00000000-stand-in-device"; } }
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -101,7 +93,6 @@ namespace UnityEngine
         public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
         // A key pressed by the host counts as pressed (down and up) during the next frame.
         public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return sKeysDown.Contains(key); }
 
         internal static Touch[] sTouches = new Touch[0];
         internal static Vector3 sMouse;
@@ -110,7 +101,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return sMouse; } }
         public static int touchCount { get { return sTouches.Length; } }
         public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
-        public static bool touchSupported { get { return true; } }
         public static Touch GetTouch(int index) { return sTouches[index]; }
         public static bool GetMouseButton(int button) { return button == 0 && sMouseDown; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && sMouseDown && !sMouseWasDown; }

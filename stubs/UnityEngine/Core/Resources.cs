@@ -87,14 +87,6 @@ namespace UnityEngine
             return b;
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary)
-        {
-            string file = Path.Combine(Caching.Folder, "mem-" + BitConverter.ToString(System.Security.Cryptography.SHA1.HashData(binary)).Replace("-", ""));
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            if (!File.Exists(file)) File.WriteAllBytes(file, binary);
-            return LoadFromFile(file);
-        }
-
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             AssetBundleCreateRequest r = new AssetBundleCreateRequest();

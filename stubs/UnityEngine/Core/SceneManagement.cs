@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         public readonly int handle = ++sNextHandle;
         public string name;
         public bool isLoaded;
-        public int buildIndex = -1;
         public readonly List<Transform> roots = new List<Transform>();
     }
 
@@ -24,7 +23,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return mData != null ? mData.name : null; } }
         public bool isLoaded { get { return mData != null && mData.isLoaded; } }
         public bool IsValid() { return mData != null; }
-        public int buildIndex { get { return mData != null ? mData.buildIndex : -1; } }
         public int handle { get { return mData != null ? mData.handle : 0; } }
         public int rootCount { get { return mData != null ? mData.roots.Count : 0; } }
         public GameObject[] GetRootGameObjects()
@@ -46,8 +44,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData sActive;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static SceneData Active
         {
@@ -63,12 +59,9 @@ namespace UnityEngine.SceneManagement
         public static bool SetActiveScene(Scene scene)
         {
             if (scene.mData == null || !scene.mData.isLoaded) return false;
-            Scene old = GetActiveScene();
             sActive = scene.mData;
-            if (activeSceneChanged != null) activeSceneChanged(old, scene);
             return true;
         }
-        public static Scene GetSceneAt(int index) { return new Scene(sScenes[index]); }
         public static Scene GetSceneByName(string name)
         {
             foreach (SceneData s in sScenes) if (s.name == name) return new Scene(s);
@@ -109,7 +102,6 @@ namespace UnityEngine.SceneManagement
             s.isLoaded = false;
             sScenes.Remove(s);
             if (sActive == s) sActive = sScenes.Count > 0 ? sScenes[0] : null;
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(s));
         }
 
         internal static void DoLoad(string name, LoadSceneMode mode)
@@ -126,7 +118,6 @@ namespace UnityEngine.SceneManagement
             bool built = PlayerHost.SceneBuilder != null && PlayerHost.SceneBuilder(name);
             if (!built) Resources.InstantiateScene(name);
             if (mode == LoadSceneMode.Additive && previous != null) sActive = previous;
-            Time.LevelLoaded();
             if (sceneLoaded != null) sceneLoaded(new Scene(data), mode);
         }
     }

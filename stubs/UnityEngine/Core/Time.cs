@@ -10,17 +10,12 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - sLevelLoadTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale
         {
             get { return sTimeScale; }
             set { sTimeScale = value < 0f ? 0f : value; }
         }
-
-        static float sLevelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -33,11 +28,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = sLevelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             sTimeScale = 1f;
         }
-
-        internal static void LevelLoaded() { sLevelLoadTime = time; }
     }
 }

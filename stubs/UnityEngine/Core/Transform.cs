@@ -58,13 +58,7 @@ namespace UnityEngine
             Vector3 r = mLocalRotation * Vector3.Scale(mLocalScale, v);
             return mParent != null ? mParent.TransformVector(r) : r;
         }
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            Vector3 r = mParent != null ? mParent.InverseTransformVector(v) : v;
-            return Div(Quaternion.Inverse(mLocalRotation) * r, mLocalScale);
-        }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         static Vector3 Div(Vector3 a, Vector3 s)
         {
@@ -131,8 +125,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
-        public void DetachChildren() { foreach (Transform c in mChildren.ToArray()) c.SetParent(null, true); }
         #endregion
     }
 }

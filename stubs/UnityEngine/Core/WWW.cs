@@ -22,7 +22,6 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            responseHeaders = new Dictionary<string, string>();
             mTask = Task.Run(() => Fetch(url, postData, headers));
         }
 
@@ -46,8 +45,6 @@ namespace UnityEngine
                 }
                 using (HttpResponseMessage res = await sClient.SendAsync(req).ConfigureAwait(false))
                 {
-                    foreach (var h in res.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    foreach (var h in res.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
                     mBytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!res.IsSuccessStatusCode) mError = (int)res.StatusCode + " " + res.ReasonPhrase;
                 }
@@ -67,7 +64,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public bool isDone { get { return mTask.IsCompleted; } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public Dictionary<string, string> responseHeaders { get; private set; }
         public string error { get { return isDone ? mError : null; } }
         public byte[] bytes { get { return isDone ? mBytes : new byte[0]; } }
         public string text

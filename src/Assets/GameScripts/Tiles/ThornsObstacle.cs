@@ -24,7 +24,7 @@ public class ThornsObstacle : ObstacleTile
     public void GrowThorns()
     {
         Invulnerable = true;
-        mTrapped = Grid.GetGameTileAt(Index);
+        mTrapped = Globals.Grid.GetGameTileAt(Index);
         mThorns.PlayAnimation("appear");
         if (mTrapped == null)
         {
@@ -41,7 +41,7 @@ public class ThornsObstacle : ObstacleTile
         Board.DestroyTileObject(mTrapped, Index, true);
         Game.Instance.MovesManager.EvaluatePossibleMatches();
         TrappedTileImg.sprite = ResourceManager.GetSprite(mTrapped.Type.ToString() + "_Normal");
-        TrappedTileImg.sortingOrder = 500 + Grid.GetRowOfIndex(Index) * 10 + 3;
+        TrappedTileImg.sortingOrder = 500 + Globals.Grid.GetRowOfIndex(Index) * 10 + 3;
 
 
         AudioManager.Instance.PlayCue("Audio/Cues/ThornGrow");
@@ -56,7 +56,7 @@ public class ThornsObstacle : ObstacleTile
             var pSRenderers = fx_tileBreak.GetComponentsInChildren<ParticleSystemRenderer>();
             for (int i = 0; i < pSRenderers.Length; ++i)
             {
-                pSRenderers[i].sortingOrder = 500 + Grid.GetRowOfIndex(Index) * 10 + 3;
+                pSRenderers[i].sortingOrder = 500 + Globals.Grid.GetRowOfIndex(Index) * 10 + 3;
             }
         }));
     }
@@ -68,7 +68,7 @@ public class ThornsObstacle : ObstacleTile
 
     public override void SetDepth()
     {
-        mThorns.SetDepth(500 + ((Grid.GetRowOfIndex(Index))) * 10 + 4 + (mHighlight ? 260 : 0));
+        mThorns.SetDepth(500 + ((Globals.Grid.GetRowOfIndex(Index))) * 10 + 4 + (mHighlight ? 260 : 0));
     }
 
     public override void Terminate()
@@ -79,9 +79,9 @@ public class ThornsObstacle : ObstacleTile
     {
         mThorns = SpineAnimManager.Instance.GetSpineAnim("Thorns_Spine", gameObject.transform);
         mThorns.GameObj.transform.position = gameObject.transform.position;
-        mThorns.SetDepth(500 + ((Grid.GetRowOfIndex(Index))) * 10 + 4 + (mHighlight ? 560 : 0));
-        int dir = Level.FindThornsIndexFromList(Grid.GetIndicesAdjacent(Index));
-        Direction d = Grid.GetDifferenceBetween(Index, dir);
+        mThorns.SetDepth(500 + ((Globals.Grid.GetRowOfIndex(Index))) * 10 + 4 + (mHighlight ? 560 : 0));
+        int dir = Globals.Level.FindThornsIndexFromList(Globals.Grid.GetIndicesAdjacent(Index));
+        Direction d = Globals.Grid.GetDifferenceBetween(Index, dir);
         float angle = 0;
         if (dir < 0)
         {
@@ -170,7 +170,7 @@ public class ThornsObstacle : ObstacleTile
         }
 
         Game.Instance.CurrentLevel.Board.DestroyObstacle(this);
-        Level.VirusDamaged();
+        Globals.Level.VirusDamaged();
         AudioManager.Instance.PlayCue("Audio/Cues/TileVineBreak");
     }
 

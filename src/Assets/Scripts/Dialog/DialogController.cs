@@ -255,24 +255,24 @@ public abstract class DialogController : MonoBehaviour
 		}
 	}
 
-	public RedTween.Set SlideUp(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType ease = EaseType.EaseOutQuart)
+	public RedTween.Set SlideUp(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType easeType = EaseType.EaseOutQuart)
 	{
-		return Slide("SlideUp", target, new Vector3(0f, distance, 0f), time, onComplete, delay, ease);
+		return Slide("SlideUp", target, new Vector3(0f, distance, 0f), time, onComplete, delay, easeType);
 	}
 
-	public RedTween.Set SlideDown(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType ease = EaseType.EaseOutQuad)
+	public RedTween.Set SlideDown(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType easeType = EaseType.EaseOutQuad)
 	{
-		return Slide("SlideDown", target, new Vector3(0f, -distance, 0f), time, onComplete, delay, ease);
+		return Slide("SlideDown", target, new Vector3(0f, -distance, 0f), time, onComplete, delay, easeType);
 	}
 
-	public RedTween.Set SlideLeft(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType ease = EaseType.EaseOutQuart)
+	public RedTween.Set SlideLeft(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType easeType = EaseType.EaseOutQuart)
 	{
-		return Slide("SlideLeft", target, new Vector3(-distance, 0f, 0f), time, onComplete, delay, ease);
+		return Slide("SlideLeft", target, new Vector3(-distance, 0f, 0f), time, onComplete, delay, easeType);
 	}
 
-	public RedTween.Set SlideRight(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType ease = EaseType.EaseOutQuart)
+	public RedTween.Set SlideRight(GameObject target, float distance, float time, Action onComplete = null, float delay = 0f, EaseType easeType = EaseType.EaseOutQuart)
 	{
-		return Slide("SlideRight", target, new Vector3(distance, 0f, 0f), time, onComplete, delay, ease);
+		return Slide("SlideRight", target, new Vector3(distance, 0f, 0f), time, onComplete, delay, easeType);
 	}
 
 	private RedTween.Set Slide(string name, GameObject target, Vector3 amount, float time, Action onComplete, float delay, EaseType ease)

@@ -100,7 +100,7 @@ public class VFXEffectManager {
         }
     }
 
-    public VFXEmitter PlayEmitterEffect(string name, int id, string layer, Vector3 pos, float delay, VFXFinishedDelegate finishedDelegate, System.Object delegateArg) {
+    public VFXEmitter PlayEmitterEffect(string name, int id, string layer, Vector3 pos, float delay = 0f, VFXFinishedDelegate finishedDelegate = null, System.Object delegateArg = null) {
         if (this.mInitialized) {
             return this.PlayEmitterEffect(name, id, layer, null, pos, Vector3.zero, delay, finishedDelegate, delegateArg);
         }
@@ -121,7 +121,7 @@ public class VFXEffectManager {
         return null;
     }
 
-    public void KillEmitter(int id, bool immediate) {
+    public void KillEmitter(int id, bool immediate = false) {
         if (this.mInitialized) {
             VFXEmitter check = this.mActiveEmitters;
             for (check = this.mActiveEmitters; check != null; check = check.Next) {
@@ -230,7 +230,7 @@ public class VFXEffectManager {
             emitter.EmitterTransform = this.GetVFXTransform();
             emitter.EmitterMesh = this.GetMesh();
             emitter.EmitterMesh.SetLayer(layer);
-            if (emitter.EmitterDesc.EmitSpace == VFXEmitterDesc.VFXEmitSpace.VFXEMIT_SPACE_WORLD) {
+            if (emitter.EmitterDesc.EmitSpace == VFXSpace.World) {
                 emitter.EmitterMesh.ParentMeshToTransfrom(emitter.EmitterTransform.mGameObject.transform);
             }
             if (parentObj != null) {
@@ -388,7 +388,7 @@ public class VFXEffectManager {
         if (!System.String.IsNullOrEmpty( name)) {
             mStringBuilder.Length = 0;
             mStringBuilder.Append(name);
-            if (blendType == VFXEmitterDesc.VFXBlendType.VFXBLEND_BLEND) {
+            if (blendType == VFXEmitterDesc.VFXBlendType.Blend) {
                 mStringBuilder.Append("_blend");
             }
             else {
@@ -405,7 +405,7 @@ public class VFXEffectManager {
                 if (m != null) {
                     Material mat = new Material(m);
                     mat.name = s;
-                    if (blendType == VFXEmitterDesc.VFXBlendType.VFXBLEND_BLEND) {
+                    if (blendType == VFXEmitterDesc.VFXBlendType.Blend) {
                         if(velocityStretch) mat.shader = mBlendStretchShader;
                         else mat.shader = mBlendShader;
                     }

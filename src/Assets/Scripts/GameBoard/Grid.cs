@@ -408,7 +408,7 @@ public class Grid
 
         return -1;
     }
-    public List<int> GetIndicesAtRow(int row, int source, bool group = false)
+    public List<int> GetIndicesAtRow(int row, int source = -1, bool group = false)
     {
         List<int> indices = new List<int>();
         
@@ -430,7 +430,7 @@ public class Grid
         }
         return indices;
     }
-    public List<int> GetIndicesAtCol(int col, int source, bool group = false)
+    public List<int> GetIndicesAtCol(int col, int source = -1, bool group = false)
     {
         List<int> indices = new List<int>();
         if (col < 0 || col >= Width)
@@ -575,7 +575,7 @@ public class Grid
 
         return indices;
     }
-    public List<int> GetIndicesSurrounding(int index, int radius, bool group = false)
+    public List<int> GetIndicesSurrounding(int index, int radius = 1, bool group = false)
     {
         List<int> indices = new List<int>();
         int start = -radius;
@@ -906,7 +906,7 @@ public class Grid
         }
         return retVal;
     }
-    public List<int> GetAllIndicesOnBoard(int exclude)
+    public List<int> GetAllIndicesOnBoard(int exclude = -1)
     {
         List<int> indices = new List<int>();
         for (int i = 0; i < Size; i++)

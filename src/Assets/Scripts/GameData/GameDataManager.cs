@@ -322,7 +322,7 @@ namespace GameData {
           case "Theme":
             var theme = boardObject[key] as string;
             //Theme
-            for (int i = (int)ThemeType.Default; i <= (int)ThemeType.PrincessSam; ++i) {
+            for (int i = (int)ThemeType.Standard; i <= (int)ThemeType.Beach; ++i) {
               if (theme == ((ThemeType)i).ToString()) {
                 boardData.Theme = (ThemeType)i;
                 break;
@@ -332,7 +332,7 @@ namespace GameData {
           case "Mode":
             var mode = boardObject[key] as string;
             //mode
-            for (int i = (int)LevelModeType.Normal; i <= (int)LevelModeType.TimeChallenge; ++i) {
+            for (int i = (int)LevelModeType.Normal; i <= (int)LevelModeType.FillPhrase; ++i) {
               if (mode == ((LevelModeType)i).ToString()) {
                 boardData.Mode = (LevelModeType)i;
                 break;

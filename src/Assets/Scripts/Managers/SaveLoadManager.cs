@@ -878,11 +878,11 @@ public class SaveLoadManager
                     return true;
                 }
 
-                SaveLoadField field;
+                SaveLoadField @field;
                 for ( int i = mFields.Count, iter = 0; iter < i; ++iter )
                 {
-                    field = mFields[ iter ];
-                    if ( field.IsDirty )
+                    @field = mFields[ iter ];
+                    if ( @field.IsDirty )
                     {
                         return true;
                     }
@@ -891,7 +891,7 @@ public class SaveLoadManager
             }
         }
 
-        public SaveLoadField GetSaveLoadField( string name, bool createIfNotPresent )
+        public SaveLoadField GetSaveLoadField( string name, bool createIfNotPresent = true )
         {
             if ( mFields == null )
             {
@@ -1065,7 +1065,7 @@ public class SaveLoadManager
             }
         }
 
-        public SaveLoadRecord GetSaveLoadRecord( string name, bool createIfNotPresent )
+        public SaveLoadRecord GetSaveLoadRecord( string name, bool createIfNotPresent = true )
         {
             if ( mRecords == null )
             {

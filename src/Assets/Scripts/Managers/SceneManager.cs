@@ -4,8 +4,8 @@ using System;
 /// <summary>
 /// The game's scene loading: chapter maps and level environments are loaded beside the boot scene, which keeps the
 /// managers, the cameras, the UI canvas and the "Game" parent object of the board. A map load (additive == false)
-/// becomes the active scene; an environment (additive == true) is loaded on top of it. Each scene's first root
-/// object is its scene object, holding its SceneController.
+/// becomes the active scene and starts the map's MapManager; an environment (additive == true) is loaded on top of it.
+/// Each scene's first root object is its scene object, holding its SceneController or MapManager.
 /// </summary>
 public class SceneManager
 {
@@ -115,6 +115,12 @@ public class SceneManager
 		if (!additive)
 		{
 			UnityEngine.SceneManagement.SceneManager.SetActiveScene(UnityEngine.SceneManagement.SceneManager.GetSceneByName(name));
+			GameObject map = GetSceneObject(name);
+			MapManager mapManager = map != null ? map.GetComponentInChildren<MapManager>() : null;
+			if (mapManager != null && Game.Instance.CurrentMapManager != mapManager)
+			{
+				mapManager.Initialize();
+			}
 		}
 		if (onComplete != null)
 		{

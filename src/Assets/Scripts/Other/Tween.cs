@@ -39,7 +39,7 @@ public class Tween : MonoBehaviour
     return comp;
   }
 
-  public static TweenSequence CreateSequence(string tag, GameObject obj, System.Action endAction, float delay = 0.0f)
+  public static TweenSequence CreateSequence(string tag, GameObject obj, System.Action endAction = null, float delay = 0.0f)
   {
     TweenComp comp = new TweenComp(tag, true);
     mComps.Add(comp);
@@ -87,25 +87,25 @@ public class Tween : MonoBehaviour
     Logger.Log(sb.ToString(), 2, LogTag.Default);
   }
 
-  public static TweenClip MoveTo(Vector3 target, float time, EaseType ease, float delay, bool local)
+  public static TweenClip MoveTo(Vector3 target, float time, EaseType ease = EaseType.Linear, float delay = 0.0f, bool relative = true)
   {
-    TweenClip clip = new TweenClip(TweenClipType.MoveTo, ease, target, time, delay, local);
+    TweenClip clip = new TweenClip(TweenClipType.MoveTo, ease, target, time, delay, relative);
     return clip;
   }
 
-  public static TweenClip LocalMoveTo(Vector3 target, float time, EaseType ease, float delay)
+  public static TweenClip LocalMoveTo(Vector3 target, float time, EaseType ease, float delay = 0.0f)
   {
     TweenClip clip = new TweenClip(TweenClipType.LocalMoveTo, ease, target, time, delay, false);
     return clip;
   }
 
-  public static TweenClip ScaleTo(Vector3 target, float time, EaseType ease, float delay = 0.0f)
+  public static TweenClip ScaleTo(Vector3 target, float time, EaseType ease = EaseType.Linear, float delay = 0.0f)
   {
     TweenClip clip = new TweenClip(TweenClipType.ScaleTo, ease, target, time, delay, true);
     return clip;
   }
 
-  public static TweenClip RotateTo(Vector3 target, float time, EaseType ease, float delay = 0.0f)
+  public static TweenClip RotateTo(Vector3 target, float time, EaseType ease = EaseType.Linear, float delay = 0.0f)
   {
     TweenClip clip = new TweenClip(TweenClipType.RotateTo, ease, target, time, delay, true);
     return clip;
@@ -117,7 +117,7 @@ public class Tween : MonoBehaviour
     return clip;
   }
 
-  public static TweenClip OnUpdate(TweenClip.UpdateFunction func, float time, EaseType ease, float delay = 0.0f)
+  public static TweenClip OnUpdate(TweenClip.UpdateFunction func, float time, EaseType ease = EaseType.Linear, float delay = 0.0f)
   {
     TweenClip clip = new TweenClip(TweenClipType.Update, ease, time, delay, func);
     return clip;
@@ -129,19 +129,19 @@ public class Tween : MonoBehaviour
     return clip;
   }
 
-  public static TweenClip Shake(float frequency, Vector2 magnitude, float rotMagnitude, float time, float delay = 0.0f)
+  public static TweenClip Shake(float frequency, Vector2 magnitude, float rotMagnitude, float time = 0.0f, float delay = 0.0f)
   {
     TweenClip clip = new TweenClipShake(TweenClipType.Shake, frequency, magnitude, rotMagnitude, time, delay);
     return clip;
   }
 
-  public static TweenClip UIMoveTo(RectTransform rect, Vector3 target, float time, EaseType ease, float delay)
+  public static TweenClip UIMoveTo(RectTransform rect, Vector3 target, float time, EaseType ease = EaseType.Linear, float delay = 0.0f)
   {
     TweenClip clip = new TweenClipUIMoveTo(rect, target, time, ease, delay);
     return clip;
   }
 
-  public static TweenClip UIMoveBy(RectTransform rect, Vector3 target, float time, EaseType ease, float delay)
+  public static TweenClip UIMoveBy(RectTransform rect, Vector3 target, float time, EaseType ease, float delay = 0.0f)
   {
     TweenClip clip = new TweenClipUIMoveBy(rect, target, time, ease, delay);
     return clip;

@@ -89,7 +89,7 @@ public class S3_Utility : MonoBehaviour
 
     public void GetObjectsInBucket(ServerType serverType, HashSet<string> objects, ServerRequestCallback callback)
     {
-        string bucketToChooseFrom = serverType == ServerType.prod ? _prodBucket : _devBucket;
+        string bucketToChooseFrom = serverType == ServerType.Production ? _prodBucket : _devBucket;
 
         Debug.Log("Fetching all the Objects from bucket: " + bucketToChooseFrom);
 
@@ -100,7 +100,7 @@ public class S3_Utility : MonoBehaviour
     
     private void GetObjectsInBucketRecursive(ServerType serverType, ListObjectsRequest request, HashSet<string> objects, ServerRequestCallback callback)
     {
-        IAmazonS3 client = serverType == ServerType.prod ? ProdClient : DevClient;
+        IAmazonS3 client = serverType == ServerType.Production ? ProdClient : DevClient;
 
         client.ListObjectsAsync(request, responseObject =>
         {

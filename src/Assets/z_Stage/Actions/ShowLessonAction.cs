@@ -22,7 +22,7 @@ public class ShowLessonAction : BaseAction
 
         LessonType lessonType = EpisodeManager.Instance.Current.GetLessonForLevelID(Globals.Level.Data.ID);
 
-        if (lessonType != LessonType.NONE && SaveUtils.GetLastEpisodeForLesson(lessonType) != EpisodeManager.Instance.Current.Data.ID)
+        if (lessonType != LessonType.None && SaveUtils.GetLastEpisodeForLesson(lessonType) != EpisodeManager.Instance.Current.Data.ID)
         {
             SaveUtils.SetLastEpisodeForLesson(lessonType, EpisodeManager.Instance.Current.Data.ID);
             LessonManager.Instance.ShowLesson(lessonType, End);

@@ -133,6 +133,8 @@ public enum FavoriteFilter
 	All = 0,
 	OnlyFavorites = 1,
 	OnlyNotFavorites = 2,
+	On = 1,
+	Off = 0,
 }
 
 public enum GUIDType
@@ -396,6 +398,7 @@ public enum MatchType
 	VertT = 18,
 	HorzT = 19,
 	None = 20,
+	FiveL = 21,
 }
 
 public enum MoreInfoType
@@ -520,6 +523,7 @@ public enum PurchaseRequestResult
 	UnableToFindProduct = 8,
 	Success = 8,
 	NotNeeded = 9,
+	NetworkUnavailable = 10,
 }
 
 public enum QuoteSort

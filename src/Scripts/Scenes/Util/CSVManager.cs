@@ -98,7 +98,7 @@ public class CSVManager
     /// <param name="key">the key</param>
     /// <param name="field">the field</param>
     /// <returns>returns the value</returns>
-    public static string Get(string csv, string key, string field)
+    public static string Get(string csv, string key, string field = "English")
     {
         CheckInstance();
         return _instance.InternalGet(csv, key, field);

@@ -111,7 +111,7 @@ public class LevelMarker : BaseMapMarker
         mVisible = true;
         mShowcaseStartPercent = 0f;
 
-        if (data.Mode != LevelModeType.None)
+        if (data.Mode != LevelModeType.Normal)
         {
             SetMode(data.Mode);
         }
@@ -131,7 +131,7 @@ public class LevelMarker : BaseMapMarker
     {
         mMode = mode;
 
-        if (mode != LevelModeType.None)
+        if (mode != LevelModeType.Normal)
         {
             ModeMarkerIcon.sprite = ResourceManager.GetSprite("LevelMode_" + mode.ToString());
             ModeMarker.SetActive(true);

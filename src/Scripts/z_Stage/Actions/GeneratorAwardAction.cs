@@ -28,7 +28,7 @@ public class GeneratorAwardAction : BaseAction
 			GameTile transformTarget = Globals.Grid.GetGameTileAt(Targets[i]);
 
 			GameTileType newType = AwardType;
-			if(AwardType == GameTileType.EMPTY)
+			if(AwardType == GameTileType.None)
 			{
 				newType = transformTarget.Type;
 			}

@@ -164,7 +164,7 @@ public class PreGameController : DialogController
 
     #region UI Callbacks
 
-    public void SetUpForNormalLevel(long levelId, bool inLevel)
+    public void SetUpForNormalLevel(long levelId, bool inLevel = true)
     {
         if (mInitialized)
             return;
@@ -783,7 +783,7 @@ public class PreGameController : DialogController
         var ret = new List<ObjectiveData>();
         
         for (var i = 0; i < objs.Count; ++i) {
-            if (objs[i].Type == ObjectiveType.Invalid) {
+            if (objs[i].Type == ObjectiveType.None) {
                 continue;
             }
             if (objs[i].Type == ObjectiveType.CompletePhrase) {

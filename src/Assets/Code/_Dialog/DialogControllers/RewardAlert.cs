@@ -52,7 +52,7 @@ public class RewardAlertController : DialogController
 	}
 
 	//0BonusX, 1Count, 2Sprite, 3Text, 4Explanation, 5Button
-	public void SetUp(string[] args, bool isTutorial)
+	public void SetUp(string[] args, bool isTutorial = false)
 	{
 			mCount = Utils.StringToInt(args[1], 1);
 

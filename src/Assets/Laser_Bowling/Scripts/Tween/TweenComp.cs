@@ -89,7 +89,7 @@ public class TweenComp
         Tween.CompComplete(this);
     }
 
-    public TweenSequence AddSequence(GameObject obj, System.Action onComplete, float delay = 0.0f)
+    public TweenSequence AddSequence(GameObject obj, System.Action onComplete = null, float delay = 0.0f)
     {
         TweenSequence seq = new TweenSequence(this, obj, onComplete, delay, mSequences.Count);
         mSequences.Add(seq);

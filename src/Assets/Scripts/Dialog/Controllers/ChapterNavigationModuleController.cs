@@ -68,9 +68,9 @@ public class ChapterNavigationModuleController : DialogController
         int currStars = 0;
         for (int i = 0; i < chap.Markers.Count; ++i)
         {
-            Level level = chap.Markers[i];
+            ProgressPoint level = chap.Markers[i];
 
-            if (level.Type != NodeType.Level)
+            if (level.Type != MapMarkerType.Level)
                 continue;
 
             {

@@ -447,7 +447,7 @@ public class ObjectiveManager
 		mObjectiveHUD.SetObjectiveQuantity(type, remaining);
 	}
 	
-	public void ChangeClearAllTarget(ObjectiveType type , int amount)
+	public void ChangeClearAllTarget(ObjectiveType type , int amount = 1)
 	{
 		if(!mObjectives.ContainsKey(type))
 		{

@@ -775,7 +775,7 @@ public class ActionGetters
         return boosted;
     }
 
-    public static List<int> GetBombActions (int bombIndex, ActionGroup actionGroup, int radius)
+    public static List<int> GetBombActions (int bombIndex, ActionGroup actionGroup, int radius = 1)
     {
         ObstacleTile rock = Globals.Board.Grid.GetObstacleTileAt ( bombIndex );
 

@@ -287,7 +287,7 @@ public class GameTile : BaseTile
 		// Special overrides
 		if (Game.Instance.Tiles.IsSpecial(Type)) {
 			spriteName = GameUtils.GetSpriteNameForTileType(Type);
-		} else if (Type == GameTileType.Empty) {
+		} else if (Type == GameTileType.None) {
 			if (!Random) {
 				spriteName = "Empty";
 			} else {

@@ -17,7 +17,7 @@ public class NetObstacle : ObstacleTile
         DeepIntrusive = false;
         Trap = true;
         Health = 1;
-        SetTrap(Grid.GetGameTileAt(Index));
+        SetTrap(Globals.Grid.GetGameTileAt(Index));
         SetSpine();
     }
 
@@ -29,7 +29,7 @@ public class NetObstacle : ObstacleTile
     {
         VinesAnim = SpineAnimManager.Instance.GetSpineAnim("Vines_Spine", gameObject.transform);
         VinesAnim.GameObj.transform.position = gameObject.transform.position;
-        VinesAnim.SetDepth(500 + (Grid.GetRowOfIndex(Index)) * 10 + 4 + (mHighlight ? 260 : 0));
+        VinesAnim.SetDepth(500 + (Globals.Grid.GetRowOfIndex(Index)) * 10 + 4 + (mHighlight ? 260 : 0));
         VinesAnim.PlayAnimation("appear");
     }
     #endregion
@@ -37,7 +37,7 @@ public class NetObstacle : ObstacleTile
     #region Depth
     public override void SetDepth()
     {
-        VinesAnim.SetDepth(500 + ((Grid.GetRowOfIndex(Index))) * 10 + 4 + (mHighlight ? 260 : 0));
+        VinesAnim.SetDepth(500 + ((Globals.Grid.GetRowOfIndex(Index))) * 10 + 4 + (mHighlight ? 260 : 0));
     }
     #endregion
 

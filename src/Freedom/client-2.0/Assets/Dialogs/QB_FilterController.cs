@@ -37,7 +37,7 @@ public class QB_FilterController : DialogController
     {
         mType = type;
 
-        if(type != LifeFocusType.NONE)
+        if(type != LifeFocusType.None)
         {
             string name = GameUtils.GetNaturalThemeName(type);
 

@@ -1104,7 +1104,7 @@ public class Game
 		}
 	}
 
-	public void TransitionToLevel(int i, bool episode)
+	public void TransitionToLevel(int i, bool episode = false)
 	{
 		mLevelToLoad = i;
 		ScreenTransitionController.NextState nextState = (!episode) ? ScreenTransitionController.NextState.Level : ScreenTransitionController.NextState.EpisodeLevel;
@@ -1368,7 +1368,7 @@ public class Game
 		mLevel.InitializeForEditor(level);
 	}
 
-	public void CollectTile(GameTile tile, int count)
+	public void CollectTile(GameTile tile, int count = 1)
 	{
 		Signal.Send(SigType.TileCollected, tile.Type, count);
 		if (!CollectedTiles.ContainsKey(tile.Type))
@@ -1507,7 +1507,7 @@ public class Game
 		}
 		for (int j = num + 1; j < ChapterList[CurrentArea].Markers.Count; j++)
 		{
-			if (ChapterList[CurrentArea].Markers[j].Type == MarkerType.Level)
+			if (ChapterList[CurrentArea].Markers[j].Type == MapMarkerType.Level)
 			{
 				return j;
 			}
@@ -1539,7 +1539,7 @@ public class Game
 			long id = 0L;
 			for (int i = 0; i < ChapterList[CurrentArea].Markers.Count; i++)
 			{
-				if (ChapterList[CurrentArea].Markers[i].Type == MarkerType.Level)
+				if (ChapterList[CurrentArea].Markers[i].Type == MapMarkerType.Level)
 				{
 					id = ChapterList[CurrentArea].Markers[i].Id;
 					break;
@@ -1625,7 +1625,7 @@ public class Game
 	{
 	}
 
-	public void ClearLevel(bool killHUD, bool unloadBackground)
+	public void ClearLevel(bool killHUD = true, bool unloadBackground = true)
 	{
 		Logger.Log("Clear Level -- Kill HUD: " + killHUD + " -- UnloadBG: " + unloadBackground, 1, LogTag.Default);
 		if (mLevel != null)

@@ -1212,7 +1212,7 @@ public class MapManager : MonoBehaviour {
 		}
 	}
 
-	public void AnimateQuoteReveal(float delay, float textReveal, float cameraSettle, bool playNext)
+	public void AnimateQuoteReveal(float delay, float textReveal, float cameraSettle, bool playNext = true)
 	{
 		long lastLevel = Game.Instance.LastLevel;
 		BaseMapMarker focus = null;

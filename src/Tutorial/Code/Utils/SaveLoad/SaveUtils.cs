@@ -79,7 +79,7 @@ public class SaveUtils {
 		}
 	}
 
-	public static Texture2D GetCurrentPictureTexture(bool large) {
+	public static Texture2D GetCurrentPictureTexture(bool large = false) {
 		Texture2D pic = null;
 
 		if(FacebookManager.Instance.HasAvatarTexture) {

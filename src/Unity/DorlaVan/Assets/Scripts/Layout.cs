@@ -2261,7 +2261,7 @@ public class Layout
         return NullOrLockedFilter(adjacent);
     }
 
-    public void HandleStarFall(List<GameTile> tiles, Action endAction)
+    public void HandleStarFall(List<GameTile> tiles, Action endAction = null)
     {
         Globals.Level.Lock();
         ActionGroup group = Game.Instance.TileActions.CreateGroup("StarFall");

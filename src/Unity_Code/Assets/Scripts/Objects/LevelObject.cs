@@ -217,7 +217,7 @@ public class GameTileData
         Data = data.Data;
     }
 
-    public GameTileData(BoardTileType bt, GameTileType gt, BoardTileType deep, BoostType tb, bool rand, int obsSettings, int deepSettings, bool edgeFall = false)
+    public GameTileData(BoardTileType bt, GameTileType gt, BoardTileType deep, BoostType tb, bool rand, int obsSettings, int deepSettings = 0, bool edgeFall = false)
     {
         this.Rand = rand;
         this.Board = bt;

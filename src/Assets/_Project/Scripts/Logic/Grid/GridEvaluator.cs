@@ -98,7 +98,7 @@ public static class GridEvaluator
     }
 
 
-    public static int Evaluate(int index, bool clearMatchIds)
+    public static int Evaluate(int index, bool clearMatchIds = true)
     {
         Dirty.Remove(index);
         GameTileType type = GameGrid.GetTypeForGridEvaluator(index);
@@ -852,30 +852,30 @@ public static class GridEvaluator
         switch (lineGroup.Count)
         {
             case 3:
-                firstMatchType = (vertical ? (int)MatchType.Vert3 : (int)MatchType.Horz3);
+                firstMatchType = (vertical ? (int)MatchType.VThree : (int)MatchType.HThree);
                 break;
             case 4:
-                firstMatchType = (vertical ? (int)MatchType.Vert4 : (int)MatchType.Horz4);
+                firstMatchType = (vertical ? (int)MatchType.VFour : (int)MatchType.HFour);
                 extras.Add(playerInitiated >= 0 ? playerInitiated : lineGroup[1]);
                 break;
             case 5:
-                firstMatchType = (vertical ? (int)MatchType.Vert5 : (int)MatchType.Horz5);
+                firstMatchType = (vertical ? (int)MatchType.VFive : (int)MatchType.HFive);
                 extras.Add(playerInitiated >= 0 ? playerInitiated : lineGroup[2]);
                 break;
             case 6:
-                firstMatchType = (vertical ? (int)MatchType.Vert6 : (int)MatchType.Horz6);
+                firstMatchType = (vertical ? (int)MatchType.VSix : (int)MatchType.HSix);
                 extras.AddRange(new int[] { lineGroup[2] });
                 break;
             case 7:
-                firstMatchType = (vertical ? (int)MatchType.Vert7 : (int)MatchType.Horz7);
+                firstMatchType = (vertical ? (int)MatchType.VSeven : (int)MatchType.HSeven);
                 extras.AddRange(new int[] { lineGroup[2], lineGroup[4] });
                 break;
             case 8:
-                firstMatchType = (vertical ? (int)MatchType.Vert8 : (int)MatchType.Horz8);
+                firstMatchType = (vertical ? (int)MatchType.VEight : (int)MatchType.HEight);
                 extras.AddRange(new int[] { lineGroup[2], lineGroup[4] });
                 break;
             case 9:
-                firstMatchType = (vertical ? (int)MatchType.Vert9 : (int)MatchType.Horz9);
+                firstMatchType = (vertical ? (int)MatchType.VNine : (int)MatchType.HNine);
                 extras.AddRange(new int[] { lineGroup[2], lineGroup[4], lineGroup[6] });
                 break;
             default:
@@ -939,11 +939,11 @@ public static class GridEvaluator
                 MatchType mt;
                 if (i == 0)
                 {
-                    mt = (MatchType)(matchCount >= 5 ? MatchType.Vert5 : matchCount >= 4 ? MatchType.Vert4 : MatchType.Vert3);
+                    mt = (MatchType)(matchCount >= 5 ? MatchType.VFive : matchCount >= 4 ? MatchType.VFour : MatchType.VThree);
                 }
                 else
                 {
-                    mt = (MatchType)(matchCount >= 5 ? MatchType.Horz5 : matchCount >= 4 ? MatchType.Horz4 : MatchType.Horz3);
+                    mt = (MatchType)(matchCount >= 5 ? MatchType.HFive : matchCount >= 4 ? MatchType.HFour : MatchType.HThree);
                 }
                 Match m = new Match(line, -1, mt, tileType);
                 if (!MatchIds.Contains(m.Id))
@@ -1194,42 +1194,42 @@ public static class GridEvaluator
             }
             else
             {
-                match = new PotentialMatch(index, dir, (vertical ? MatchType.Vert3 : MatchType.Horz3), type, new List<int> { f, n1, n2 });
+                match = new PotentialMatch(index, dir, (vertical ? MatchType.VThree : MatchType.HThree), type, new List<int> { f, n1, n2 });
             }
         }
         else if (doublePerpendicularM1)
         {
             if (doublePerpendicularM2)
             {
-                match = new PotentialMatch(index, dir, (vertical ? MatchType.Horz5 : MatchType.Vert5), type, new List<int> { f, pm1, dp1, pm2, dp2 });
+                match = new PotentialMatch(index, dir, (vertical ? MatchType.HFive : MatchType.VFive), type, new List<int> { f, pm1, dp1, pm2, dp2 });
             }
             else if (perpendicularM2)
             {
-                match = new PotentialMatch(index, dir, (vertical ? MatchType.Horz4 : MatchType.Vert4), type, new List<int> { f, pm1, dp1, pm2 });
+                match = new PotentialMatch(index, dir, (vertical ? MatchType.HFour : MatchType.VFour), type, new List<int> { f, pm1, dp1, pm2 });
             }
             else
             {
-                match = new PotentialMatch(index, dir, (vertical ? MatchType.Horz3 : MatchType.Vert3), type, new List<int> { f, pm1, dp1 });
+                match = new PotentialMatch(index, dir, (vertical ? MatchType.HThree : MatchType.VThree), type, new List<int> { f, pm1, dp1 });
             }
         }
         else if (doublePerpendicularM2)
         {
             if (perpendicularM1)
             {
-                match = new PotentialMatch(index, dir, (vertical ? MatchType.Horz4 : MatchType.Vert4), type, new List<int> { f, pm2, dp2, pm1 });
+                match = new PotentialMatch(index, dir, (vertical ? MatchType.HFour : MatchType.VFour), type, new List<int> { f, pm2, dp2, pm1 });
             }
             else
             {
-                match = new PotentialMatch(index, dir, (vertical ? MatchType.Horz3 : MatchType.Vert3), type, new List<int> { f, pm2, dp2 });
+                match = new PotentialMatch(index, dir, (vertical ? MatchType.HThree : MatchType.VThree), type, new List<int> { f, pm2, dp2 });
             }
         }
         else if (perpendicularM1 && perpendicularM2)
         {
-            match = new PotentialMatch(index, dir, (vertical ? MatchType.Horz3 : MatchType.Vert3), type, new List<int> { f, pm1, pm2 });
+            match = new PotentialMatch(index, dir, (vertical ? MatchType.HThree : MatchType.VThree), type, new List<int> { f, pm1, pm2 });
         }
         else if (tType)
         {
-            match = new PotentialMatch(index, dir, (vertical ? MatchType.Vert3 : MatchType.Horz3), type, new List<int> { f, index, n1 });
+            match = new PotentialMatch(index, dir, (vertical ? MatchType.VThree : MatchType.HThree), type, new List<int> { f, index, n1 });
         }
         return match;
     }

@@ -664,7 +664,7 @@ public class AccountManager
 	}
 	#endregion
 	#region PURCHASE
-	public void PostPurchase(int i_itemID, string i_certificate, string i_transactionID, ServerRequestCallback i_callback=null)
+	public void PostPurchase(int i_itemID, string i_certificate = null, string i_transactionID = null, ServerRequestCallback i_callback=null)
 	{
 		Logger.Log("[AccountManager]: Public Post Purchase.", Logger.Verbosity.DEBUG, LogTag.Server);
 		if(!String.IsNullOrEmpty(i_certificate))
@@ -1609,7 +1609,7 @@ public class AccountManager
 				{
 					Game.Instance.Progress.UpdateAllProgress();
 
-					if(Game.Instance.CurrentState == Game.GameState.LEVEL_SELECT)
+					if(Game.Instance.CurrentState == GameState.Map)
 					{
 						Game.Instance.ResetMap();
 					}

@@ -1,0 +1,7 @@
+/// <summary>
+/// State of the store bundle a shop dialog shows.
+/// </summary>
+public enum BundleStatus
+{
+    None = 0,
+}

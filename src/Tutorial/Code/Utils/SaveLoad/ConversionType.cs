@@ -1,0 +1,7 @@
+/// <summary>
+/// Marketing conversion milestones, each recorded once in the "Conversion" save record (SaveUtils.Get/SetConversion).
+/// </summary>
+public enum ConversionType
+{
+    None = 0,
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using Red;
+
+public class GamePlayLoopAction : Red.BaseAction {
+    int _seqId;
+
+    public GamePlayLoopAction() {
+        Name = "GamePlayLoop Action";
+    }
+
+    public override bool CanStart() {
+        return Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.LevelState == "Playing";
+    }
+
+    public override void StartOverride() {
+        SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Starting GamePlayLoop...");
+        _seqId = Sequencer.CreateSeq("GamePlay", Group);
+        AddMove();
+        Sequencer.Seq(_seqId).Play();
+    }
+
+    public override void InterruptOverride(ActionFailType type) {
+        Sequencer.Seq(_seqId).Kill();
+    }
+
+    void AddMove()
+    {
+        Sequencer.Seq(_seqId).AddAction(new MakeMoveAction());
+        Sequencer.Seq(_seqId).AddSetup(new Setup(new SequencerSetup(PostMoveEvaluation)));
+    }
+
+    void PostMoveEvaluation()
+    {
+        /*Play until the quote can be solved or the level is lost*/
+        if (Globals.Level.Goals.SolveActive || Globals.Level.Goals.GameEnding)
+        {
+            SmokeTestController.Instance.LogAction(SmokeActionType.Action, "GamePlayLoop Complete");
+            End();
+        }
+        else
+        {
+            AddMove();
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Achievements and the platform game-service account. No game service is signed in on this device, so
+/// achievements are kept in the static save and each unlock is logged once.
+/// </summary>
+public class GameCenterManager
+{
+    private static GameCenterManager _instance;
+
+    public static GameCenterManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new GameCenterManager();
+            }
+            return _instance;
+        }
+    }
+
+    public bool IsLoggedIn { get; private set; }
+
+    public string ID { get; private set; }
+
+    public string GetServiceType()
+    {
+        return Application.platform == RuntimePlatform.IPhonePlayer ? "GameCenter" : "GooglePlay";
+    }
+
+    private SaveLoadManager.SaveLoadRecord Record
+    {
+        get { return SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("Achievements", true); }
+    }
+
+    public void UnlockAchievement(string id)
+    {
+        SaveLoadManager.SaveLoadField field = Record.GetSaveLoadField(id, true);
+        if (field.Boolean)
+        {
+            return;
+        }
+        field.Boolean = true;
+        SaveLoadManager.Instance.RequestSave();
+        Debug.Log("[GameCenter] Achievement unlocked: " + id);
+    }
+
+    public void IncrementAndReportProgress(string id)
+    {
+        SaveLoadManager.SaveLoadField field = Record.GetSaveLoadField(id + "_Steps", true);
+        field.Integer++;
+        SaveLoadManager.Instance.RequestSave();
+        Logger.Log("[GameCenter] Achievement " + id + " progress: " + field.Integer, 1, LogTag.Default);
+    }
+
+    public void LogoutGameCenter()
+    {
+        if (IsLoggedIn)
+        {
+            Debug.Log("[GameCenter] Signed out " + ID);
+        }
+        IsLoggedIn = false;
+        ID = string.Empty;
+    }
+}
