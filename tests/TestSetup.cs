@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the player (the game from its start) as its own process on a command script, against the game-server
+/// stand-in or with no server; returns what it printed and the game's log.</summary>
+public sealed class PlayerRun
+{
+    public string Screen;
+    public string Log;
+    public string SaveFolder;
+
+    static string Root
+    {
+        get
+        {
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            {
+                if (File.Exists(Path.Combine(d.FullName, "Game.sln"))) return d.FullName;
+            }
+            throw new DirectoryNotFoundException("repo root");
+        }
+    }
+
+    public static string NewFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "wordcharm-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>Plays the commands (one a line); serverUrl null means no server is listening.</summary>
+    public static PlayerRun Play(string commands, string serverUrl = null, string saveFolder = null)
+    {
+        PlayerRun run = new PlayerRun();
+        run.SaveFolder = saveFolder ?? NewFolder();
+        string script = Path.Combine(run.SaveFolder, "commands.txt");
+        string log = Path.Combine(run.SaveFolder, "game.log");
+        File.WriteAllText(script, commands.Replace(";", "\n") + "\nquit\n");
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + script + "\" --log \"" + log + "\"");
+        info.WorkingDirectory = Root;
+        info.RedirectStandardOutput = true;
+        info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(run.SaveFolder, "pd");
+        info.Environment["GAME_SERVER_URL"] = serverUrl ?? "http://127.0.0.1:" + FreePort() + "/";
+        using (Process p = Process.Start(info))
+        {
+            run.Screen = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+        }
+        run.Log = File.Exists(log) ? File.ReadAllText(log) : "";
+        return run;
+    }
+
+    public static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+}
+
+/// <summary>The game-server stand-in on a free port with its own accounts, for the tests that talk to it.</summary>
+public sealed class ServerFixture : IDisposable
+{
+    public readonly string Url;
+    readonly Process mServer;
+
+    public ServerFixture()
+    {
+        int port = PlayerRun.FreePort();
+        Url = "http://127.0.0.1:" + port + "/";
+        string www = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "GameServer", "www");
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "GameServer.dll") + "\" --port " + port
+            + " --root \"" + Path.GetFullPath(www) + "\" --state \"" + PlayerRun.NewFolder() + "\"");
+        info.RedirectStandardOutput = true;
+        mServer = Process.Start(info);
+        mServer.StandardOutput.ReadLine();
+    }
+
+    public void Dispose()
+    {
+        mServer.Kill();
+        mServer.Dispose();
+    }
+}
