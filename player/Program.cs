@@ -48,7 +48,7 @@ public static class Player
     /// <summary>Starts the player as Unity would: the first scene (the loading screen, which loads "Main"), or the named scene.</summary>
     public static void Boot(string scene = null)
     {
-        PlayerHost.Initialize();
+        PlayerHost.Initialize(Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH") ?? RepoResources());
         PlayerHost.SceneBuilder = name => name == "Main" && BuildMain();
         if (scene != null)
         {
@@ -62,7 +62,17 @@ public static class Player
             screen.TextLoading = NewChild<Text>(loading, "TextLoading");
             screen.TextPercent = NewChild<Text>(loading, "TextPercent");
         }
-        PlayerHost.Frame(Step);
+        Tick();
+    }
+
+    /// <summary>The repo's Resources folder, found from where the player was built.</summary>
+    static string RepoResources()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            if (File.Exists(Path.Combine(d.FullName, "Game.sln"))) return Path.Combine(d.FullName, "Resources");
+        }
+        return null;
     }
 
     /// <summary>The objects the boot scene "Main" holds: cameras, canvases, the game's parent and GameControl with InitManager.</summary>
@@ -154,7 +164,7 @@ public static class Player
                         PointerInput.Move(at);
                         PlayerHost.SetTouches(NewTouch(0, at, TouchPhase.Moved));
                         PlayerHost.SetMouse(at, true);
-                        PlayerHost.Frame(Step);
+                        Tick();
                     }
                     Release(to);
                     break;
@@ -177,7 +187,19 @@ public static class Player
 
     public static void Frames(int n)
     {
-        for (int i = 0; i < n; i++) PlayerHost.Frame(Step);
+        for (int i = 0; i < n; i++) Tick();
+    }
+
+    static readonly System.Diagnostics.Stopwatch sRealTime = System.Diagnostics.Stopwatch.StartNew();
+    static double sGameTime;
+
+    /// <summary>One frame; game time keeps pace with real time, as on a device, so network answers arrive in game time.</summary>
+    static void Tick()
+    {
+        sGameTime += Step;
+        double ahead = sGameTime - sRealTime.Elapsed.TotalSeconds;
+        if (ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
+        PlayerHost.Frame(Step);
     }
 
     static Touch NewTouch(int finger, Vector2 at, TouchPhase phase)
@@ -197,7 +219,7 @@ public static class Player
         for (int i = 0; i < fingers; i++) touches[i] = NewTouch(i, at + new Vector2(40f * i, 0f), TouchPhase.Began);
         PlayerHost.SetTouches(touches);
         PlayerHost.SetMouse(at, true);
-        PlayerHost.Frame(Step);
+        Tick();
     }
 
     static void Release(Vector2 at)
@@ -205,9 +227,9 @@ public static class Player
         PointerInput.Up(at);
         PlayerHost.SetTouches(NewTouch(0, at, TouchPhase.Ended));
         PlayerHost.SetMouse(at, false);
-        PlayerHost.Frame(Step);
+        Tick();
         PlayerHost.SetTouches();
-        PlayerHost.Frame(Step);
+        Tick();
     }
 
     /// <summary>An object by its path from a root ("UICanvas/MapHUD/Menu"), or else the first active object with that name.</summary>

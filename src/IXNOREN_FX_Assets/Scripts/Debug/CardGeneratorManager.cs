@@ -137,6 +137,7 @@ public partial class CardGeneratorManager : MonoBehaviour
             return;
         }
 
+        _cardImage.texture = image;
         CreateCardFile(fileName, ".json");
 
         var serverCard = _saveToServer ? new SaveToServerCard(this) : new ServerCard(this);

@@ -90,6 +90,8 @@ public partial class CardGeneratorManager
         HierarchyBar.Setup(this, _hierarchyBar);
         _richTextOK.onClick.AddListener(OnClickRichTextOK);
 
+        // A tool scene starts without the game's boot: the data manager starts as the editor tools start it.
+        DataManager.Instance.InitializeForUnityEditor();
         PhrasesData phrases = DataManager.Instance.GetData<PhrasesData>(DataType.Phrases, AccessLevel.StartAtResources);
         int count = (phrases != null && phrases.Phrases != null) ? phrases.Phrases.Count : 0;
         _quotes = new string[count];
@@ -219,6 +221,17 @@ public partial class CardGeneratorManager
         {
             File.Copy(_backgroundImage.ImagePath, _currentCardPath + "background.png", true);
             files.Add("background.png");
+        }
+
+        // The card's image layers go with it, where its JSON points (SaveToServerCard) and PushToProduction uploads them.
+        for (int i = 0; i < _widgets.Count; ++i)
+        {
+            ImageWidget image = _widgets[i] as ImageWidget;
+            if (image != null && File.Exists(ImagesPath + image.Details.ImageName))
+            {
+                File.Copy(ImagesPath + image.Details.ImageName, _currentCardPath + image.Details.ImageName, true);
+                files.Add(image.Details.ImageName);
+            }
         }
     }
 

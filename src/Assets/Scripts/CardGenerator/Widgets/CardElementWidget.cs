@@ -21,8 +21,9 @@ public class CardElementWidget : BaseWidget
         _element.image_url = imageUrl;
         _onChange = onChange;
         _text.gameObject.SetActive(false);
-        int slash = imageUrl.LastIndexOf('/');
-        StartCoroutine(GetTexture(_image, imageUrl.Substring(slash + 1), _cardGenerator.DirectoryPath + imageUrl.Substring(0, slash + 1)));
+        // The card's own copy of the image (its folder holds what SaveCard wrote), else the generator's image library.
+        string imageName = imageUrl.Substring(imageUrl.LastIndexOf('/') + 1);
+        StartCoroutine(GetTexture(_image, imageName, System.IO.File.Exists(_cardGenerator.CardPath + imageName) ? _cardGenerator.CardPath : _cardGenerator.ImagesPath));
         Changed();
     }
 

@@ -14,6 +14,7 @@ public class S3_ManifestOptionModule : DialogModule
     public void SetModuleData(DataType type)
     {
         mType = type;
+        gameObject.name = type.ToString();
         Label.text = type.ToString();
         Deselect();
     }

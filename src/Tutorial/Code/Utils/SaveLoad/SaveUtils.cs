@@ -126,7 +126,7 @@ public class SaveUtils {
 
 
 		string postFix = large ? "_large" : "_small";
-		pic = (Texture2D)Resources.Load("Game/Sprites/" + name + postFix);
+		pic = Resources.Load<Texture2D>("Game/Sprites/" + name + postFix);
 		return pic;
 	}
 
