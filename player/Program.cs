@@ -94,6 +94,7 @@ public static class Player
 
         new GameObject("Game");
         GameObject control = new GameObject("GameControl");
+        control.AddComponent<Tween>();
         control.AddComponent<InitManager>();
         control.AddComponent<GameControl>();
         return true;
@@ -294,7 +295,7 @@ public static class Player
             string what = mesh != null ? "\"" + mesh.text + "\"" : sprite != null && sprite.enabled ? "sprite " + (sprite.sprite != null ? sprite.sprite.name : "none") : null;
             if (what != null)
             {
-                Camera cam = Camera.main ?? UnityEngine.Object.FindObjectOfType<Camera>();
+                Camera cam = t.root.GetComponentInChildren<Camera>() ?? Camera.main;
                 Vector3 at = cam != null ? cam.WorldToScreenPoint(t.position) : t.position;
                 sb.Append("  (").Append((int)at.x).Append(',').Append((int)at.y).Append(") ").Append(what).Append("  ").Append(path).Append('\n');
             }
