@@ -636,6 +636,7 @@ public class SaveLoadManager
             byte[] tmpIdString = new byte[ stringSize ];
             reader.Read( tmpIdString, 0, stringSize );
             mIdString = System.Text.Encoding.UTF8.GetString( tmpIdString );
+            mIdHash = mIdString.GetHashCode(); // string hashes differ per process on .NET: the stored one never matches
         }
     }
 
