@@ -213,7 +213,6 @@ public class ManifestManager
 
 		Data.Instance.WriteData<ManifestsData>(manifests, DataManager.Instance.PDP_PATH, ManifestFileName(mBuildType));
 		mManifests = manifests;
-		mCurrent.Clear();
 		SelectManifest();
 	}
 

@@ -172,7 +172,7 @@ public class RefreshManager
 
 	private void FinishDownload(bool success, DataType type)
 	{
-		Logger.Log("[RefreshManager]: Refresh of " + type + (success ? " done." : " failed."), DebugUtil.DebugLevel.INFO, LogTag.Data);
+		Logger.Log("[RefreshManager]: Refresh of " + type + (success ? " done: version " + DataManager.Instance.GetDataVersion(type) + " in use." : " failed."), DebugUtil.DebugLevel.INFO, LogTag.Data);
 		if (success)
 		{
 			mRefreshed.Add(type);

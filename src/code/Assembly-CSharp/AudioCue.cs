@@ -13,7 +13,7 @@ public class AudioCue : ScriptableObject
     UI = 1,
     Music = 2,
     PitchEffect = 3,
-    Effect = 4,
+    Effect = SoundEffect, // the sound-mute flag's channel (SaveUtils.SetSoundMuted)
   }
 
   [Serializable]

@@ -61,14 +61,31 @@ namespace UnityEngine
         public void Play()
         {
             mStartedAt = Time.time;
-            Log.Add("Play " + (clip != null ? clip.name : "(none)") + " vol=" + volume.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture)
+            mHeardVolume = mLastVolume = volume;
+            Record("Play " + (clip != null ? clip.name : "(none)") + " vol=" + volume.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture)
                 + " pitch=" + pitch.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture) + " loop=" + loop + " mute=" + mute
                 + " t=" + mStartTime.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        // Each record also goes to the log, so a run's log shows what played.
+        static void Record(string what) { Log.Add(what); Debug.Log("[AudioSource] " + what); }
+
+        // A volume that a playing source settles on (same for a whole frame) after it started is recorded: "Volume <clip> <v>".
+        float mHeardVolume, mLastVolume;
+        void LateUpdate()
+        {
+            if (mStartedAt < 0f) return;
+            if (volume != mHeardVolume && volume == mLastVolume)
+            {
+                mHeardVolume = volume;
+                Record("Volume " + (clip != null ? clip.name : "(none)") + " " + volume.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
+            }
+            mLastVolume = volume;
+        }
+
         public void Stop()
         {
-            if (mStartedAt >= 0f) Log.Add("Stop " + (clip != null ? clip.name : "(none)"));
+            if (mStartedAt >= 0f) Record("Stop " + (clip != null ? clip.name : "(none)"));
             mStartedAt = -1f;
             mStartTime = 0f;
         }

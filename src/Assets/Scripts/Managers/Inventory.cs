@@ -202,18 +202,24 @@ public class Inventory
         return true;
     }
 
+    /// <summary>
+    /// Applies a purchase the server accepted. Gems are the server's: its answer has already set them (AccountManager.SyncGems).
+    /// </summary>
     public static void ProcessSuccess(StoreItem item)
     {
         for (int i = 0; i < item.Costs.Count; i++)
         {
-            if (item.Costs[i].ID != RCRID.Currency)
+            if (item.Costs[i].ID != RCRID.Currency && item.Costs[i].ID != RCRID.Gem)
             {
                 Spend(item.Costs[i].ID, item.Costs[i].Quantity);
             }
         }
         for (int i = 0; i < item.Rewards.Count; i++)
         {
-            GiveBonusReward(item.Rewards[i].ID, item.Rewards[i].Quantity, ItemSource.Purchased, item.UniqueName);
+            if (item.Rewards[i].ID != RCRID.Gem)
+            {
+                GiveBonusReward(item.Rewards[i].ID, item.Rewards[i].Quantity, ItemSource.Purchased, item.UniqueName);
+            }
         }
         Instance.Save();
     }

@@ -10,6 +10,9 @@ public class QuoteManager
 {
     public class Quote
     {
+        /// <summary>
+        /// How many players like the quote, the player's own favourite included; favouriting it is liking it.
+        /// </summary>
         public PhraseData Data;
         public LifeFocusType Theme;
         public int Likes;
@@ -28,6 +31,7 @@ public class QuoteManager
             {
                 if (mFavorite == value) return;
                 mFavorite = value;
+                Likes += value ? 1 : -1;
                 SaveUtils.SaveQuoteFavorite(Data.UniqueID, value);
                 TelemetryManager.ProcessFavoriteQuote(Data.UniqueID, value);
             }
@@ -73,6 +77,8 @@ public class QuoteManager
                     {
                         quote.Likes = count;
                     }
+                    // The server's count is the other players' likes; the player's own favourite is a like too.
+                    quote.Likes += quote.Favorite ? 1 : 0;
                     mQuotes[quote.Data.UniqueID] = quote;
                 }
             }

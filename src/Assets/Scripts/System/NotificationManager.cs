@@ -162,6 +162,7 @@ public class NotificationManager
                 return false;
             }
             LinkFirebaseActions();
+            LoadTopicSubscriptions();
 
             return true;
         }

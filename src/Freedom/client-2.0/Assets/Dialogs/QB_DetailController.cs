@@ -1,9 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class QB_DetailController : QB_QuoteCardController 
 {
     [HideInInspector]
     public float Position = 0;
+    public Text QuoteText;
+    public Text AuthorText;
 
     public override bool Initialize( string name )
     {
@@ -33,6 +36,9 @@ public class QB_DetailController : QB_QuoteCardController
     public override void SetData(long quoteID)
     {
         base.SetData(quoteID);
+        PhraseData data = QuoteManager.Instance.GetQuoteById(quoteID).Data;
+        QuoteText.text = data.Full.Replace('^', ' ');
+        AuthorText.text = "- " + data.Source;
     }
 
     public override void LoadCard()

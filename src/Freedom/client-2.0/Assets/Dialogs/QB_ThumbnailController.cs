@@ -56,7 +56,6 @@ public class QB_ThumbnailController : QB_QuoteCardController
         if(QuoteManager.Instance.GetQuoteById(QuoteID).Favorite == true)
         {
             FilledHeart.transform.localScale = Vector3.one;
-            LikeNumber++;
             mFavorite = true;
             EmptyHeart.SetActive(false);
         } else
@@ -66,7 +65,7 @@ public class QB_ThumbnailController : QB_QuoteCardController
             EmptyHeart.SetActive(true);
         }
 
-        SetLikeCount(true);
+        LikeCountText.text = LikeNumber.ToString("N0");
 
         InfoLevelNumber.text = CSVManager.Get("GameText", "mood_" + QuoteManager.Instance.GetQuoteById(QuoteID).NaturalTheme.ToLower(), CSVManager.Language).ToUpper();
     }

@@ -852,6 +852,7 @@ public class Game
 	{
 		PurchaseManager.Instance.StartUp();
 		Signal.AddListener<Move>(SigType.Move, HandleMove, true);
+		Signal.AddListener(SigType.FourFingerTouch, HandleFourFingerTouch, true);
 		mInitialized = true;
 	}
 

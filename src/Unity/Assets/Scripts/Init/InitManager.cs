@@ -897,6 +897,7 @@ public class InitManager : MonoBehaviour
         {
             Log("Failed - Network Failed Already. Skipped Download of " + type.ToString(), true);
             LoadDataFromLocal(type);
+            Log("Loaded " + type.ToString() + " Data - Version: " + DataManager.Instance.GetDataVersion(type) + " - Source: " + DataManager.Instance.GetDataSource(type), true);
             mLoadScreen.Progress(.5f);
         }
         else
@@ -932,6 +933,7 @@ public class InitManager : MonoBehaviour
             {
                 Log("Download Failed - " + type.ToString() + " Data", true);
                 LoadDataFromLocal(type);
+                Log("Loaded " + type.ToString() + " Data - Version: " + DataManager.Instance.GetDataVersion(type) + " - Source: " + DataManager.Instance.GetDataSource(type), true);
             }
 
             mLoadScreen.Progress(.5F);
@@ -1244,6 +1246,7 @@ public class InitManager : MonoBehaviour
         {
             builder.AppendLine(InitLog[i]);
         }
+        Logger.Log("INIT LOG:\n" + builder.ToString(), 1, LogTag.Init);
     }
 
     public string GetLog()

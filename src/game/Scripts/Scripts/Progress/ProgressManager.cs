@@ -240,10 +240,13 @@ public class ProgressManager
         {
             Dictionary<string, int> levels = new Dictionary<string, int>();
             Dictionary<string, int> packs = new Dictionary<string, int>();
-            if (AccountManager.Instance.HasProfileData)
+            // offline the login details still hold a blank profile: only a profile the server sent may overrule the device's save
+            if (AccountManager.Instance.IsLoggedIn && AccountManager.Instance.HasProfileData)
             {
                 ProfileResponse profile = AccountManager.Instance.Login.profile;
                 Game.SyncLocalAndServer(profile.level_scores ?? new Dictionary<string, int>(), profile.packs ?? new Dictionary<string, int>(), ref levels, ref packs);
+                // A new account's sync clears the save: the first slice keeps its starting theme.
+                VerifyInitialSliceData();
             }
             else
             {
