@@ -34,15 +34,15 @@ public sealed class PlayerRun
         return dir;
     }
 
-    /// <summary>Plays the commands (one a line); serverUrl null means no server is listening.</summary>
-    public static PlayerRun Play(string commands, string serverUrl = null, string saveFolder = null)
+    /// <summary>Plays the commands (one a line); serverUrl null means no server is listening; scene a tool scene instead of the boot.</summary>
+    public static PlayerRun Play(string commands, string serverUrl = null, string saveFolder = null, string scene = null)
     {
         PlayerRun run = new PlayerRun();
         run.SaveFolder = saveFolder ?? NewFolder();
         string script = Path.Combine(run.SaveFolder, "commands.txt");
         string log = Path.Combine(run.SaveFolder, "game.log");
         File.WriteAllText(script, commands.Replace(";", "\n") + "\nquit\n");
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + script + "\" --log \"" + log + "\"");
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + script + "\" --log \"" + log + "\"" + (scene != null ? " --scene " + scene : ""));
         info.WorkingDirectory = Root;
         info.RedirectStandardOutput = true;
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(run.SaveFolder, "pd");

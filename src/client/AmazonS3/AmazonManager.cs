@@ -367,6 +367,7 @@ public class AmazonManager {
 
 	private void AmazonOpSuccess( UploadType type, string key )
 	{
+		if ( mToUpload == null ) { mToUpload = GetRecord(); }
 		bool uploadSuccess = false;
 		switch( type )
 		{

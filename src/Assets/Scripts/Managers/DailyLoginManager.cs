@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The daily-login calendar: one present a day from RetentionData, a streak of consecutive days kept in the
-/// static save ("Retention" record) and on the server (level scores 10303 = last claim day, 10304 = streak).
+/// static save ("Retention" record) and on the server (level scores 10303 = last claim day, 10304 = streak, sent as RETENTION).
 /// Days are counted on the game's clock (TimeKeeper) from Jan 1st 2017.
 /// </summary>
 public class DailyLoginManager
@@ -194,7 +194,7 @@ public class DailyLoginManager
         Dictionary<string, int> server = new Dictionary<string, int>();
         server.Add("10303", today);
         server.Add("10304", mDetails.TotalDays);
-        AccountManager.Instance.PutProfileData(ProfileResponse.eInclude.LEVEL, server);
+        AccountManager.Instance.PutProfileData(ProfileResponse.eInclude.RETENTION, server);
     }
     #endregion
 }

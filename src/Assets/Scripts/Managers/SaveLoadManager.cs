@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -872,6 +873,7 @@ public class SaveLoadManager
         public SaveId Id { get { return mId; } }
         public bool IsDirty
         {
+            [MethodImpl( MethodImplOptions.Synchronized )]
             get
             {
                 if ( mDirty )
@@ -892,6 +894,7 @@ public class SaveLoadManager
             }
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )] // data downloads read and add fields on worker threads while saves run
         public SaveLoadField GetSaveLoadField( string name, bool createIfNotPresent = true )
         {
             if ( mFields == null )
@@ -916,6 +919,7 @@ public class SaveLoadManager
             return null;
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )]
         public void RemoveSaveLoadField(string name)
         {
             if ( mFields != null )
@@ -988,6 +992,7 @@ public class SaveLoadManager
             field.Boolean = value;
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )]
         public void Save( System.IO.BinaryWriter writer )
         {
             mId.Save( writer );
@@ -1046,6 +1051,7 @@ public class SaveLoadManager
 
         public bool IsDirty
         {
+            [MethodImpl( MethodImplOptions.Synchronized )]
             get
             {
                 if ( mDirty )
@@ -1066,6 +1072,7 @@ public class SaveLoadManager
             }
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )]
         public SaveLoadRecord GetSaveLoadRecord( string name, bool createIfNotPresent = true )
         {
             if ( mRecords == null )
@@ -1091,6 +1098,7 @@ public class SaveLoadManager
             return null;
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )]
         public void RemoveSaveLoadRecord(string name)
         {
 
@@ -1111,11 +1119,13 @@ public class SaveLoadManager
 
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )]
         public void RemoveAllRecords()
         {
             mRecords.Clear();
         }
 
+        [MethodImpl( MethodImplOptions.Synchronized )]
         public void Save( System.IO.BinaryWriter writer )
         {
             int numRecords = mRecords.Count;

@@ -9,7 +9,7 @@ public static class SocialShare
     private static string QuoteText(PhraseData data)
     {
         string text = string.IsNullOrEmpty(data.Full) ? data.Phrase : data.Full;
-        return "\"" + text + "\"" + (string.IsNullOrEmpty(data.Source) ? string.Empty : " - " + data.Source);
+        return "\"" + text.Replace('^', ' ') + "\"" + (string.IsNullOrEmpty(data.Source) ? string.Empty : " - " + data.Source);
     }
 
     private static void Shared(PhraseData data, SocialPlatform platform, string activity, string source)

@@ -793,6 +793,8 @@ public class ChallengeManager
             try
             {
                 string directory = _dataDirectory + @"/Files/JSON";
+                try { Directory.CreateDirectory(directory); using (WebClient client = new WebClient()) File.WriteAllText(directory + @"/ChallengeEventList.json", client.DownloadString(Globals.URL + "ChallengeEvents/ChallengeEventList.json")); }
+                catch (Exception e) { Debug.LogWarning("[EventList]: Unable to download, local copy kept\n" + e.Message); }
 
                 if (Directory.Exists(directory) == false || 
                     File.Exists(directory + @"/ChallengeEventList.json") == false)

@@ -27,6 +27,19 @@ public class EventBannerObject : MonoBehaviour
         mSpeed = time > 0f ? 1f / time : float.MaxValue;
     }
 
+    /// <summary>
+    /// Tapping the banner opens the event screen.
+    /// </summary>
+    public void OpenEvent()
+    {
+        if (Group.alpha <= 0f)
+        {
+            return;
+        }
+        Hide();
+        ChallengeManager.TransitionToEvent();
+    }
+
     public void Hide()
     {
         mTarget = 0f;

@@ -10,7 +10,6 @@ public class CardElementWidget : BaseWidget
     [SerializeField] Text _text;
 
     ServerCard.Element _element;
-    Action _onChange;
 
     public bool IsScenery { get; set; }
     public ServerCard.Element Element { get { return _element; } }
@@ -19,12 +18,10 @@ public class CardElementWidget : BaseWidget
     {
         _element = NewElement("image", position);
         _element.image_url = imageUrl;
-        _onChange = onChange;
         _text.gameObject.SetActive(false);
         // The card's own copy of the image (its folder holds what SaveCard wrote), else the generator's image library.
         string imageName = imageUrl.Substring(imageUrl.LastIndexOf('/') + 1);
         StartCoroutine(GetTexture(_image, imageName, System.IO.File.Exists(_cardGenerator.CardPath + imageName) ? _cardGenerator.CardPath : _cardGenerator.ImagesPath));
-        Changed();
     }
 
     public void Ctor(string text, string font, float width, float height, string color, Vector3 position, Action onChange)
@@ -35,7 +32,6 @@ public class CardElementWidget : BaseWidget
         _element.text_font = font;
         _element.text_size = new ServerCard.Vec(new Vector2(width, height));
         _element.text_color = color;
-        _onChange = onChange;
 
         _image.gameObject.SetActive(false);
         _text.text = text;
@@ -46,7 +42,6 @@ public class CardElementWidget : BaseWidget
         {
             _text.color = c;
         }
-        Changed();
     }
 
     public void SetLayout(ServerCard.Vec anchor)
@@ -59,7 +54,6 @@ public class CardElementWidget : BaseWidget
         RectTransform rt = GetComponent<RectTransform>();
         rt.anchorMin = new Vector2(anchor.x, anchor.y);
         rt.anchorMax = new Vector2(anchor.x, anchor.y);
-        Changed();
     }
 
     ServerCard.Element NewElement(string type, Vector3 position)
@@ -69,13 +63,5 @@ public class CardElementWidget : BaseWidget
         e.position = new ServerCard.Vec(position);
         transform.localPosition = position;
         return e;
-    }
-
-    void Changed()
-    {
-        if (_onChange != null)
-        {
-            _onChange();
-        }
     }
 }

@@ -27,10 +27,9 @@ public class CollectRewardController : DialogController
         {
             return;
         }
-        RewardImage.sprite = ResourceManager.GetSprite("Icon_" + mReward.Reward.ID);
+        RewardImage.sprite = ResourceManager.GetSprite(GameUtils.RCRIDToImageName(mReward.Reward.ID));
         CountText.text = "x" + mReward.Reward.Quantity;
-        string[] lines = string.IsNullOrEmpty(mReward.Message) ? new string[0] : mReward.Message.Split('^');
-        RewardText.text = lines.Length > 0 ? CSVManager.Get("GameText", lines[0], CSVManager.Language) : mReward.Reward.ToString();
+        RewardText.text = string.IsNullOrEmpty(mReward.Message) ? GameUtils.RCRIDReadableName(mReward.Reward.ID) : mReward.Message.Replace('^', '\n');
         Content.transform.position = mPrizePos;
     }
 

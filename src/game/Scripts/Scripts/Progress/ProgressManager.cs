@@ -347,6 +347,10 @@ public class ProgressManager
                 point.Goal = unlocked && !point.Complete;
                 if (point.Goal)
                 {
+                    // the goal marker shows the prize of the slice just completed: it carries that slice's theme
+                    int lastPie, lastSlice;
+                    GetLastPieSlice(point.Pie, point.Slice, out lastPie, out lastSlice);
+                    point.Theme = GetSliceTheme(lastPie, lastSlice);
                     if (current == null) current = point;
                     unlocked = false;
                 }

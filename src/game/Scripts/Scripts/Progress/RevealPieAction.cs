@@ -27,7 +27,7 @@ public class RevealPieAction : BaseAction
 
         Vector3 camPos = CameraManager.Instance.GetCameraObject("Game").transform.position;
         var wheelMove = Tween.CreateSequence("Scale", mWheel.gameObject, null, 0);
-        wheelMove.AddClip(Tween.MoveTo(new Vector3(camPos.x, camPos.y, 10f), 1.25f, EaseType.Linear)).Play();
+        wheelMove.AddClip(Tween.MoveTo(new Vector3(camPos.x, camPos.y, 10f), 1.25f, EaseType.Linear, 0f, false)).Play();
 
         mWheel.transform.localEulerAngles = new Vector3(0, 0, 0);
 

@@ -25,7 +25,7 @@ public class RevealPrizeAction : BaseAction
         Vector3 targetPos = new Vector3(startCamPos.x, startCamPos.y - 3.5f, 10f);
 
         var jump = Tween.CreateSequence("Slice Jump", Game.Instance.CurrentMapManager.ProgressSequence.Present.GameObj, RevealComplete, 0.2f);
-        jump.AddClip(Tween.MoveTo(targetPos, 1.0f, EaseType.EaseOutBack)).Play();
+        jump.AddClip(Tween.MoveTo(targetPos, 1.0f, EaseType.EaseOutBack, 0f, false)).Play();
 
         // Show sequence
         Game.Instance.CurrentMapManager.ProgressSequence.SliceCompleteDialog.Show();

@@ -31,7 +31,7 @@ public class RevealSliceAction : BaseAction
             Slice.RotationControl.transform.localScale = Vector3.one*0.3f;
 
         var jump = Tween.CreateSequence("Slice Jump", Slice.gameObject, RevealComplete, 0.2f);
-        jump.AddClip(Tween.MoveTo(targetPos, 1.0f, EaseType.EaseOutBack)).Play();
+        jump.AddClip(Tween.MoveTo(targetPos, 1.0f, EaseType.EaseOutBack, 0f, false)).Play();
 
         var rotate = Tween.CreateSequence("SliceRotate", Slice.RotationControl.gameObject, () =>
         {

@@ -252,9 +252,11 @@ public class FacebookManager
         PhraseData data = QuoteManager.Instance.GetQuoteById(quoteId).Data;
         string link = Game.Instance.Tuning != null ? Game.Instance.Tuning.URL.InviteFriendsURL : null;
         string message = Game.Instance.Tuning != null ? Game.Instance.Tuning.URL.FacebookMessage : string.Empty;
-        FB.FeedShare(string.Empty, string.IsNullOrEmpty(link) ? null : new Uri(link), "\"" + data.Phrase + "\"", data.Source, message, null, string.Empty,
+        FB.FeedShare(string.Empty, string.IsNullOrEmpty(link) ? null : new Uri(link), "\"" + data.Full.Replace('^', ' ') + "\"", data.Source, message, null, string.Empty,
             delegate(IShareResult result)
             {
+                Logger.Log("[FacebookManager]: Share of quote " + quoteId + (result == null ? " got no answer" : result.Cancelled ? " cancelled"
+                    : !string.IsNullOrEmpty(result.Error) ? " failed: " + result.Error : " shared"), 1, LogTag.Default);
                 if (result != null && !result.Cancelled && string.IsNullOrEmpty(result.Error))
                 {
                     SaveUtils.IncTotalShareCount();

@@ -57,7 +57,7 @@ public class SliceCompleteBackgroundEffect : MonoBehaviour
 
         this.gameObject.transform.position = startPos;
         TweenSequence moveSeq = Tween.CreateSequence("move", this.gameObject, endAction);
-        moveSeq.AddClip(Tween.MoveTo(endPos, 0.75f, EaseType.EaseInQuad));
+        moveSeq.AddClip(Tween.MoveTo(endPos, 0.75f, EaseType.EaseInQuad, 0f, false));
         moveSeq.Play();
 
         TweenSequence transTopSeq = Tween.CreateSequence("grad", GradientTop.gameObject, null);

@@ -1,0 +1,31 @@
+using System;
+using Xunit;
+
+public class ShopTests
+{
+    // A new player with 20 gems gives up level 1 (a life spent), finds the gem packs in the shop (the unpaid store declines them)
+    // and refills the lives for 12 gems: the pill and the server both show the 8 left (the server's answer is not spent twice).
+    [Fact]
+    public void GivingUpSpendsALifeAndTheRefillCostsItsGemsOnce()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER_START_GEMS", "20");
+        using (ServerFixture server = new ServerFixture())
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_START_GEMS", null);
+            PlayerRun run = PlayerRun.Play("wait 25;touch 540 960;wait 4;click UICanvas/GameHUD/TopPanel/TopRight/Pause;wait 2;"
+                + "click UICanvas/PauseDialog/Content/QuitButton;wait 2;click UICanvas/QuitConfirmDialog/Content/QuitButton;wait 8;screen;"
+                + "click GemsModule;wait 4;screen;click SHOP_Gems/ButtonArea/PurchaseButtonModule;wait 3;screen;"
+                + "click UICanvas/PurchaseErrorDialog/Contents/OkButton;wait 3;click LivesModule;wait 3;"
+                + "click UICanvas/MoreLivesDialog/Content/ButtonArea/PurchaseButtonModule;wait 4;screen;"
+                + "click UICanvas/PurchaseReviewDialog/Contents/OkButton;wait 3;screen", server.Url);
+            string[] screens = run.Screen.Split("=== screen");
+            Assert.Contains("\"4\"  UICanvas/MapHUD/TopContent/TopLeft/LivesModule/NormalIcon/LivesText", screens[1]);
+            Assert.Contains("\"Pouch of 50 gems\"", screens[2]);
+            Assert.Contains("\"The purchase was declined.\"", screens[3]);
+            Assert.Contains("\"REFILL LIVES\"  UICanvas/PurchaseReviewDialog", screens[4]);
+            Assert.Contains("\"8\"  UICanvas/MapHUD/TopContent/TopRight/GemsModule/GemText", screens[5]);
+            Assert.Contains("\"5\"  UICanvas/MapHUD/TopContent/TopLeft/LivesModule/NormalIcon/LivesText", screens[5]);
+            Assert.Contains("StatusCode: 200 Details: {\"item_id\":12,\"gems\":8}", run.Log);
+        }
+    }
+}
