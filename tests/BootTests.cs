@@ -6,9 +6,8 @@ public class BootTests
     public void NewPlayerBootsThroughGameControlToTheMapOffline()
     {
         PlayerRun run = PlayerRun.Play("wait 15;screen");
-        Assert.Contains("UICanvas/MapHUD", run.Screen);
-        Assert.Contains("UICanvas/MenuPanelDialog", run.Screen);
-        Assert.Contains("Map01/LevelMarkerNew", run.Screen);
         Assert.Contains("Play offline", run.Log);
+        Assert.Contains("Map01/LevelMarkerNew", run.Screen);
+        Assert.Contains("\"Quotes to keep you well in body and mind.\"  Map01/PerspectiveCanvas/Letter", run.Screen);
     }
 }

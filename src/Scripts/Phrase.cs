@@ -301,9 +301,11 @@ public class Phrase
     void LetterArrived()
     {
         mPendingLetters--;
-        if (MissingLetterCount == 0)
+        // the last place filled: the quote is solved and the level won
+        if (!mSolved && MissingLetterCount == 0)
         {
             mSolved = true;
+            Globals.Level.Goals.PhraseComplete();
         }
         if (mPendingLetters <= 0)
         {

@@ -64,6 +64,19 @@ public class EpisodeManager
         }
     }
 
+    /// <summary>
+    /// Every level of the current episode beaten.
+    /// </summary>
+    public bool IsComplete
+    {
+        get { return mCurrent != null && SaveUtils.GetLevelSaveData(SaveKey(mCurrent.Levels.Count - 1)).Score > 0 && SelectedLevelIndex == SaveKey(mCurrent.Levels.Count - 1); }
+    }
+
+    private SaveLoadManager.SaveLoadField RewardCollected
+    {
+        get { return SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("EpisodeRewards", true).GetSaveLoadField(mCurrent.Id.ToString(), true); }
+    }
+
     public LevelData SelectedLevelData
     {
         get
@@ -252,7 +265,7 @@ public class EpisodeManager
     public void GiveEpisodeReward()
     {
         if (mCurrent == null || mCurrent.Data == null || mCurrent.Data.Prizes == null) return;
-        SaveLoadManager.SaveLoadField collected = SaveLoadManager.Instance.GetStaticSaveLoadFile().GetSaveLoadRecord("EpisodeRewards", true).GetSaveLoadField(mCurrent.Id.ToString(), true);
+        SaveLoadManager.SaveLoadField collected = RewardCollected;
         if (collected.Boolean) return;
         collected.Boolean = true;
         for (int i = 0; i < mCurrent.Data.Prizes.Goodies.Count; i++)
@@ -277,12 +290,32 @@ public class EpisodeManager
         {
             Game.Instance.SetState(GameState.Episode);
             DialogManager.Instance.Show("MapHUD");
-            SceneManager.Instance.LoadScene(scene, false, onLoad, onFail);
+            SceneManager.Instance.LoadScene(scene, false, delegate
+            {
+                ShowEpisodeMap();
+                if (onLoad != null) onLoad();
+            }, onFail);
         }
         else
         {
             SceneManager.Instance.UnloadScene(scene);
             DialogManager.Instance.Remove("MapHUD");
+        }
+    }
+
+    /// <summary>
+    /// The episode map offers its levels in order: the next one to beat, or the episode's reward once all are beaten.
+    /// </summary>
+    private void ShowEpisodeMap()
+    {
+        if (!HasCurrentEpisode) return;
+        if (!IsComplete)
+        {
+            DialogManager.Instance.Show<PreGameController>("PreGameDialog", delegate(PreGameController ctrl) { ctrl.SetUpForEpisode(SelectedLevelData, false); }, null);
+        }
+        else if (!RewardCollected.Boolean)
+        {
+            DialogManager.Instance.Show("EpisodeRewardDialog");
         }
     }
 

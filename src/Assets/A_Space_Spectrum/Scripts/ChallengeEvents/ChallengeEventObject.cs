@@ -65,7 +65,7 @@ public class ChallengeEventObject : MonoBehaviour, IChallengeEventInterface
                 prize += (r > 0 ? ", " : string.Empty) + tier.Rewards[r].Item + " x" + tier.Rewards[r].Amount;
             }
             LocalTierData progress = local.TiersData[t];
-            row.GetComponentInChildren<Text>().text = "TIER " + (t + 1) + ": " + progress.Completed() + "/" + tier.LevelCount + " LEVELS - PRIZE " + prize
+            row.GetComponentInChildren<Text>(true).text = "TIER " + (t + 1) + ": " + progress.Completed() + "/" + tier.LevelCount + " LEVELS - PRIZE " + prize
                 + (progress.RewardUnlocked ? " (CLAIMED)" : string.Empty);
         }
     }
