@@ -3,7 +3,7 @@ using Xunit;
 
 public class ShopTests
 {
-    // A new player with 20 gems gives up level 1 (a life spent), finds the gem packs in the shop (the unpaid store declines them)
+    // A new player with 20 gems leaves level 1 (paused, quit: a life spent), finds the gem packs in the shop (the unpaid store declines them)
     // and refills the lives for 12 gems: the pill and the server both show the 8 left (the server's answer is not spent twice).
     [Fact]
     public void GivingUpSpendsALifeAndTheRefillCostsItsGemsOnce()
@@ -12,8 +12,8 @@ public class ShopTests
         using (ServerFixture server = new ServerFixture())
         {
             Environment.SetEnvironmentVariable("GAME_SERVER_START_GEMS", null);
-            PlayerRun run = PlayerRun.Play("wait 25;touch 540 960;wait 4;click UICanvas/GameHUD/TopPanel/TopRight/Pause;wait 2;"
-                + "click UICanvas/PauseDialog/Content/QuitButton;wait 2;click UICanvas/QuitConfirmDialog/Content/QuitButton;wait 8;screen;"
+            PlayerRun run = PlayerRun.Play("wait 25;touch 540 960;wait 6;pause;resume;wait 4;"
+                + "click UICanvas/PauseDialog/Content/QuitButton;wait 3;click UICanvas/QuitConfirmDialog/Content/QuitButton;wait 10;screen;"
                 + "click GemsModule;wait 4;screen;click SHOP_Gems/ButtonArea/PurchaseButtonModule;wait 3;screen;"
                 + "click UICanvas/PurchaseErrorDialog/Contents/OkButton;wait 3;click LivesModule;wait 3;"
                 + "click UICanvas/MoreLivesDialog/Content/ButtonArea/PurchaseButtonModule;wait 4;screen;"

@@ -28,6 +28,13 @@ public class SolveButtonController : ObjectiveHudController
         mSolveUnlocked = false;
         mLocksOverridden = false;
         StopSheen();
+        // the HUD's canvas lies in the UI camera's world, where InsideButtonBounds looks for the button
+        Canvas canvas = GetComponent<Canvas>();
+        if (canvas != null)
+        {
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.worldCamera = CameraManager.Instance.GetCamera("UI");
+        }
         return Initialize("SolveButton");
     }
 

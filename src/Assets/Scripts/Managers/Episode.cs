@@ -54,19 +54,20 @@ public class Episode
         return -1;
     }
 
+    // The sequence is 0-based (the pre-game shows sequence + 1); the display number is 1-based.
     public int GetLevelSequenceById(long id)
     {
-        return GetLevelIndexById(id) + 1;
+        return GetLevelIndexById(id);
     }
 
     public int GetLevelDisplayNumberById(long id)
     {
-        return GetLevelSequenceById(id);
+        return GetLevelIndexById(id) + 1;
     }
 
     public int GetLevelIndexBySequence(int sequence)
     {
-        return sequence - 1;
+        return sequence;
     }
 
     public LessonType GetLessonForLevelID(long id)

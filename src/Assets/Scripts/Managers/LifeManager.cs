@@ -78,7 +78,8 @@ public class LifeManager
     {
         try
         {
-            if (DoomRecord.GetSaveLoadField("Active", true).Boolean)
+            // a level still running (the app came back from the background) keeps its doom until it ends
+            if (Game.Instance.CurrentLevel == null && DoomRecord.GetSaveLoadField("Active", true).Boolean)
             {
                 Logger.Log("[LifeManager]: Level was left unfinished, a life is lost.", 2, LogTag.Default);
                 bool episode = DoomRecord.GetSaveLoadField("Episode", true).Boolean;
