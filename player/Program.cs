@@ -38,7 +38,14 @@ public static class Player
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
-            if (!Run(line)) break;
+            try
+            {
+                if (!Run(line)) break;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);   // as in Unity: a handler's exception is logged and the game goes on
+            }
         }
         PlayerHost.SendApplicationQuit();
         PlayerHost.Log.Flush();

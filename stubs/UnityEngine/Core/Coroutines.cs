@@ -87,7 +87,9 @@ namespace UnityEngine
         {
             mDone = true;
             mProgress = 1f;
-            if (completed != null) completed(this);
+            if (completed == null) return;
+            try { completed(this); }
+            catch (Exception e) { Debug.LogException(e); }   // as in Unity: logged, the frame goes on
         }
     }
 }
