@@ -296,6 +296,7 @@ public class GameInfoController : DialogController
 		// Add event handlers
 		Signal.AddListener<int>(SigType.StarReached, HandleStarReached);
 		Signal.AddListener<LetterType> (SigType.LetterGuess, ResetGuessMeterIfFull);
+		Signal.AddListener(SigType.FiveFingerTouch, HandleFiveFingerTouch);
 		
 		if(ShowMoves)
 			MovesContainer.SetActive(true);
@@ -346,6 +347,7 @@ public class GameInfoController : DialogController
 		
 		Signal.RemoveListener<int>(SigType.StarReached, HandleStarReached);
 		Signal.RemoveListener<LetterType> (SigType.LetterGuess, ResetGuessMeterIfFull);
+		Signal.RemoveListener(SigType.FiveFingerTouch, HandleFiveFingerTouch);
 		Signal.RemoveListener<long>(SigType.StartLevel, ClearStars);
 		Signal.RemoveListener<int>(SigType.LowMoves, HandleLowMoves);
 		Signal.RemoveListener<int>(SigType.LowTime, HandleLowTime);

@@ -1,4 +1,4 @@
-// Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity.FB) on a device with no Facebook account signed in: it logs what the game sends.
+// Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity.FB) on a device with no Facebook account signed in (or, with FACEBOOK_TEST_USER=<id>, that test user's session): it logs what the game sends.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -16,6 +16,14 @@ namespace Facebook.Unity
 	{
 		public static bool IsInitialized { get; private set; }
 
+		// A Facebook test user signed in on this device (env FACEBOOK_TEST_USER = its user id): Init restores its session, login answers with its token.
+		static readonly string TestUser = Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER");
+
+		static AccessToken TestUserToken(IEnumerable<string> permissions)
+		{
+			return new AccessToken("test-token-" + TestUser, TestUser, DateTime.UtcNow.AddDays(60), permissions ?? new[] { "public_profile" });
+		}
+
 		// Nobody signs in on this device: every login dialog is closed without an account.
 		public static bool IsLoggedIn
 		{
@@ -25,6 +33,8 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
 			IsInitialized = true;
+			if (!string.IsNullOrEmpty(TestUser))
+				AccessToken.CurrentAccessToken = TestUserToken(null);
 			Debug.Log("[Facebook] Init app " + Settings.FacebookSettings.AppIds[Settings.FacebookSettings.SelectedAppIndex]);
 			if (onInitComplete != null)
 				onInitComplete();
@@ -37,6 +47,14 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
+			if (!string.IsNullOrEmpty(TestUser))
+			{
+				AccessToken.CurrentAccessToken = TestUserToken(permissions);
+				Debug.Log("[Facebook] LogInWithReadPermissions " + (permissions == null ? "" : string.Join(",", permissions)) + ": signed in as test user " + TestUser);
+				if (callback != null)
+					callback(new FacebookResult(AccessToken.CurrentAccessToken));
+				return;
+			}
 			Debug.Log("[Facebook] LogInWithReadPermissions " + (permissions == null ? "" : string.Join(",", permissions)) + ": cancelled, no account on this device");
 			if (callback != null)
 				callback(new FacebookResult());

@@ -26,14 +26,15 @@ namespace Facebook.Unity
 	{
 	}
 
-	// What every dialog answers on this device: cancelled, no error, no token, no post.
+	// What every dialog answers on this device: cancelled, no error, no token, no post (a test user's login: its token).
 	internal class FacebookResult : ILoginResult, IShareResult, IAppInviteResult
 	{
+		public FacebookResult(AccessToken token = null) { AccessToken = token; }
 		public string Error { get { return null; } }
-		public IDictionary<string, object> ResultDictionary { get { return new Dictionary<string, object> { { "cancelled", true } }; } }
-		public string RawResult { get { return "{\"cancelled\":true}"; } }
-		public bool Cancelled { get { return true; } }
-		public AccessToken AccessToken { get { return null; } }
+		public IDictionary<string, object> ResultDictionary { get { return new Dictionary<string, object> { { "cancelled", Cancelled } }; } }
+		public string RawResult { get { return "{\"cancelled\":" + (Cancelled ? "true" : "false") + "}"; } }
+		public bool Cancelled { get { return AccessToken == null; } }
+		public AccessToken AccessToken { get; private set; }
 		public string PostId { get { return null; } }
 	}
 

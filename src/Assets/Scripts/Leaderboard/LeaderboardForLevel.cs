@@ -34,9 +34,9 @@ namespace Leaderboard
 			if (rhs == null) return 1;
 
 			if (lhs.Score == rhs.Score) return 0;
-			if (lhs.Score > rhs.Score) return 1;
+			if (lhs.Score > rhs.Score) return -1;
 
-			return -1;
+			return 1;
 		}
 
 		public bool IsExpired()

@@ -21,18 +21,26 @@ public class LevelEditor
 
     public Dictionary<string, LevelsPackData> PacksInMemory = new Dictionary<string, LevelsPackData>();
 
-    // The dialog each LevelEditorMenu state shows.
+    // The editor menu (LevelEditorMenuController) that the level HUD's editor button toggles.
+    public const string kMenuDialog = "InGameTileEditorDialog";
+
+    // The dialog each editor menu state shows (the Phrase state has no settings dialog in the code).
     private static readonly Dictionary<string, string> sStateDialogs = new Dictionary<string, string>
     {
         { "Settings", "LevelSettingsDialog" },
         { "Tiles", "TileEditorUI" },
         { "Objectives", "LevelObjectivesDialog" },
         { "Board", "BoardSettingsDialog" },
-        { "Phrase", "PhraseSettingsDialog" },
     };
 
     public void Transition(string last, string current)
     {
+        // The menu edits the level on the board: a new one, one picked in the chapter editor, or the one being played.
+        if (string.IsNullOrEmpty(last) && Game.Instance.CurrentLevel != null)
+        {
+            mThisLevel = Game.Instance.CurrentLevel.Data;
+        }
+
         string dialog;
         if (!string.IsNullOrEmpty(last) && sStateDialogs.TryGetValue(last, out dialog) && DialogManager.Instance.IsActiveUI(dialog))
         {
@@ -45,15 +53,57 @@ public class LevelEditor
         }
         else if (current == "Play" && mThisLevel != null)
         {
-            DialogManager.Instance.Remove("LevelEditorMenu");
+            DialogManager.Instance.Remove(kMenuDialog);
             Game.Instance.TransitionToEditorLevel(mThisLevel);
+        }
+        else if (current == "Save" && mThisLevel != null)
+        {
+            SaveLevel(mThisLevel);
+            ExitToMap();
         }
         else if (current == "Discard")
         {
+            // Drop every unsaved change: the levels go back to what the device holds.
+            LevelsData saved = DataManager.Instance.GetFromLocal<LevelsData>(DataType.Levels);
+            if (saved != null)
+            {
+                Game.Instance.OverwriteLevelsData(saved);
+            }
             mThisLevel = null;
-            DialogManager.Instance.Remove("LevelEditorMenu");
-            Game.Instance.ExitToMain(null);
+            ExitToMap();
         }
+    }
+
+    private void ExitToMap()
+    {
+        DialogManager.Instance.Remove(kMenuDialog);
+        DialogManager.Instance.Remove("GameHUD");
+        DialogManager.Instance.Remove("GameInfoHUD", delegate() { Game.Instance.ExitToMain(null); });
+    }
+
+    // Puts the level in the levels data (a new one at the end), writes the Levels data on the device and posts it to the dev bucket.
+    public void SaveLevel(LevelData level)
+    {
+        LevelsData levels = Game.Instance.FullLevelsData;
+        int index = levels.LevelsList.Count;
+        for (int i = 0; i < levels.LevelsList.Count; ++i)
+        {
+            if (levels.LevelsList[i].ID == level.ID)
+            {
+                index = i;
+            }
+        }
+        if (index == levels.LevelsList.Count)
+        {
+            levels.LevelsList.Add(level);
+        }
+        levels.LevelsList[index] = level;
+        level.Version++;
+        Game.Instance.WriteLevelsData();
+
+        string file = DataManager.Instance.GetVersionedFileName(DataType.Levels, "1", levels.Version + 1);
+        AmazonManager.Instance.PostToDevFromPDP(file, Globals.ServerDataFolder + DataType.Levels.ToString() + "/1/");
+        Logger.Log("Level " + level.ID + " saved: " + file, 1, LogTag.Default);
     }
 
     public int GetMoves()

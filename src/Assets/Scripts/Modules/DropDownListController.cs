@@ -11,6 +11,7 @@ public class DropDownListController : MonoBehaviour
     public List<string> Options = new List<string>();
     public Text Label;
     public Button OptionPrefab;
+    public GameObject DropDown;
 
     private GameObject mActiveDropDown;
 
@@ -22,6 +23,10 @@ public class DropDownListController : MonoBehaviour
 
     public void Open()
     {
+        if (mActiveDropDown == null)
+        {
+            mActiveDropDown = DropDown;
+        }
         Transform list = mActiveDropDown.transform;
         for (int i = list.childCount - 1; i >= 0; --i)
         {
@@ -34,7 +39,10 @@ public class DropDownListController : MonoBehaviour
             string option = options[i];
             Button button = Instantiate(OptionPrefab);
             button.transform.SetParent(list, false);
-            button.GetComponentInChildren<Text>().text = option;
+            button.name = option;
+            button.gameObject.SetActive(true);
+            button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -60f * i);
+            button.GetComponentInChildren<Text>(true).text = option;
             button.onClick.AddListener(() => Select(option));
         }
         mActiveDropDown.SetActive(true);

@@ -240,10 +240,9 @@ public class TutorialLink
         }
         if (mRunning)
         {
-            mEndCueHit = true;
-            mActionsDone = true;
-            Group.EndActionsInGroup();
+            // not running any more first: actions that end at once call back into TryComplete
             Finish();
+            Group.EndActionsInGroup();
         }
     }
 
@@ -262,8 +261,8 @@ public class TutorialLink
         }
         if (mRunning)
         {
-            Group.Interrupt();
             Finish();
+            Group.Interrupt();
         }
     }
     #endregion

@@ -243,7 +243,7 @@ public class TileEditorController : DialogController {
         }
 
 
-        for (int i = 0; i < 9; ++i)
+        for (int i = 0; i < spawners.Count; ++i)
         {
             spawners[i] = LevelEditor.Instance.mThisLevel.IsSpawnerAt(i);
         }

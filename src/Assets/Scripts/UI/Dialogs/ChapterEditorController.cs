@@ -32,12 +32,56 @@ public class ChapterEditorController : DialogController
             LevelEditor.Instance.PacksInMemory[i.ToString()] = pack;
 
             var area = (ChapterAreaModuleController)DialogManager.Instance.AddModuleOld("ChapterAreaModule", this, Content);
+            area.gameObject.name = "Area" + i;
             height += area.BuildSection(i, chapter, LevelsPerRow, height) + 80f;
             mAreas.Add(area);
         }
 
+        // The levels that no chapter places (new ones made in the editor) as a pack of their own.
+        LevelEditor.Instance.PacksInMemory.Remove("u");
+        LevelsPackData unassigned = new LevelsPackData();
+        List<LevelData> levels = Game.Instance.FullLevelsData.LevelsList;
+        for (int i = 0; i < levels.Count; ++i)
+        {
+            if (!IsInAChapter(levels[i].ID))
+            {
+                unassigned.LevelsList.Add(levels[i]);
+            }
+        }
+        LevelEditor.Instance.PacksInMemory["u"] = unassigned;
+        var other = (ChapterAreaModuleController)DialogManager.Instance.AddModuleOld("ChapterAreaModule", this, Content);
+        other.gameObject.name = "AreaU";
+        height += other.BuildNonSequenceSection("u", unassigned, LevelsPerRow, height) + 80f;
+        mAreas.Add(other);
+
         Content.GetComponent<RectTransform>().sizeDelta = new Vector2(0f, height);
         return true;
+    }
+
+    private bool IsInAChapter(long id)
+    {
+        foreach (LevelsPackData pack in LevelEditor.Instance.PacksInMemory.Values)
+        {
+            if (pack != null && pack.GetIndexByID(id) >= 0)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // A new level: a blank board of the largest size with the default spawners, opened in the editor menu.
+    public void HandleNewLevel()
+    {
+        DialogManager.Instance.Remove("ChapterEditorDialog");
+        Game.Instance.ShowBoardForEditor(null);
+        Game.Instance.CurrentLevel.Data.SetDefaultSpawners();
+        DialogManager.Instance.Show(LevelEditor.kMenuDialog);
+    }
+
+    public void HandleClose()
+    {
+        DialogManager.Instance.Remove("ChapterEditorDialog");
     }
 
     public override void Enter()

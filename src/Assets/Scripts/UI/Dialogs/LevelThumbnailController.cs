@@ -54,6 +54,7 @@ public class LevelThumbnailController : DialogController
     {
         mData = level;
         mId = level.ID;
+        gameObject.name = "Thumb" + index;
         mMarkerType = MapMarkerType.Level;
         Label = level.ID < 0 ? level.Name : level.ID + "\n" + level.Name;
         Deletable = deletable;
@@ -66,6 +67,7 @@ public class LevelThumbnailController : DialogController
     {
         mData = null;
         mId = marker.Id;
+        gameObject.name = "Thumb" + index;
         mMarkerType = marker.Type;
         Label = marker.Type.ToString();
         Deletable = false;

@@ -99,14 +99,16 @@ public class SequenceManager
     }
 
     /// <summary>
-    /// After the level complete dialog: collect the quote card and go back to the map
-    /// (and on to the next level when advancing).
+    /// After the level complete dialog: collect the quote card (while the map loads) and go back to the map
+    /// (and on to the next level when advancing). The collect keeps the map HUD that the transition shows:
+    /// removing it while the transition waits for it to show would stall the sequence, and ResumeMapAction
+    /// shows it anyway.
     /// </summary>
     public void ContinueLevelComplete(bool autoAdvance)
     {
         int area = Game.Instance.CurrentArea;
         ActionGroup group = mLevelActions.CreateGroup("LevelCompleteContinueSequence");
-        Add(group, new CollectQuoteCardAction(autoAdvance));
+        Add(group, new CollectQuoteCardAction(false));
         Add(group, new TransitionOutToMapAction(autoAdvance));
         if (!autoAdvance)
         {
@@ -114,15 +116,15 @@ public class SequenceManager
         }
         if (StoreManager.Instance.IsChapterOfferUnlocked(area) && !Game.Instance.Progress.Chapters[area].SeenSpecialOffer)
         {
-            Add(group, new ShowSpecialOfferAction());
+            Add(group, autoAdvance ? (BaseAction)new SpecialOfferAfterAdvanceAction() : new ShowSpecialOfferAction());
         }
         else
         {
             Add(group, new ResumeMapAction());
-        }
-        if (autoAdvance)
-        {
-            Add(group, new AutoPlayNextLevelAction());
+            if (autoAdvance)
+            {
+                Add(group, new AutoPlayNextLevelAction());
+            }
         }
         group.Play();
     }

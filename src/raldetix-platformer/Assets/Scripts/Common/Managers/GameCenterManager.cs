@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Achievements and the platform game-service account. No game service is signed in on this device, so
-/// achievements are kept in the static save and each unlock is logged once.
+/// Achievements and the platform game-service account. Achievements are kept in the static save; each unlock is
+/// reported to the platform's social service once.
 /// </summary>
 public class GameCenterManager
 {
@@ -45,6 +45,10 @@ public class GameCenterManager
         field.Boolean = true;
         SaveLoadManager.Instance.RequestSave();
         Debug.Log("[GameCenter] Achievement unlocked: " + id);
+        Social.ReportProgress(id, 100.0, delegate(bool sent)
+        {
+            Logger.Log("[GameCenter] Achievement " + id + (sent ? " reported" : " kept on this device: no game service signed in"), 1, LogTag.Default);
+        });
     }
 
     public void IncrementAndReportProgress(string id)
