@@ -30,7 +30,7 @@ public class MapTests : IClassFixture<ServerFixture>
         }
 
         PlayerRun run = PlayerRun.Play("wait 24;touch 900 960;wait 3;touch 200 960;wait 4;screen;"
-            + "click UICanvas/PreGameDialog/Main/Panel/Play;wait 12;screen", mServer.Url, first.SaveFolder);
+            + "click UICanvas/PreGameDialog/Main/Panel/Play;wait 12;touch 540 100;wait 3;screen", mServer.Url, first.SaveFolder);
         Assert.Contains("Level Locked", run.Log);
         Assert.Contains("\"LEVEL2\"  UICanvas/PreGameDialog/Main/Panel/Top/LevelTitle", run.Screen);
         Assert.Contains("\"15\"  UICanvas/PreGameDialog/Main/Panel/Objectives/", run.Screen);

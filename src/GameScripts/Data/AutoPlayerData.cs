@@ -45,7 +45,7 @@ public class AutoPlayLevelData
 
 public class AutoPlaySession
 {
-    private List<AutoPlayLevelResults> Results = new List<AutoPlayLevelResults>();
+    public List<AutoPlayLevelResults> Results = new List<AutoPlayLevelResults>();
 
     public AutoPlaySession()
     {

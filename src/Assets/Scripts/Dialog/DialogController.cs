@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Base of every dialog, HUD and old-style module. Life cycle, driven by DialogManager:
-/// Initialize(name) -> [setup] -> Enter() -> (enter animations) -> Entered()
+/// [setup] -> Initialize(name) -> Enter() -> (enter animations) -> Entered()
 /// Exit(terminate) -> (exit animations) -> Exited() -> hidden, or Terminate() and destroyed when terminate.
 /// </summary>
 public abstract class DialogController : MonoBehaviour

@@ -226,13 +226,13 @@ public class DialogManager
 		}
 
 		mDialogs.Add(dialog);
-		dialog.Initialize(name);
-		SortDialogs();
-
+		// the setup first: Initialize lays the dialog out from what it sets (TutorialAlertController, GenericChoiceDialog.UseText)
 		if (setup != null)
 		{
 			setup(dialog);
 		}
+		dialog.Initialize(name);
+		SortDialogs();
 
 		dialog.mShownActions.Add(onShown);
 		dialog.Enter();

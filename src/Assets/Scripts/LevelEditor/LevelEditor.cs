@@ -78,7 +78,7 @@ public class LevelEditor
     {
         DialogManager.Instance.Remove(kMenuDialog);
         DialogManager.Instance.Remove("GameHUD");
-        DialogManager.Instance.Remove("GameInfoHUD", delegate() { Game.Instance.ExitToMain(null); });
+        DialogManager.Instance.Remove("GameInfoHUD", delegate() { Wait.For(0.1f, delegate() { Game.Instance.ExitToMain(null); }, true); });
     }
 
     // Puts the level in the levels data (a new one at the end), writes the Levels data on the device and posts it to the dev bucket.
@@ -101,6 +101,7 @@ public class LevelEditor
         level.Version++;
         Game.Instance.WriteLevelsData();
 
+        AmazonManager.Instance.EditorActivated = true;
         string file = DataManager.Instance.GetVersionedFileName(DataType.Levels, "1", levels.Version + 1);
         AmazonManager.Instance.PostToDevFromPDP(file, Globals.ServerDataFolder + DataType.Levels.ToString() + "/1/");
         Logger.Log("Level " + level.ID + " saved: " + file, 1, LogTag.Default);

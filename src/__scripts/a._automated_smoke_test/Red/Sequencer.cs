@@ -5,7 +5,8 @@ namespace Red
 {
 	// Runs sequences of Red actions one after another on the game clock.
 	// An action waits until CanStart is true; when the queued actions are done the next Setup runs
-	// (it may queue more); when nothing is left the sequence completes.
+	// (it may queue more); when nothing is left the sequence completes. A killed sequence, or one whose action
+	// failed, starts nothing more and completes once its running action is done (its on-complete actions run).
 	public class Sequencer
 	{
 		public class Sequence
@@ -20,6 +21,7 @@ namespace Red
 			private BaseAction mCurrent = null;
 			private bool mPlaying = false;
 			private bool mDone = false;
+			private bool mKilled = false;
 
 			public bool Done { get { return mDone; } }
 
@@ -50,7 +52,7 @@ namespace Red
 
 			public void Kill()
 			{
-				mDone = true;
+				mKilled = true;
 			}
 
 			public void Update()
@@ -66,12 +68,11 @@ namespace Red
 						if (mCurrent.Failed)
 						{
 							Logger.Log("[Sequencer]: " + Name + " stopped, " + mCurrent.Name + " failed", LogLevel.Severe, LogTag.AutoPlayer);
-							mDone = true;
-							return;
+							mKilled = true;
 						}
 						mCurrent = null;
 					}
-					if (mActions.Count > 0)
+					if (mActions.Count > 0 && !mKilled)
 					{
 						if (!mActions.Peek().CanStart())
 						{
@@ -80,7 +81,7 @@ namespace Red
 						mCurrent = mActions.Dequeue();
 						mCurrent.Start();
 					}
-					else if (mSetups.Count > 0)
+					else if (mSetups.Count > 0 && !mKilled)
 					{
 						mSetups.Dequeue().Run();
 					}
@@ -134,7 +135,7 @@ namespace Red
 			return seq;
 		}
 
-		// Stops the sequences of a group from starting anything more; running actions are left to finish.
+		// Stops the sequences of a group from starting anything more; running actions are left to finish, then they complete.
 		public void SoftKillGroup(string group)
 		{
 			foreach (Sequence seq in mSequences.Values)

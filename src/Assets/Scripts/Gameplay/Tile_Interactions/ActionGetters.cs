@@ -1835,7 +1835,7 @@ public class ActionGetters
 
             removeTile.Lock ();
 
-            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Letter )
+            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Normal && removeTile.Boost != BoostType.Letter )
             {
                 continue;
             }

@@ -316,7 +316,7 @@ public class Game
 	{
 		get
 		{
-			return false;
+			return AutoPlay != null && AutoPlay.Engaged;
 		}
 	}
 
@@ -975,10 +975,14 @@ public class Game
 
 	public void InitializeAutoPlayer()
 	{
+		LoadAutoPlayHistory();
+		AutoPlay = AutoPlayerManager.Instance;
+		AutoPlay.Play();
 	}
 
 	public void TerminateAutoPlayer()
 	{
+		AutoPlay = null;
 	}
 
 	private void FreshDataLoad()

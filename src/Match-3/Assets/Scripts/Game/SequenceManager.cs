@@ -52,7 +52,7 @@ public class SequenceManager
         Add(group, new LevelInitAction(data, source, scene));
         Add(group, new TransitionClearAction());
         AddLevelStart(group, data, new ShowGameHudAction());
-        group.SetCallback(initAction);
+        group.SetCallback(LevelStarted(initAction));
         group.Play();
     }
 
@@ -62,8 +62,21 @@ public class SequenceManager
         Add(group, new LevelInitAction(data, source, scene));
         Add(group, new TransitionClearAction());
         AddLevelStart(group, data, new RestartGameHudAction());
-        group.SetCallback(onComplete);
+        group.SetCallback(LevelStarted(onComplete));
         group.Play();
+    }
+
+    /// <summary>The level is playing once its start sequence ends: Game.LevelInitComplete, then the caller's callback.</summary>
+    Action LevelStarted(Action onComplete)
+    {
+        return () =>
+        {
+            Game.Instance.LevelInitComplete();
+            if (onComplete != null)
+            {
+                onComplete();
+            }
+        };
     }
 
     void AddLevelStart(ActionGroup group, LevelData data, BaseAction showHud)

@@ -11,6 +11,8 @@ public class GameControl : MonoBehaviour
     public int LogLevel = 1;
     public string EnvironmentOverride = string.Empty;
     public string MapOverride = string.Empty;
+    public bool SmokeTest = System.Environment.GetEnvironmentVariable("SMOKE_TEST") == "1";
+    public bool AutoPlayer = System.Environment.GetEnvironmentVariable("AUTO_PLAYER") == "1";
 
     private InitManager mInit = null;
     private List<StateMachine> mStateMachines = new List<StateMachine>();
@@ -44,6 +46,22 @@ public class GameControl : MonoBehaviour
         SaveLoadManager.Instance.Update();
         AudioManager.Instance.Update(Time.unscaledDeltaTime);
         MusicManager.Instance.Update();
+        if ((SmokeTest || AutoPlayer) && Game.Instance.CurrentMapManager != null && Game.Instance.CurrentMapManager.CurrentFocus != null)
+        {
+            if (SmokeTest)
+            {
+                SmokeTestController.Instance.StartTest();
+            }
+            else
+            {
+                DialogManager.Instance.Show("AutoPlayerSettingsDialog");
+            }
+            SmokeTest = AutoPlayer = false;
+        }
+        if (Game.Instance.AutoPlayEngaged)
+        {
+            Game.Instance.AutoPlay.Update();
+        }
     }
 
     public void RemoveStateMachine(StateMachine machine)

@@ -31,11 +31,21 @@ public class GamePlayLoopAction : Red.BaseAction {
 
     void PostMoveEvaluation()
     {
-        /*Play until the quote can be solved or the level is lost*/
-        if (Globals.Level.Goals.SolveActive || Globals.Level.Goals.GameEnding)
+        /*Play until the quote can be solved; a lost level ends the test*/
+        if (Globals.Level.Goals.SolveActive || Globals.Level.Goals.LevelWon)
         {
             SmokeTestController.Instance.LogAction(SmokeActionType.Action, "GamePlayLoop Complete");
             End();
+        }
+        else if (Globals.Level.Goals.GameEnding)
+        {
+            string msg = "Level " + Globals.Level.Data.ID + " lost (" + Globals.Level.Goals.FailCondition + "), objectives:";
+            for (int i = 0; i < Globals.Level.Data.Objectives.Count; i++)
+            {
+                msg += " " + Globals.Level.Data.Objectives[i].Type + " " + Globals.Level.Goals.GetObjectiveAmounts(Globals.Level.Data.Objectives[i].Type);
+            }
+            SmokeTestController.Instance.LogAction(SmokeActionType.Error, msg);
+            Interrupt(ActionFailType.Error, msg);
         }
         else
         {

@@ -29,6 +29,11 @@ public class AutoPlayLevelModuleController : DialogController {
     Exited();
   }
 
+  public void HandleSelect() {
+    PlayCount++;
+    AutoPlayerManager.Instance.AddToBatch(long.Parse(LevelId.text), 1);
+  }
+
   public void SetUp(long id, int order) {
     LevelOrder.text = order.ToString();
     LevelId.text = id.ToString();

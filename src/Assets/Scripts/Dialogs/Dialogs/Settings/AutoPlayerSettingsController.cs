@@ -26,6 +26,13 @@ public class AutoPlayerSettingsController : DialogController {
     Exited();
   }
 
+  public void HandlePlay() {
+    Game.Instance.InitializeAutoPlayer();
+    if (Game.Instance.AutoPlayEngaged) {
+      DialogManager.Instance.Remove("AutoPlayerSettingsDialog");
+    }
+  }
+
   private void CreateLevelModules() {
     for (int i = 0; i < Game.Instance.LevelSequence.Count; ++i) {
       var module = DialogManager.Instance.AddModuleOld("AutoPlayLevelModule", this, ScrollContent) as AutoPlayLevelModuleController;

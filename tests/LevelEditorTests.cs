@@ -1,0 +1,31 @@
+using System.IO;
+using Xunit;
+
+public class LevelEditorTests
+{
+    // From level 1's HUD (five fingers, editor button): a rock kept on level 1, then a new level with a rock, moves dragged past
+    // their limit, a red objective and a green one with no amount; test-played, saved to the device and the dev bucket.
+    [Fact]
+    public void NewLevelIsMadeTestPlayedAndSaved()
+    {
+        string folder = PlayerRun.NewFolder();
+        string pd = Path.Combine(folder, "pd");
+        Directory.CreateDirectory(Path.Combine(pd, "GameData"));
+        Directory.CreateDirectory(Path.Combine(pd, "S3", "dev"));
+        File.WriteAllText(Path.Combine(pd, "GameData", "AmazonLoginData.txt"), "{\"Version\":1,\"AccessKey\":\"k\",\"SecretKey\":\"s\",\"DevBucket\":\"dev\",\"ProdBucket\":\"prod\"}");
+        string editor = "touch 540 1850 5;wait 1;click TopPanel/EditorButton;wait 3;";
+
+        PlayerRun run = PlayerRun.Play("wait 25;touch 540 960;wait 12;click TutorialSkipDialog/Content;wait 2;" + editor
+            + "touch 767 337;touch 539 1098;wait 1;click Bar/Save;wait 4;click ChapterEditorDialog/NewLevel;wait 4;touch 767 337;touch 540 1098;"
+            + "wait 1;click Bar/Objectives;wait 2;drag 135 403 432 403;drag 135 403 675 403;wait 1;click Objective1;click List/CollectRed;"
+            + "drag 641 280 938 280;click Objective2;click List/CollectGreen;wait 1;screen;click Bar/Play;wait 15;screen;" + editor
+            + "click Bar/Save;wait 4;screen", null, folder);
+
+        Assert.Contains("\"50\"  UICanvas/LevelObjectivesDialog/MovesLimit\n", run.Screen);
+        Assert.Contains("Warning!!! - There is no amount set for objective #2!", run.Log);
+        Assert.Matches("\\(540,1028\\) sprite grassRock3Health_\\d  Game/Obstacles/RockTile/Object", run.Screen);
+        Assert.Contains("\"20/20\"  SolveButton/ObjectivesArea/ObjectivesHUDModule/Content/Count", run.Screen);
+        Assert.Matches("\"\\d+ / New Level\"  UICanvas/ChapterEditorDialog/Content/AreaU/Levels/Thumb0/Label", run.Screen);
+        Assert.True(File.Exists(Path.Combine(pd, "S3", "dev", "Data", "Levels", "1", "LevelsData_1.1.2.bytes")));
+    }
+}
