@@ -287,7 +287,7 @@ public static class Player
     static void Describe(Transform t, StringBuilder sb)
     {
         GameObject go = t.gameObject;
-        if (!go.activeInHierarchy) return;
+        if (!go.activeInHierarchy || t.localScale == Vector3.zero) return;   // not drawn
         string path = PathOf(t);
         Canvas canvas = go.GetComponent<Canvas>();
         if (canvas != null && canvas.isRootCanvas) sb.Append("[canvas] ").Append(path).Append('\n');

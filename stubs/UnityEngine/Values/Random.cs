@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         static uint s0, s1, s2, s3;
 
-        static Random() { InitState(Environment.TickCount); }
+        static Random() { InitState(int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out int fixedSeed) ? fixedSeed : Environment.TickCount); }
 
         // Expands the seed into four words with the Mersenne-Twister init recurrence.
         public static void InitState(int seed)

@@ -173,7 +173,7 @@ public class PowerUpManager
                                 DialogManager.Instance.Show("GameInfoHUD");
 
                                 // After we hide the store, show the sub menu again and activate the powerup button
-                                DialogManager.Instance.GetActiveDialog<GameHudController>("GameHUD").UsePowerUp(type.ToString());
+                                DialogManager.Instance.Show<GameHudController>("GameHUD").UsePowerUp(type.ToString());
                             },
                             () =>
                             {
