@@ -232,6 +232,7 @@ public class DialogManager
 			setup(dialog);
 		}
 		dialog.Initialize(name);
+		UIBindings.Instance.Bind(dialog.transform);
 		SortDialogs();
 
 		dialog.mShownActions.Add(onShown);

@@ -36,6 +36,43 @@ public class UIBindings
 		}
 	}
 
+	/// <summary>
+	/// Fills every bound value of a dialog as it is shown: each property of its dialog and module classes (a string,
+	/// number, bool, Sprite or Color) that has objects of its name.
+	/// </summary>
+	public void Bind(Transform dialog)
+	{
+		Transform[] nodes = dialog.GetComponentsInChildren<Transform>(true);
+		MonoBehaviour[] owners = dialog.GetComponentsInChildren<MonoBehaviour>(true);
+		for (int i = 0; i < owners.Length; ++i)
+		{
+			if (!(owners[i] is DialogController) && !(owners[i] is DialogModule))
+			{
+				continue;
+			}
+			PropertyInfo[] props = owners[i].GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
+			for (int j = 0; j < props.Length; ++j)
+			{
+				Type declaring = props[j].DeclaringType;
+				Type t = props[j].PropertyType;
+				bool bindable = t == typeof(string) || t == typeof(int) || t == typeof(float) || t == typeof(bool) || t == typeof(Sprite) || t == typeof(Color);
+				if (!bindable || declaring == typeof(DialogController) || declaring == typeof(DialogModule) || declaring.Assembly != typeof(UIBindings).Assembly)
+				{
+					continue;
+				}
+				object value = null;
+				for (int k = 0; k < nodes.Length; ++k)
+				{
+					if (nodes[k].name == props[j].Name && nodes[k] != owners[i].transform && nodes[k].IsChildOf(owners[i].transform)
+					    && (value != null || TryGetValue(owners[i], props[j].Name, out value)))
+					{
+						Apply(nodes[k].gameObject, value);
+					}
+				}
+			}
+		}
+	}
+
 	private void RefreshUnder(Transform root, string propertyName)
 	{
 		if (root == null)

@@ -69,6 +69,7 @@ public class AutoPlayerManager
         }
         mBatch.Clear();
         mSession = new AutoPlaySession();
+        Game.Instance.Tutorials.Enabled = false;
         Engaged = true;
         Signal.AddListener<long>(SigType.LevelComplete, HandleLevelComplete, true);
         Logger.Log("[AutoPlayer]: playing " + mQueue.Count + " levels", 1, LogTag.AutoPlayer);
@@ -103,8 +104,8 @@ public class AutoPlayerManager
         }
         if (DialogManager.Instance.GetActiveDialog("LevelContinueDialog") != null)
         {
-            DialogManager.Instance.Remove("LevelContinueDialog");
-            EndPlay(false);
+            mLevelOver = true;
+            DialogManager.Instance.Remove("LevelContinueDialog", () => EndPlay(false));
             return;
         }
         if (level.LevelState != "Playing" || level.Goals.GameEnding)
