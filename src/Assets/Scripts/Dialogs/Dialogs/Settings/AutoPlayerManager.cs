@@ -28,6 +28,7 @@ public class AutoPlayerManager
     private long mLevelId;
     private int mMovesMade;
     private bool mLevelOver = true;
+    private bool mToMap;
 
     public bool EditorAddMode { get; set; }
 
@@ -93,11 +94,18 @@ public class AutoPlayerManager
         Game.Instance.TransitionToLevel(Game.Instance.GetLevelIndexFromUnorderedList(mLevelId), false);
     }
 
-    // Called once a frame while engaged: makes the best move when the board is still, ends the play when the level ends.
+    // Called once a frame while engaged: makes the best move when the board is still, ends the play when the level ends,
+    // starts the next one once the map is back.
     public void Update()
     {
+        MapManager map = Game.Instance.CurrentMapManager;
+        if (mToMap && map != null && map.CurrentFocus != null && DialogManager.Instance.GetActiveDialog("ScreenTransition") == null)
+        {
+            mToMap = false;
+            PlayNext();
+            return;
+        }
         Level level = Game.Instance.CurrentLevel;
-        if (UnityEngine.Time.frameCount % 60 == 0) Logger.Log("DBG " + mLevelOver + " " + (level == null) + " " + (level != null && level.Data != null ? level.Data.ID : 0) + " " + (mMove != null) + " " + (level != null && level.BoardAllClear()) + " " + (level != null ? level.LevelState : ""), 1, LogTag.AutoPlayer);
         if (mLevelOver || level == null || level.Data == null || level.Data.ID != mLevelId || (mMove != null && !mMove.Finished) || !level.BoardAllClear())
         {
             return;
@@ -161,7 +169,8 @@ public class AutoPlayerManager
         }
         results.Plays.Add(result);
         Logger.Log("[AutoPlayer]: level " + mLevelId + (win ? " won" : " lost") + " after " + mMovesMade + " moves, score " + result.Score + ", " + result.MovesRemaining + " moves left", 1, LogTag.AutoPlayer);
-        Game.Instance.ExitToMain(PlayNext);
+        mToMap = true;
+        Game.Instance.ExitToMain(null);
     }
 
     // Adds the session's plays to the history (per level: plays, win percent, average moves made) and saves it on the device.
