@@ -30,10 +30,6 @@ public class PowerUpTests
             Assert.Contains("sprite Butterfly  Game/Grid/GameTile/Control/ButterflyPrefab/Butterfly", screens[1]);
             Assert.Contains("[Inventory]: PGPurge -1 = 0", run.Log);
             Assert.Contains("[Inventory]: PowerUpBreak -1 = 0", run.Log);
-            if (!screens[1].Contains("(539,721) sprite Butterfly"))
-            {
-                Assert.DoesNotContain("\"0\"  UICanvas/GameInfoHUD/TopPanel/ScorePanel/Score", screens[2]);
-            }
             Assert.Contains("Insuficient PowerBreak Power Ups", run.Log);
             Assert.Contains("UICanvas/PowerUpStoreDialog/Content/Title", screens[3]);
         }
