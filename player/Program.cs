@@ -186,9 +186,10 @@ public static class Player
                 }
             case "pause": PlayerHost.SendApplicationPause(true); PlayerHost.SendApplicationFocus(false); Frames(1); break;
             case "resume": PlayerHost.SendApplicationPause(false); PlayerHost.SendApplicationFocus(true); Frames(1); break;
+            case "push": Firebase.Messaging.FirebaseMessaging.Deliver(line.Substring(4).Trim()); Frames(1); break;
             case "screen": Console.Write(Screen()); break;
             case "quit": return false;
-            default: Console.WriteLine("commands: wait S | frames N | click PATH | touch X Y [FINGERS] | drag X1 Y1 X2 Y2 | type PATH TEXT | pause | resume | screen | quit"); break;
+            default: Console.WriteLine("commands: wait S | frames N | click PATH | touch X Y [FINGERS] | drag X1 Y1 X2 Y2 | type PATH TEXT | pause | resume | push MESSAGE | screen | quit"); break;
         }
         return !PlayerHost.QuitRequested;
     }

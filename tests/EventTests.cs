@@ -15,9 +15,11 @@ public class EventTests : IClassFixture<ServerFixture>
     }
 
     // The served event list holds a past event and an open one: only the open one is loaded; with level 1 won on the account the
-    // map shows its banner, a tap opens the event screen listing both tiers, Play opens the event level's pre-game.
+    // map shows its banner, a tap opens the event screen listing both tiers. Tier 1's level (2 moves, 3 blues) is played: the
+    // board's preset blue match meets the objective, Solve, the quote's letters win it; back on the event screen tier 1 is
+    // done, Play is refused until its prize is claimed, and the claim gives the prize and opens tier 2.
     [Fact]
-    public void OpenEventBannerListsTiersAndPlays()
+    public void PlayingAnEventLevelAdvancesTheTierAndGivesItsPrize()
     {
         PlayerRun first = PlayerRun.Play("wait 22", mServer.Url);
         string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
@@ -26,13 +28,26 @@ public class EventTests : IClassFixture<ServerFixture>
             http.PostAsync("api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
             http.PutAsync("api/v1/profile/", new StringContent("{\"level_scores\":{\"1\":4194804}}")).Result.EnsureSuccessStatusCode();
         }
-        PlayerRun run = PlayerRun.Play("wait 24;screen;click UICanvas/MapHUD/ChallengeEventBanner(Clone);wait 3;click ChallengeEvent/PlayButton;wait 3;screen",
-            mServer.Url, first.SaveFolder);
+        string letters = "";
+        foreach (char c in "KNOWTHYSELF") letters += "click UICanvas/SolveHUD/Content/Letters/Letter" + c + "ButtonModule/Button;wait 0.5;";
+        PlayerRun run = PlayerRun.Play("wait 24;screen;click UICanvas/MapHUD/ChallengeEventBanner(Clone);wait 3;screen;"
+            + "click ChallengeEvent/PlayButton;wait 3;screen;click UICanvas/PreGameDialog/Main/Panel/Play;wait 14;"
+            + "drag 386 721 386 567;wait 5;touch 540 1680;wait 2;" + letters + "wait 10;click UICanvas/LevelCompleteDialog/Content/Buttons/Next;wait 5;"
+            + "click ChallengeEvent/PlayButton;wait 1;screen;click ChallengeEvent/PrizeButton;wait 2;screen", mServer.Url, first.SaveFolder);
+
+        string[] screens = run.Screen.Split("=== screen");
         Assert.Contains("Event:WinterChallenge is open", first.Log);
         Assert.DoesNotContain("SpringChallenge", run.Log);
-        Assert.Contains("\"WINTERCHALLENGE\"  UICanvas/MapHUD/ChallengeEventBanner(Clone)/Title", run.Screen);
-        Assert.Contains("\"TIER 1: 0/2 LEVELS - PRIZE PowerUpBreak x2, Gem x5\"  UICanvas/ChallengeEvent/Tiers/Tier1/Label", run.Screen);
-        Assert.Contains("\"TIER 2: 0/1 LEVELS - PRIZE PowerUpSwap x3\"  UICanvas/ChallengeEvent/Tiers/Tier2/Label", run.Screen);
-        Assert.Contains("\"WINTERCHALLENGE\"  UICanvas/PreGameDialog/Main/Panel/Top/EventTitle", run.Screen);
+        Assert.Contains("\"WINTERCHALLENGE\"  UICanvas/MapHUD/ChallengeEventBanner(Clone)/Title", screens[1]);
+        Assert.Contains("\"TIER 1: 0/1 LEVELS - PRIZE PowerUpBreak x2, Gem x5\"  UICanvas/ChallengeEvent/Tiers/Tier1/Label", screens[2]);
+        Assert.Contains("\"TIER 2: 0/2 LEVELS - PRIZE PowerUpSwap x3\"  UICanvas/ChallengeEvent/Tiers/Tier2/Label", screens[2]);
+        Assert.Contains("\"WINTERCHALLENGE\"  UICanvas/PreGameDialog/Main/Panel/Top/EventTitle", screens[3]);
+        Assert.Contains("Game Won!!!", run.Log);
+        Assert.Contains("\"TIER 1: 1/1 LEVELS - PRIZE PowerUpBreak x2, Gem x5\"", screens[4]);
+        Assert.Contains("\"CLAIM THE TIER 1 PRIZE FIRST\"  UICanvas/ChallengeEvent/Status", screens[4]);
+        Assert.Contains("\"TIER 1: 1/1 LEVELS - PRIZE PowerUpBreak x2, Gem x5 (CLAIMED)\"", screens[5]);
+        Assert.Contains("\"TIER 2 - LEVEL 1: ", screens[5]);
+        Assert.Contains("[Inventory]: Gem +5 = 5", run.Log);
+        Assert.Contains("[Inventory]: PowerUpBreak +2 = 2", run.Log);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -11,15 +12,22 @@ public class SaveSyncTests
         return Regex.Matches(screen, "LevelMarker_Locked").Count;
     }
 
-    /// <summary>Levels won on another device of the account reach this device's save through the server, stay there offline,
-    /// and come back from the server after the device's save is lost; pause/resume logs in again behind the loading light.</summary>
+    /// <summary>A new player with 20 gems quits level 1 (pause/resume first: it logs in again behind the loading light), refills the
+    /// lost life for 12 gems; levels 1-2 are then won on another device and this device's save is lost: after the dev-branch dialog
+    /// the restart shows the 8 gems left and the won levels, from the server.</summary>
     [Fact]
-    public void ProgressSurvivesRestartOfflineAndLostSave()
+    public void GemsSpentAndLevelsWonSurviveRestartWithLostSave()
     {
+        Environment.SetEnvironmentVariable("GAME_SERVER_START_GEMS", "20");
         using (ServerFixture server = new ServerFixture())
         {
-            PlayerRun first = PlayerRun.Play("wait 12;screen", server.Url);
-            Assert.True(Locked(first.Screen) > 0);
+            Environment.SetEnvironmentVariable("GAME_SERVER_START_GEMS", null);
+            PlayerRun first = PlayerRun.Play("wait 25;touch 540 960;wait 6;pause;resume;frames 3;screen;wait 4;"
+                + "click UICanvas/PauseDialog/Content/QuitButton;wait 3;click UICanvas/QuitConfirmDialog/Content/QuitButton;wait 10;click LivesModule;wait 3;"
+                + "click UICanvas/MoreLivesDialog/Content/ButtonArea/PurchaseButtonModule;wait 4;click UICanvas/PurchaseReviewDialog/Contents/OkButton;wait 3;screen", server.Url);
+            Assert.Contains("LOGGING IN", first.Screen);
+            Assert.Matches("(?s)ENTER LOADING LIGHT.*Checking Data refresh.*EXIT LOADING LIGHT", first.Log);
+            Assert.Contains("\"8\"  UICanvas/MapHUD/TopContent/TopRight/GemsModule/GemText", first.Screen);
             string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
             using (HttpClient http = new HttpClient())
             {
@@ -30,15 +38,17 @@ public class SaveSyncTests
                 Assert.True(http.SendAsync(put).Result.IsSuccessStatusCode);
             }
 
-            File.Delete(Path.Combine(first.SaveFolder, "pd", "GameSave", "Save01.rbd"));
-            PlayerRun synced = PlayerRun.Play("wait 12;screen;pause;wait 1;resume;frames 3;screen;wait 3", server.Url, first.SaveFolder);
-            Assert.Equal(0, Locked(synced.Screen));
-            Assert.Contains("LOGGING IN", synced.Screen);
-            Assert.Matches("(?s)ENTER LOADING LIGHT.*Checking Data refresh.*EXIT LOADING LIGHT", synced.Log);
-
-            PlayerRun offline = PlayerRun.Play("wait 12;screen", null, first.SaveFolder);
-            Assert.Contains("Log In to RED Server Failed", offline.Log);
-            Assert.Equal(0, Locked(offline.Screen));
+            // the device's save is replaced by a developer's, holding only a local branch of the Levels data (as SaveUtils.SetHasLocalBranch
+            // keeps it): the boot stops on the branch dialog until one is chosen
+            SaveLoadManager.SaveLoadFile save = new SaveLoadManager.SaveLoadFile();
+            save.GetSaveLoadRecord("DataBranches", true).GetSaveLoadField("has_Levels", true).Boolean = true;
+            File.WriteAllBytes(Path.Combine(first.SaveFolder, "pd", "GameSave", "Save01.rbd"), SaveLoadManager.ConvertToBytes(save));
+            PlayerRun again = PlayerRun.Play("wait 10;screen;click ChooseBranchDialog/Clear;wait 10;screen", server.Url, first.SaveFolder);
+            string[] screens = again.Screen.Split("=== screen at");
+            Assert.Contains("\"Levels Data:\"  UICanvas/ChooseBranchDialog/Message", screens[1]);
+            Assert.DoesNotContain("MapHUD", screens[1]);
+            Assert.Contains("\"8\"  UICanvas/MapHUD/TopContent/TopRight/GemsModule/GemText", screens[2]);
+            Assert.Equal(0, Locked(screens[2]));
         }
     }
 

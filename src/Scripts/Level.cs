@@ -517,6 +517,7 @@ public class Level
             return;
 
         mObjectives.ProcessMove(true);
+        UIBindings.Instance.Refresh("MovesRemaining");
 
         mDropItemManager.HandleMove();
 

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// On a collect effect: flies the effect to its objective's counter under the board, tells the objectives
-/// it arrived and removes itself.
+/// On a collect effect: counts it on its objective, flies it to the objective's counter under the board, tells the
+/// objectives it arrived and removes itself.
 /// </summary>
 public class ObjectiveCollectionHandler : MonoBehaviour
 {
@@ -24,6 +24,8 @@ public class ObjectiveCollectionHandler : MonoBehaviour
         mTarget = Game.Instance.CurrentLevel.Goals.ObjectiveControl.GetObjectiveIndicatorPosition(type);
         mTicker = 0f;
         mFlying = true;
+        // counted as it sets off (the actions that start it end right after: a last move's check sees the objective met)
+        Game.Instance.CurrentLevel.Goals.ObjectiveCollected(type, 1);
     }
 
     void Update()

@@ -71,6 +71,8 @@ public class SolveButtonController : ObjectiveHudController
         {
             CompleteObjective(type);
         }
+        // its lock opens with it (Complete's LockAnimExit); after the last one the level locks and the solve button comes
+        Globals.Level.Goals.LockComplete(type);
     }
 
     public void ObjectiveParticleArrived(ObjectiveType type)
@@ -99,10 +101,7 @@ public class SolveButtonController : ObjectiveHudController
 
     public void LockComplete(ObjectiveType lockType)
     {
-        if (mIndicators.ContainsKey(lockType))
-        {
-            mIndicators[lockType].LockAnimExit();
-        }
+        mIndicators.Remove(lockType);
     }
 
     public void JustBeatTheFingLevel()
@@ -188,6 +187,11 @@ public class SolveButtonController : ObjectiveHudController
         if (!respectBounds || InsideButtonBounds(pos))
         {
             StopSheen();
+            if (mLocksOverridden)
+            {
+                // solving from the out-of-moves offer ends the offer
+                DialogManager.Instance.Remove("LevelContinueDialog");
+            }
             Globals.Level.Goals.SolvePhrase();
         }
     }

@@ -1,4 +1,4 @@
-// Stands in for Firebase Cloud Messaging for Unity (Firebase.Messaging) on a device with no account and no push service: topics are logged, nothing arrives.
+// Stands in for Firebase Cloud Messaging for Unity (Firebase.Messaging) on a device with no account: topics are logged; a push arrives only when the host delivers one (Deliver).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -51,9 +51,43 @@ namespace Firebase.Messaging
 	{
 		static readonly HashSet<string> sTopics = new HashSet<string>();
 
-		// No push service reaches this device, so neither event is ever raised.
+		// No token is ever issued; a message is raised only by Deliver.
 		public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 		public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+
+		/// <summary>A push message reaching the device: a flat JSON object or key=value pairs joined by '&amp;'; "title" and "body" make its notification, other keys its data.</summary>
+		public static void Deliver(string payload)
+		{
+			FirebaseMessage message = new FirebaseMessage();
+			message.MessageId = Guid.NewGuid().ToString("N");
+			IDictionary<string, string> fields = new Dictionary<string, string>();
+			if (payload.TrimStart().StartsWith("{"))
+			{
+				fields = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(payload);
+			}
+			else
+			{
+				foreach (string pair in payload.Split('&'))
+				{
+					string[] kv = pair.Split('=', 2);
+					fields[kv[0].Trim()] = kv.Length > 1 ? kv[1].Trim() : "";
+				}
+			}
+			foreach (KeyValuePair<string, string> field in fields)
+			{
+				if (field.Key == "title" || field.Key == "body")
+				{
+					if (message.Notification == null) message.Notification = new FirebaseNotification();
+					if (field.Key == "title") message.Notification.Title = field.Value; else message.Notification.Body = field.Value;
+				}
+				else
+				{
+					message.Data[field.Key] = field.Value;
+				}
+			}
+			Debug.Log("[Firebase] Message received " + message.MessageId + ": " + payload + (MessageReceived == null ? " (no handler)" : ""));
+			if (MessageReceived != null) MessageReceived(null, new MessageReceivedEventArgs(message));
+		}
 
 		public static Task SubscribeAsync(string topic)
 		{

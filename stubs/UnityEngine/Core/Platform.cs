@@ -48,8 +48,11 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return PlayerHost.Reachability; } }
 
-        // Every scene name is loadable: the host builds it or it loads as a prefab file or an empty scene.
-        public static bool CanStreamedLevelBeLoaded(string levelName) { return !string.IsNullOrEmpty(levelName); }
+        // A scene is loadable when it is in the build (Resources/Scenes/<name>) or in a loaded asset bundle (the host builds its boot scene in code).
+        public static bool CanStreamedLevelBeLoaded(string levelName)
+        {
+            return !string.IsNullOrEmpty(levelName) && (Resources.Loader.Exists("Scenes/" + levelName) || AssetBundle.HoldingScene(levelName) != null);
+        }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); PlayerHost.OpenedUrls.Add(url); }
         public static void Quit() { Debug.Log("Application.Quit"); PlayerHost.QuitRequested = true; }
     }

@@ -32,6 +32,7 @@ namespace UnityEngine
         {
             Engine.Reset();
             Resources.ClearCache();
+            AssetBundle.sLoaded.Clear();
             Input.sTouches = new Touch[0];
             Input.sKeysDown.Clear();
             QuitRequested = false;

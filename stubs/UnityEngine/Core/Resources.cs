@@ -27,12 +27,14 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance) { return Loader.Load(path, systemTypeInstance); }
         public static T Load<T>(string path) where T : Object { return Loader.Load(path, typeof(T)) as T; }
 
-        // Loads Resources/Scenes/<name> into the active scene: the file's root object, or its children when the root holds
-        // nothing but its transform (a scene with several root objects).
-        internal static void InstantiateScene(string name)
+        // Loads Resources/Scenes/<name>, else Scenes/<name> of a loaded asset bundle, into the active scene: the file's root object,
+        // or its children when the root holds nothing but its transform (a scene with several root objects). False when neither has it.
+        internal static bool InstantiateScene(string name)
         {
             GameObject prefab = Loader.Load("Scenes/" + name, typeof(GameObject)) as GameObject;
-            if (prefab == null) return;
+            AssetBundle bundle = prefab == null ? AssetBundle.HoldingScene(name) : null;
+            if (bundle != null) prefab = bundle.mLoader.Load("Scenes/" + name, typeof(GameObject)) as GameObject;
+            if (prefab == null) return false;
             Dictionary<Object, Object> map;
             GameObject root = Engine.CloneDetached(prefab, out map);
             List<GameObject> roots = new List<GameObject>();
@@ -45,6 +47,7 @@ namespace UnityEngine
             else roots.Add(root);
             foreach (GameObject go in roots) { Engine.GoLive(go); Engine.RegisterRoot(go); }
             foreach (GameObject go in roots) Engine.ActivateRoot(go);
+            return true;
         }
     }
 
@@ -70,7 +73,15 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
+        internal static readonly List<AssetBundle> sLoaded = new List<AssetBundle>();
         internal AssetLoader mLoader;
+
+        // The loaded bundle that holds the scene (as Scenes/<name>), or null.
+        internal static AssetBundle HoldingScene(string name)
+        {
+            foreach (AssetBundle b in sLoaded) if (b.mLoader.Exists("Scenes/" + name)) return b;
+            return null;
+        }
 
         public static AssetBundle LoadFromFile(string path)
         {
@@ -84,6 +95,7 @@ namespace UnityEngine
             AssetBundle b = new AssetBundle();
             b.name = Path.GetFileName(path);
             b.mLoader = new AssetLoader(dir);
+            sLoaded.Add(b);
             return b;
         }
 
@@ -111,7 +123,7 @@ namespace UnityEngine
             r.Complete();
             return r;
         }
-        public void Unload(bool unloadAllLoadedObjects) { mDestroyed = true; }
+        public void Unload(bool unloadAllLoadedObjects) { mDestroyed = true; sLoaded.Remove(this); }
 
         // Bundle asset names may be full project paths with extensions; the folder holds them by plain name.
         string AssetName(string name)

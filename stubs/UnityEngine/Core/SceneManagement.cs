@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement (scenes by name: loaded from the host's builder or a scene prefab file).
+// Stand-in for UnityEngine.SceneManagement (scenes by name: loaded from the host's builder, a scene prefab file or a loaded asset bundle).
 using System;
 using System.Collections.Generic;
 
@@ -116,7 +116,13 @@ namespace UnityEngine.SceneManagement
             SceneData previous = sActive;
             sActive = data;
             bool built = PlayerHost.SceneBuilder != null && PlayerHost.SceneBuilder(name);
-            if (!built) Resources.InstantiateScene(name);
+            if (!built && !Resources.InstantiateScene(name))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                Unload(data);
+                sActive = previous;
+                return;
+            }
             if (mode == LoadSceneMode.Additive && previous != null) sActive = previous;
             if (sceneLoaded != null) sceneLoaded(new Scene(data), mode);
         }

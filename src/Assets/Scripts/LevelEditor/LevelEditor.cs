@@ -100,6 +100,12 @@ public class LevelEditor
         levels.LevelsList[index] = level;
         level.Version++;
         Game.Instance.WriteLevelsData();
+        // The device's copy (same version as the manifest's file) is now the current one: the boot keeps it over a download.
+        if (ManifestManager.Instance.Manifest.DataPaths.ContainsKey(DataType.Levels.ToString()))
+        {
+            SaveUtils.SetLocalVersionName(DataType.Levels, ManifestManager.Instance.Manifest.DataPaths[DataType.Levels.ToString()]);
+            SaveUtils.SetDownloadedDataVersion(DataType.Levels);
+        }
 
         AmazonManager.Instance.EditorActivated = true;
         string file = DataManager.Instance.GetVersionedFileName(DataType.Levels, "1", levels.Version + 1);

@@ -103,10 +103,7 @@ public class Inventory
                 cleared.Add(key, 0);
             }
         }
-        foreach (string key in cleared.Keys)
-        {
-            scores[key] = 0;
-        }
+        // the login profile keeps the grants: zeroed there, the PUT of these zeroes would be dropped as unchanged
         return cleared;
     }
 
@@ -150,6 +147,11 @@ public class Inventory
         }
         field.Integer = count;
         Logger.Log("[Inventory]: " + id + " " + (qty > 0 ? "+" : "") + qty + " = " + count, 1, LogTag.Store);
+        if (id >= RCRID.PowerUpBreak && id <= RCRID.PowerUpGuess)
+        {
+            // the game HUD's count of it ("PowerBreakLeft"...)
+            UIBindings.Instance.Refresh(id.ToString().Replace("PowerUp", "Power") + "Left");
+        }
         Instance.Save();
     }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// The game's scene loading: chapter maps and level environments are loaded beside the boot scene, which keeps the
@@ -15,6 +16,7 @@ public class SceneManager
 	private static SceneManager _instance;
 
 	private GameObject mGameParent;
+	private HashSet<string> mUnloading = new HashSet<string>();
 
 	public static SceneManager Instance
 	{
@@ -72,7 +74,8 @@ public class SceneManager
 		}
 
 		UnityEngine.SceneManagement.Scene loaded = UnityEngine.SceneManagement.SceneManager.GetSceneByName(name);
-		if (loaded.IsValid() && loaded.isLoaded)
+		// a scene still unloading is loaded afresh once the unload is done (the operations run in order)
+		if (loaded.IsValid() && loaded.isLoaded && !mUnloading.Contains(name))
 		{
 			FinishLoad(name, additive, onComplete);
 			return;
@@ -146,7 +149,9 @@ public class SceneManager
 			return;
 		}
 		Logger.Log("Unloading scene " + name, 1, LogTag.FileLoading);
-		UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
+		AsyncOperation op = UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
+		mUnloading.Add(name);
+		op.completed += delegate(AsyncOperation done) { mUnloading.Remove(name); };
 	}
 
 	#endregion

@@ -139,6 +139,7 @@ public class SequenceManager
                 Add(group, new AutoPlayNextLevelAction());
             }
         }
+        group.SetCallback(delegate { Signal.Send(SigType.LevelEndSequenceComplete); });
         group.Play();
     }
 

@@ -23,6 +23,7 @@ public class ExitToMapAction : Red.BaseAction {
         {
             _lcc.GoToMap();
             Signal.AddListener(SigType.LevelEndSequenceComplete, HandleExitToMapComplete, true);
+            Wait.For(1f, AnswerPrompt, true);
         }
         else
         {
@@ -41,6 +42,19 @@ public class ExitToMapAction : Red.BaseAction {
         SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Transition to Chapter Map Complete.");
         Signal.RemoveListener(SigType.LevelEndSequenceComplete, HandleExitToMapComplete);
         End();
+    }
+
+    /*A rate-the-app prompt on the way to the map is answered "maybe later"*/
+    private void AnswerPrompt()
+    {
+        if (Finished) return;
+        RateFirstController rate = DialogManager.Instance.GetActiveDialog<RateFirstController>("RateFirstDialog");
+        if (rate != null)
+        {
+            SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Answering the rate prompt: Maybe Later");
+            rate.HandleMaybeLater();
+        }
+        Wait.For(1f, AnswerPrompt, true);
     }
 
     private void HandleMapLoaded(int chapter)

@@ -18,6 +18,13 @@ public class LoadChapterMapAction : Red.BaseAction
     public override void StartOverride()
     {
         SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Start: Load Chapter " + Chapter + " Action.");
+        Game.Instance.TransitionToMap(true, Chapter);
+        Signal.AddListener<int>(SigType.MapLoaded, HandleMapLoaded, true);
+    }
+
+    void HandleMapLoaded(int chapter)
+    {
+        Signal.RemoveListener<int>(SigType.MapLoaded, HandleMapLoaded);
         End();
     }
 

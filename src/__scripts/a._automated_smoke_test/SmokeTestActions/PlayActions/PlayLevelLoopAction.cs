@@ -44,6 +44,7 @@ public class PlayLevelLoopAction : Red.BaseAction {
         {
             SmokeTestController.Instance.LogAction(SmokeActionType.Evaluation, "Target Level is not Unlocked.");
             Sequencer.Seq(_seqId).AddAction(new SetLevelProgressAction());
+            EvaluateCorrectLocation();
         } 
         else
         {
@@ -100,6 +101,11 @@ public class PlayLevelLoopAction : Red.BaseAction {
     public void PostGamePlayEvaluation()
     {
         bool unlockedSolver = false;
+        if (Game.Instance.CurrentLevel == null || Game.Instance.CurrentLevel.Data.ID != _levelId)
+        {
+            SmokeTestController.Instance.LogAction(SmokeActionType.Error, "Level " + _levelId + " was not played.");
+            return;
+        }
 
         /*If already solved - Level is complete*/
         bool solved = Game.Instance.CurrentLevel.Quote.Solved;

@@ -244,7 +244,14 @@ public class ProgressManager
             if (AccountManager.Instance.IsLoggedIn && AccountManager.Instance.HasProfileData)
             {
                 ProfileResponse profile = AccountManager.Instance.Login.profile;
-                Game.SyncLocalAndServer(profile.level_scores ?? new Dictionary<string, int>(), profile.packs ?? new Dictionary<string, int>(), ref levels, ref packs);
+                Dictionary<string, int> local = new Dictionary<string, int>();
+                Game.GetLocalLevelData(ref local);
+                // an empty profile clears the device's progress; a device with none has nothing to clear (the clear would only
+                // drop the save's data versions and branches: every boot would download all data again over the editor's levels)
+                if (local.Count > 0 || (profile.level_scores != null && profile.level_scores.Count > 0))
+                {
+                    Game.SyncLocalAndServer(profile.level_scores ?? new Dictionary<string, int>(), profile.packs ?? new Dictionary<string, int>(), ref levels, ref packs);
+                }
                 // A new account's sync clears the save: the first slice keeps its starting theme.
                 VerifyInitialSliceData();
             }

@@ -116,13 +116,18 @@ public class AutoPlayerManager
             DialogManager.Instance.Remove("LevelContinueDialog", () => EndPlay(false));
             return;
         }
-        if (level.LevelState != "Playing" || level.Goals.GameEnding)
+        if (level.Goals.GameEnding)
         {
             return;
         }
+        // objectives met lock the board: the quote counts as solved
         if (level.Goals.SolveActive)
         {
             level.Goals.PhraseComplete();
+            return;
+        }
+        if (level.LevelState != "Playing")
+        {
             return;
         }
         PotentialMatch move = Game.Instance.MovesManager.BestMove;
@@ -170,7 +175,9 @@ public class AutoPlayerManager
         results.Plays.Add(result);
         Logger.Log("[AutoPlayer]: level " + mLevelId + (win ? " won" : " lost") + " after " + mMovesMade + " moves, score " + result.Score + ", " + result.MovesRemaining + " moves left", 1, LogTag.AutoPlayer);
         mToMap = true;
-        Game.Instance.ExitToMain(null);
+        // as the level end does: the score HUD goes before the level is cleared
+        DialogManager.Instance.Remove("GameInfoHUD");
+        Game.Instance.TransitionToMap(false, Game.Instance.CurrentArea);
     }
 
     // Adds the session's plays to the history (per level: plays, win percent, average moves made) and saves it on the device.

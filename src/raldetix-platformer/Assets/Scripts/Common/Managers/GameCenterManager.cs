@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Achievements and the platform game-service account. Achievements are kept in the static save; each unlock is
-/// reported to the platform's social service once.
+/// reported to the platform's social service once, each step of a counted achievement as it happens.
 /// </summary>
 public class GameCenterManager
 {
@@ -56,7 +56,11 @@ public class GameCenterManager
         SaveLoadManager.SaveLoadField field = Record.GetSaveLoadField(id + "_Steps", true);
         field.Integer++;
         SaveLoadManager.Instance.RequestSave();
-        Logger.Log("[GameCenter] Achievement " + id + " progress: " + field.Integer, 1, LogTag.Default);
+        int steps = field.Integer;
+        GooglePlayGames.PlayGamesPlatform.Instance.IncrementAchievement(id, 1, delegate(bool sent)
+        {
+            Logger.Log("[GameCenter] Achievement " + id + " step " + steps + (sent ? " reported" : " kept on this device: no game service signed in"), 1, LogTag.Default);
+        });
     }
 
     public void LogoutGameCenter()
