@@ -5,6 +5,8 @@ using UnityEngine;
 /// </summary>
 public class BlossomBreakAction : TileAction
 {
+    protected float mDelay = 0.6f;
+
     public BlossomBreakAction(GameTile tile) : base(tile)
     {
     }
@@ -24,11 +26,17 @@ public class BlossomBreakAction : TileAction
         {
             mTile.SpineAnimObj.PlayAnimation("break");
         }
-        Animate(0.6f, 0f, null, Remove);
+        Open();
         return true;
     }
 
-    void Remove()
+    /// <summary>What the opened blossom does before it is cleared.</summary>
+    protected virtual void Open()
+    {
+        Animate(mDelay, 0f, null, Remove);
+    }
+
+    protected void Remove()
     {
         if (mTile != null)
         {

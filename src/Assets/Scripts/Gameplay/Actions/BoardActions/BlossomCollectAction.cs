@@ -3,27 +3,14 @@ using UnityEngine;
 /// <summary>
 /// A blossom that is a level objective breaks open and flies to its objective counter.
 /// </summary>
-public class BlossomCollectAction : TileAction
+public class BlossomCollectAction : BlossomBreakAction
 {
     public BlossomCollectAction(GameTile tile) : base(tile)
     {
     }
 
-    public override bool Start()
+    protected override void Open()
     {
-        base.Start();
-        if (mTile == null)
-        {
-            End();
-            return true;
-        }
-
-        mTile.Lock();
-        mTile.StopCurrentCascadeAnimationOnly();
-        if (mTile.SpineAnimObj != null)
-        {
-            mTile.SpineAnimObj.PlayAnimation("break");
-        }
         Vector3 start = mTile.transform.position;
         Vector3 target = Globals.Level.Goals.ObjectiveControl.GetObjectiveIndicatorPosition(ObjectiveType.Blossom);
         Vector3 scale = mTile.transform.localScale;
@@ -32,15 +19,5 @@ public class BlossomCollectAction : TileAction
             mTile.transform.position = Vector3.Lerp(start, target, t * t);
             mTile.transform.localScale = scale * (1f - 0.5f * t);
         }, Remove);
-        return true;
-    }
-
-    void Remove()
-    {
-        if (mTile != null)
-        {
-            Globals.Board.DestroyTileObject(mTile, mTile.Index, true);
-        }
-        End();
     }
 }

@@ -6,7 +6,11 @@ using System;
 /// </summary>
 public class TileRemoveAction : TileAction
 {
-    Vector3 mScale;
+    protected Vector3 mScale;
+    protected float mDelay = 0f;
+    protected float mTime = 0.2f;
+    protected string mEffect = "TileRemoveEffect";
+    protected bool mBoosted = false;
 
     public TileRemoveAction(GameTile tile, Action end = null) : base(tile)
     {
@@ -23,21 +27,27 @@ public class TileRemoveAction : TileAction
         }
 
         mScale = mTile.transform.localScale;
-        Animate(0f, 0.2f, (float t) =>
+        Animate(mDelay, mTime, (float t) =>
         {
-            mTile.transform.localScale = mScale * (1f - t);
+            mTile.transform.localScale = mScale * Size(t);
         }, Remove);
         return true;
+    }
+
+    /// <summary>The tile's size at time t (0..1) of its removal.</summary>
+    protected virtual float Size(float t)
+    {
+        return 1f - t;
     }
 
     void Remove()
     {
         if (mTile != null)
         {
-            GameObject effect = ResourceManager.Create("TileRemoveEffect", mTile.transform.position);
+            GameObject effect = ResourceManager.Create(mEffect, mTile.transform.position);
             if (effect != null && effect.GetComponent<TileRemoveEffect>() != null)
             {
-                effect.GetComponent<TileRemoveEffect>().Initialize(mTile.Type, false);
+                effect.GetComponent<TileRemoveEffect>().Initialize(mTile.Type, mBoosted);
             }
             Globals.Board.DestroyTileObject(mTile, mTile.Index, true);
         }
