@@ -36,6 +36,8 @@ public class SolveTests
                     + "click UICanvas/FirstSolveFailDialog/Content/Panel/ContinueButton;wait 1;" + letters + "wait 3;screen", server.Url, first.SaveFolder);
 
                 string[] screens = run.Screen.Split("=== screen");
+                // chapter 2's level environment comes only in an asset bundle, downloaded from the server as the level starts
+                Assert.Contains("Downloading bundle environment02", run.Log);
                 Assert.Contains("OUT OF MOVES", screens[1]);
                 Assert.Equal(3, Regex.Matches(screens[2], "\"E\"  Game/EVERY ARTIST\\^WA/Letter_E/Letter").Count);
                 Assert.Contains("\"NO LETTER 'Z'\"  UICanvas/FirstSolveFailDialog/Content/Panel/Title", screens[3]);

@@ -29,10 +29,12 @@ public class ScoreKeeper
         mStarScore = 0;
         mMoves = 0;
         mValidMoves = 0;
+        Signal.AddListener<Boost>(SigType.Boost, ScoreBoost, true);
     }
 
     public void Terminate()
     {
+        Signal.RemoveListener<Boost>(SigType.Boost, ScoreBoost);
     }
 
     public void LogMove(Move m)
@@ -51,6 +53,14 @@ public class ScoreKeeper
     {
         int chain = Mathf.Max(1, Globals.Board.MatchRunCount);
         AddScore(match.Indices.Count * kPointsPerTile * chain);
+    }
+
+    /// <summary>
+    /// The tiles a booster tile or combo cleared (their removal sends SigType.Boost) score as matched tiles.
+    /// </summary>
+    void ScoreBoost(Boost boost)
+    {
+        AddScore(boost.Indices.Count * kPointsPerTile);
     }
 
     public void ScoreStarFallBonus(int stars, Vector3 pos)

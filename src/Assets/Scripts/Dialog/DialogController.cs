@@ -19,6 +19,7 @@ public abstract class DialogController : MonoBehaviour
 	private List<Action> mExitCompleteActions = new List<Action>();
 	private List<DialogController> mModules = new List<DialogController>();
 	private List<DialogModule> mDialogModules = new List<DialogModule>();
+	private RedTween.Set mEnterSlide;
 
 	internal List<Action> mShownActions = new List<Action>();
 	internal List<Action> mRemovedActions = new List<Action>();
@@ -110,6 +111,12 @@ public abstract class DialogController : MonoBehaviour
 
 	public virtual void Exit(bool terminate = false)
 	{
+		// An exit stops the enter slide where it is (the exit slides on from there): its Entered does not come after the exit.
+		if (mEnterSlide != null)
+		{
+			mEnterSlide.Kill();
+			mEnterSlide = null;
+		}
 		mTerminate = mTerminate || terminate;
 		IsExiting = true;
 		IsEntered = false;
@@ -294,6 +301,10 @@ public abstract class DialogController : MonoBehaviour
 		}
 		set.Track(0, true).AddUIMoveBy(rt, amount, time, ease);
 		set.Play();
+		if (onComplete == (Action)Entered)
+		{
+			mEnterSlide = set;
+		}
 		return set;
 	}
 

@@ -302,6 +302,8 @@ public class DialogManager
 	{
 		mDialogs.Remove(dialog);
 		dialog.Terminate();
+		// no Update of a removed dialog before the end of the frame destroys it (GameInfoController reads the level that is gone)
+		dialog.gameObject.SetActive(false);
 		UnityEngine.Object.Destroy(dialog.gameObject);
 
 		List<Action> actions = new List<Action>(dialog.mRemovedActions);

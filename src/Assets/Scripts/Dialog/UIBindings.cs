@@ -64,7 +64,7 @@ public class UIBindings
 				for (int k = 0; k < nodes.Length; ++k)
 				{
 					if (nodes[k].name == props[j].Name && nodes[k] != owners[i].transform && nodes[k].IsChildOf(owners[i].transform)
-					    && (value != null || TryGetValue(owners[i], props[j].Name, out value)))
+					    && (value != null || TryGetValue(owners[i], props[j].Name, out value, true)))
 					{
 						Apply(nodes[k].gameObject, value);
 					}
@@ -106,7 +106,8 @@ public class UIBindings
 		}
 	}
 
-	private bool TryGetValue(object owner, string propertyName, out object value)
+	// quiet: a dialog shown before its SetUp (PowerUpStoreController) has nothing to read yet; its SetUp refreshes the values.
+	private bool TryGetValue(object owner, string propertyName, out object value, bool quiet = false)
 	{
 		value = null;
 		Type type = owner.GetType();
@@ -127,7 +128,10 @@ public class UIBindings
 		}
 		catch (Exception e)
 		{
-			Logger.Log("UIBindings: could not read " + type.Name + "." + propertyName + ": " + e.Message, 3, LogTag.Dialogs);
+			if (!quiet)
+			{
+				Logger.Log("UIBindings: could not read " + type.Name + "." + propertyName + ": " + e.Message, 3, LogTag.Dialogs);
+			}
 		}
 		return false;
 	}

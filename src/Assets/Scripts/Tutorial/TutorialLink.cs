@@ -182,7 +182,16 @@ public class TutorialLink
         {
             EndCue.Initialize();
         }
+        Signal.AddListener(SigType.EndGame, HandleGameEnd, true);
         Group.Play();
+    }
+
+    // The level ends under this step (quit from the pause dialog): the tutorial is skipped as its SKIP button does,
+    // so its screens go and the tutorial state (active chain, paused level sequencer) does not outlive the level.
+    void HandleGameEnd()
+    {
+        SequenceManager.Instance.DropLevelStart();
+        Game.Instance.Tutorials.SkipCurrentTutorial();
     }
 
     void HandleEndCue()
@@ -215,6 +224,7 @@ public class TutorialLink
     void Finish()
     {
         mRunning = false;
+        Signal.RemoveListener(SigType.EndGame, HandleGameEnd);
         if (mGameLock)
         {
             Game.Instance.Tutorials.GameLocked = false;

@@ -12,6 +12,7 @@ public class SequenceManager
 
     private ActionManager mLevelActions;
     private ActionManager mMapActions;
+    private ActionGroup mLevelStart;
 
     public static SequenceManager Instance
     {
@@ -53,6 +54,7 @@ public class SequenceManager
         Add(group, new TransitionClearAction());
         AddLevelStart(group, data, new ShowGameHudAction());
         group.SetCallback(LevelStarted(initAction));
+        mLevelStart = group;
         group.Play();
     }
 
@@ -63,7 +65,22 @@ public class SequenceManager
         Add(group, new TransitionClearAction());
         AddLevelStart(group, data, new RestartGameHudAction());
         group.SetCallback(LevelStarted(onComplete));
+        mLevelStart = group;
         group.Play();
+    }
+
+    /// <summary>
+    /// The level ends while its start sequence waits for the paused sequencer (a tutorial held it, then the level was quit):
+    /// the rest of the start is dropped, so resuming the sequencer does not show the HUD of a level that is gone.
+    /// </summary>
+    public void DropLevelStart()
+    {
+        if (mLevelStart != null && mLevelStart.mSetOnDeck)
+        {
+            mLevelStart.mSetOnDeck = false;
+            mLevelActions.RemoveGroup(mLevelStart);
+        }
+        mLevelStart = null;
     }
 
     /// <summary>The level is playing once its start sequence ends: Game.LevelInitComplete, then the caller's callback.</summary>
