@@ -15,7 +15,7 @@ public class DailyRewardTests
         using (HttpClient http = new HttpClient())
         {
             PlayerRun first = PlayerRun.Play("wait 12", server.Url);
-            string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
+            string user = first.User;
             http.PostAsync(server.Url + "api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
             http.PutAsync(server.Url + "api/v1/profile/", new StringContent("{\"level_scores\":{\"1\":12587912,\"2\":12587912,\"3\":12587912}}")).Result.EnsureSuccessStatusCode();
 

@@ -1,8 +1,3 @@
-using System;
-using System.Net;
-using System.Net.Http;
-using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 
 public class EventTests : IClassFixture<ServerFixture>
@@ -22,12 +17,7 @@ public class EventTests : IClassFixture<ServerFixture>
     public void PlayingAnEventLevelAdvancesTheTierAndGivesItsPrize()
     {
         PlayerRun first = PlayerRun.Play("wait 22", mServer.Url);
-        string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-        using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(mServer.Url) })
-        {
-            http.PostAsync("api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
-            http.PutAsync("api/v1/profile/", new StringContent("{\"level_scores\":{\"1\":4194804}}")).Result.EnsureSuccessStatusCode();
-        }
+        mServer.PutProfile(first.User, "{\"level_scores\":{\"1\":4194804}}");
         string letters = "";
         foreach (char c in "KNOWTHYSELF") letters += "click UICanvas/SolveHUD/Content/Letters/Letter" + c + "ButtonModule/Button;wait 0.5;";
         PlayerRun run = PlayerRun.Play("wait 24;screen;click UICanvas/MapHUD/ChallengeEventBanner(Clone);wait 3;screen;"

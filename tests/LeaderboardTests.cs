@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,12 +13,11 @@ public class LeaderboardTests
     public void FacebookLoginCancelledThenLeaderboardsAndAchievementStepsFromPlay()
     {
         using (ServerFixture server = new ServerFixture())
-        using (HttpClient http = new HttpClient(new HttpClientHandler { UseCookies = false }))
         {
-            Put(http, server.Url, "ben", "{\"9\":8393608}");
-            Put(http, server.Url, "cat", "{\"9\":12591912}");
-            Put(http, server.Url, "10001", "{\"1\":4194804,\"2\":4194804,\"3\":4194804,\"4\":4194804,\"5\":4194804,\"6\":4194804,\"7\":4194804,"
-                + "\"8\":4194804,\"9\":12589912},\"packs\":{\"0:1\":2,\"0:2\":3,\"0:3\":4}");
+            server.PutProfile("ben", "{\"level_scores\":{\"9\":8393608}}");
+            server.PutProfile("cat", "{\"level_scores\":{\"9\":12591912}}");
+            server.PutProfile("10001", "{\"level_scores\":{\"1\":4194804,\"2\":4194804,\"3\":4194804,\"4\":4194804,\"5\":4194804,\"6\":4194804,\"7\":4194804,"
+                + "\"8\":4194804,\"9\":12589912},\"packs\":{\"0:1\":2,\"0:2\":3,\"0:3\":4}}");
             const string settings = "wait 24;touch 540 960;wait 5;pause;resume;wait 2;click QuitButton;wait 2;click QuitConfirmDialog/Content/QuitButton;"
                 + "wait 10;click SettingsTab;wait 3;click Facebook/ConnectButton;wait 6;screen";
             PlayerRun cancelled = PlayerRun.Play(settings, server.Url);
@@ -57,15 +54,5 @@ public class LeaderboardTests
                 Environment.SetEnvironmentVariable("UNITY_RANDOM_SEED", seed);
             }
         }
-    }
-
-    static void Put(HttpClient http, string url, string user, string scores)
-    {
-        string login = http.PostAsync(url + "api/v1/login/", new StringContent("username=" + user + "&registering=true", Encoding.UTF8,
-            "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-        HttpRequestMessage put = new HttpRequestMessage(HttpMethod.Put, url + "api/v1/profile/");
-        put.Headers.Add("Cookie", "sessionid=" + Regex.Match(login, "\"sessionid\":\"(\\w+)\"").Groups[1].Value);
-        put.Content = new StringContent("{\"level_scores\":" + scores + "}");
-        http.SendAsync(put).Result.EnsureSuccessStatusCode();
     }
 }

@@ -1,7 +1,3 @@
-using System;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -22,12 +18,7 @@ public class MapTests : IClassFixture<ServerFixture>
         PlayerRun first = PlayerRun.Play("wait 24;screen", mServer.Url);
         Assert.Contains("Map01/IntroMarker", first.Screen);
         Assert.Equal(2, Regex.Matches(first.Screen, "sprite LevelMarker_Locked").Count);
-        string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-        using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(mServer.Url) })
-        {
-            http.PostAsync("api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
-            http.PutAsync("api/v1/profile/", new StringContent("{\"level_scores\":{\"1\":4194804}}")).Result.EnsureSuccessStatusCode();
-        }
+        mServer.PutProfile(first.User, "{\"level_scores\":{\"1\":4194804}}");
 
         PlayerRun run = PlayerRun.Play("wait 24;touch 900 960;wait 3;touch 200 960;wait 4;screen;"
             + "click UICanvas/PreGameDialog/Main/Panel/Play;wait 12;touch 540 100;wait 3;screen", mServer.Url, first.SaveFolder);

@@ -1,7 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -20,12 +17,7 @@ public class PlayLevelTests
             using (ServerFixture server = new ServerFixture())
             {
                 PlayerRun first = PlayerRun.Play("wait 22", server.Url);
-                string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-                using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(server.Url) })
-                {
-                    http.PostAsync("api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
-                    http.PutAsync("api/v1/profile/", new StringContent("{\"level_scores\":{\"1\":4194804,\"2\":4194804}}")).Result.EnsureSuccessStatusCode();
-                }
+                server.PutProfile(first.User, "{\"level_scores\":{\"1\":4194804,\"2\":4194804}}");
 
                 PlayerRun run = PlayerRun.Play("wait 24;touch 540 960;wait 4;click UICanvas/PreGameDialog/Main/Panel/Play;wait 14;"
                     + "drag 1000 1182 1000 1028;wait 2;screen;drag 386 1182 539 1182;wait 4;screen;wait 1;screen;wait 1;screen;wait 1;screen",

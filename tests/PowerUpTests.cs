@@ -24,7 +24,7 @@ public class PowerUpTests
             using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(server.Url) })
             {
                 PlayerRun first = PlayerRun.Play("wait 22", server.Url);
-                string login = "username=" + Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
+                string login = "username=" + first.User;
                 http.PostAsync("api/v1/login/", Form(login)).Result.EnsureSuccessStatusCode();
                 string scores = "\"1\":4194804,\"2\":4194804,\"3\":4194804,\"4\":4194804,\"5\":4194804,\"6\":4194804,\"7\":4194804,\"8\":4194804,\"9\":4194804";
                 http.PutAsync("api/v1/profile/", new StringContent("{\"level_scores\":{" + scores + ",\"20004\":1,\"20005\":1,\"20015\":1,\"20016\":1,\"20017\":1,\"20018\":1},"

@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -21,13 +18,7 @@ public class QuoteBrowserTests : IClassFixture<ServerFixture>
     public void BrowserListsBeatenQuotesAndKeepsFavouritesAcrossRestart()
     {
         PlayerRun first = PlayerRun.Play("wait 10", mServer.Url);
-        string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-        using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(mServer.Url) })
-        {
-            http.PostAsync("api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
-            string beaten = "{\"level_scores\":{\"1\":12584912,\"2\":12584912,\"4\":12584912},\"packs\":{\"0:1\":2}}";
-            http.PutAsync("api/v1/profile/", new StringContent(beaten)).Result.EnsureSuccessStatusCode();
-        }
+        mServer.PutProfile(first.User, "{\"level_scores\":{\"1\":12584912,\"2\":12584912,\"4\":12584912},\"packs\":{\"0:1\":2}}");
         const string Open = "wait 20;click UICanvas/MapHUD/BottomContent/QuoteJournalContainer;wait 3;";
         // Favourite the second thumbnail (quote 2), open the first (quote 1), like it, share it on Facebook.
         PlayerRun run = PlayerRun.Play(Open + "touch 962 1118;wait 1;touch 287 1329;wait 2;touch 540 423;wait 1;touch 329 204;wait 1;screen", mServer.Url, first.SaveFolder);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -28,15 +27,7 @@ public class SaveSyncTests
             Assert.Contains("LOGGING IN", first.Screen);
             Assert.Matches("(?s)ENTER LOADING LIGHT.*Checking Data refresh.*EXIT LOADING LIGHT", first.Log);
             Assert.Contains("\"8\"  UICanvas/MapHUD/TopContent/TopRight/GemsModule/GemText", first.Screen);
-            string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-            using (HttpClient http = new HttpClient())
-            {
-                string login = http.PostAsync(server.Url + "api/v1/login/", new StringContent("username=" + user + "&registering=false", Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-                HttpRequestMessage put = new HttpRequestMessage(HttpMethod.Put, server.Url + "api/v1/profile/");
-                put.Headers.Add("Cookie", "sessionid=" + Regex.Match(login, "\"sessionid\":\"(\\w+)\"").Groups[1].Value);
-                put.Content = new StringContent("{\"level_scores\":{\"1\":2000,\"2\":3100}}");
-                Assert.True(http.SendAsync(put).Result.IsSuccessStatusCode);
-            }
+            server.PutProfile(first.User, "{\"level_scores\":{\"1\":2000,\"2\":3100}}");
 
             // the device's save is replaced by a developer's, holding only a local branch of the Levels data (as SaveUtils.SetHasLocalBranch
             // keeps it): the boot stops on the branch dialog until one is chosen

@@ -1,7 +1,4 @@
 using System.IO;
-using System.Net.Http;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -31,15 +28,7 @@ public class SettingsTests
             Assert.Matches("\"CLIENT ID: [0-9a-f]{20}\"", run.Screen);
             Assert.DoesNotContain("NO NETWORK", run.Screen);
 
-            using (HttpClient http = new HttpClient())
-            {
-                string user = Regex.Match(run.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-                string login = http.PostAsync(server.Url + "api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-                HttpRequestMessage put = new HttpRequestMessage(HttpMethod.Put, server.Url + "api/v1/profile/");
-                put.Headers.Add("Cookie", "sessionid=" + Regex.Match(login, "\"sessionid\":\"(\\w+)\"").Groups[1].Value);
-                put.Content = new StringContent("{\"level_scores\":{\"1\":4194804}}");
-                Assert.True(http.SendAsync(put).Result.IsSuccessStatusCode);
-            }
+            server.PutProfile(run.User, "{\"level_scores\":{\"1\":4194804}}");
             // restart online; once the map is up (login and sync done) the server stops, before settings is opened
             string log = Path.Combine(run.SaveFolder, "game.log");
             File.Delete(log);

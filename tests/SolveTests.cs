@@ -1,7 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -20,13 +17,8 @@ public class SolveTests
             using (ServerFixture server = new ServerFixture())
             {
                 PlayerRun first = PlayerRun.Play("wait 22", server.Url);
-                string user = Regex.Match(first.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-                using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(server.Url) })
-                {
-                    http.PostAsync("api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
-                    http.PutAsync("api/v1/profile/", new StringContent("{\"level_scores\":{\"1\":4194804,\"2\":4194804,\"3\":4194804,\"4\":4194804,\"5\":4194804,"
-                        + "\"6\":4194804,\"7\":4194804,\"8\":4194804,\"9\":4194804},\"packs\":{\"0:1\":2,\"0:2\":3,\"0:3\":4}}")).Result.EnsureSuccessStatusCode();
-                }
+                server.PutProfile(first.User, "{\"level_scores\":{\"1\":4194804,\"2\":4194804,\"3\":4194804,\"4\":4194804,\"5\":4194804,"
+                    + "\"6\":4194804,\"7\":4194804,\"8\":4194804,\"9\":4194804},\"packs\":{\"0:1\":2,\"0:2\":3,\"0:3\":4}}");
                 string letters = "";
                 foreach (char c in "VRYATISWFNMU") letters += "click UICanvas/SolveHUD/Content/Letters/Letter" + c + "ButtonModule/Button;wait 0.5;";
                 const string hud = "click UICanvas/SolveHUD/Content/Letters/Letter";

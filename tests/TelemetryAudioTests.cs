@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -27,15 +25,7 @@ public class TelemetryAudioTests
             Environment.SetEnvironmentVariable("GAME_SERVER_AB_TAG", null);
             run = PlayerRun.Play("wait 24;touch 540 960 4;frames 3;screen;"
                 + "click UICanvas/LogDialog/Content/Settings/Controls/LogControlModule/Info;frames 2;screen", server.Url);
-            using (HttpClient http = new HttpClient())
-            {
-                string user = Regex.Match(run.Log, "\"username\":\"(\\w+)\"").Groups[1].Value;
-                string login = http.PostAsync(server.Url + "api/v1/login/", new StringContent("username=" + user, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-                HttpRequestMessage put = new HttpRequestMessage(HttpMethod.Put, server.Url + "api/v1/profile/");
-                put.Headers.Add("Cookie", "sessionid=" + Regex.Match(login, "\"sessionid\":\"(\\w+)\"").Groups[1].Value);
-                put.Content = new StringContent("{\"level_scores\":{\"1\":4194804}}");
-                Assert.True(http.SendAsync(put).Result.IsSuccessStatusCode);
-            }
+            server.PutProfile(run.User, "{\"level_scores\":{\"1\":4194804}}");
             string letters = "";
             foreach (char c in "KNOWTHYSELF") letters += "click UICanvas/SolveHUD/Content/Letters/Letter" + c + "ButtonModule/Button;wait 0.5;";
             level = PlayerRun.Play("wait 24;click UICanvas/MapHUD/ChallengeEventBanner(Clone);wait 3;click ChallengeEvent/PlayButton;wait 3;"

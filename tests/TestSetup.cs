@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +17,12 @@ public sealed class PlayerRun
     public string Screen;
     public string Log;
     public string SaveFolder;
+
+    /// <summary>The account the game registered on the server in this run.</summary>
+    public string User
+    {
+        get { return Regex.Match(Log, "\"username\":\"(\\w+)\"").Groups[1].Value; }
+    }
 
     static string Root
     {
@@ -87,6 +96,20 @@ public sealed class ServerFixture : IDisposable
         info.RedirectStandardOutput = true;
         mServer = Process.Start(info);
         mServer.StandardOutput.ReadLine();
+    }
+
+    /// <summary>Logs in as user (registering a new one) and puts this profile JSON on the account, as another device would.</summary>
+    public void PutProfile(string user, string profile)
+    {
+        using (HttpClient http = new HttpClient(new HttpClientHandler { UseCookies = false }))
+        {
+            string login = http.PostAsync(Url + "api/v1/login/", new StringContent("username=" + user + "&registering=true", Encoding.UTF8,
+                "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
+            HttpRequestMessage put = new HttpRequestMessage(HttpMethod.Put, Url + "api/v1/profile/");
+            put.Headers.Add("Cookie", "sessionid=" + Regex.Match(login, "\"sessionid\":\"(\\w+)\"").Groups[1].Value);
+            put.Content = new StringContent(profile);
+            http.SendAsync(put).Result.EnsureSuccessStatusCode();
+        }
     }
 
     public void Dispose()
