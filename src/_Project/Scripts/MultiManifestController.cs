@@ -120,6 +120,7 @@ public class MultiManifestController : DialogController
 		if(mTransferTypes.Count == 0)
 		{
 			//All done. Clean up.
+			AccountManager.Instance.UpdateGamefile(true, null);
 
 			if(_onConfirm != null)
 				_onConfirm ();

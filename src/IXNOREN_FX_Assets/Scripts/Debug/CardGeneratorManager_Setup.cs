@@ -185,7 +185,16 @@ public partial class CardGeneratorManager
         string cardFile = _currentCardPath + _currentLanguage + ".json";
         if (File.Exists(cardFile))
         {
-            BuildWidgets(JsonFx.Json.JsonReader.Deserialize<ServerCard>(File.ReadAllText(cardFile)));
+            ServerCard card = JsonFx.Json.JsonReader.Deserialize<ServerCard>(File.ReadAllText(cardFile));
+            if (card.type == "quote")
+            {
+                // ServerCard writes the background first and the quote widget's quote and author first over it: the quote
+                // widget shows them again, and widgets are built for the card's other elements only.
+                _quoteWidget.SetText(card.overlay_elements[0].text_data[_currentLanguage], card.overlay_elements[1].text_data[_currentLanguage]);
+                card.scenery_elements = ElementsAfter(card.scenery_elements, 1);
+                card.overlay_elements = ElementsAfter(card.overlay_elements, 2);
+            }
+            BuildWidgets(card);
             return;
         }
 
@@ -195,6 +204,13 @@ public partial class CardGeneratorManager
         {
             _quoteWidget.SetText(phrase.Full, phrase.Source);
         }
+    }
+
+    static ServerCard.Element[] ElementsAfter(ServerCard.Element[] elements, int count)
+    {
+        ServerCard.Element[] rest = new ServerCard.Element[Math.Max(0, elements.Length - count)];
+        Array.Copy(elements, elements.Length - rest.Length, rest, 0, rest.Length);
+        return rest;
     }
 
     public ImageObject CreateImageObject()

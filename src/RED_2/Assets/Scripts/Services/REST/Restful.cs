@@ -671,10 +671,7 @@ namespace REST
                 case eRequestType.MANIFEST:
                     {
                         CookieContainer container = new CookieContainer();
-                        container.Add(new Uri(sURL), i_csrf);
-                        container.Add(new Uri(sURL), i_session);
                         request.CookieContainer = container;
-                        request.Headers.Add("X-CSRFToken", i_csrf.Value);
                         mRequestState.ManifestUpdateData = i_otherData as ManifestUpdateResponse;
                     }
                     break;
@@ -728,6 +725,9 @@ namespace REST
                             break;
                         case eRequestType.UPLOAD:
                             jsonPayload = "{\"filename\":\"" + mRequestState.FileUpload + "\"}";
+                            break;
+                        case eRequestType.MANIFEST:
+                            jsonPayload = mRequestState.ManifestUpdateData.ToJson();
                             break;
                     }
 
