@@ -1,7 +1,10 @@
 // Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity.FB) on a device with no Facebook account signed in (or, with FACEBOOK_TEST_USER=<id>, that test user's session): it logs what the game sends.
+// The Graph API (FB.API) answers for the test user only: its profile (/me), its friends who play (/me/friends, from FACEBOOK_TEST_FRIENDS)
+// and profile pictures (/<id>/picture: a blank placeholder texture; the picture URLs it gives are placeholder names, never fetched).
 using System;
 using System.Collections.Generic;
 using System.Text;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -12,12 +15,33 @@ namespace Facebook.Unity
 
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
+	public enum HttpMethod
+	{
+		GET,
+		POST,
+		DELETE
+	}
+
 	public static class FB
 	{
 		public static bool IsInitialized { get; private set; }
 
-		// A Facebook test user signed in on this device (env FACEBOOK_TEST_USER = its user id): Init restores its session, login answers with its token.
-		static readonly string TestUser = Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER");
+		// A Facebook test user signed in on this device (env FACEBOOK_TEST_USER = its user id, or "id:Name"): Init restores its session, login answers with its token.
+		static readonly string TestUser = Id(Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER"));
+		static readonly string TestUserName = Name(Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER"), "Test User");
+		// The test user's friends who play the game (env FACEBOOK_TEST_FRIENDS = "id:Name,id:Name,..."; a bare id is named by its id).
+		static readonly string[] TestFriends = (Environment.GetEnvironmentVariable("FACEBOOK_TEST_FRIENDS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+
+		static string Id(string entry)
+		{
+			return entry == null ? null : entry.Split(':')[0].Trim();
+		}
+
+		static string Name(string entry, string none)
+		{
+			int colon = entry == null ? -1 : entry.IndexOf(':');
+			return colon < 0 ? none : entry.Substring(colon + 1).Trim();
+		}
 
 		static AccessToken TestUserToken(IEnumerable<string> permissions)
 		{
@@ -73,6 +97,85 @@ namespace Facebook.Unity
 				+ linkDescription + "' picture=" + picture + " media='" + mediaSource + "': cancelled, no account on this device");
 			if (callback != null)
 				callback(new FacebookResult());
+		}
+
+		// Graph API calls: GET /me?fields=id,name, GET /me/friends?fields=id,name,picture.type(T), GET /<id>/picture?type=T.
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		{
+			GraphResult result = Graph(query, method);
+			Debug.Log("[Facebook] API " + method + " " + query + ": " + (result.Error ?? (result.Texture != null ? "picture" : result.RawResult)));
+			if (callback != null)
+				callback(result);
+		}
+
+		static GraphResult Graph(string query, HttpMethod method)
+		{
+			if (AccessToken.CurrentAccessToken == null)
+				return new GraphResult(null, null, "An active access token must be used to query information about the current user.");
+			string[] parts = query.Split('?');
+			string[] path = parts[0].Trim('/').Split('/');
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			if (parts.Length > 1)
+			{
+				foreach (string pair in parts[1].Split('&'))
+				{
+					string[] kv = pair.Split('=');
+					args[kv[0]] = kv.Length > 1 ? Uri.UnescapeDataString(kv[1]) : "";
+				}
+			}
+			string fields = args.ContainsKey("fields") ? args["fields"] : "id,name";
+			string id = path[0] == "me" ? TestUser : path[0];
+			string name = id == TestUser ? TestUserName : null;
+			foreach (string friend in TestFriends)
+			{
+				if (Id(friend) == id)
+					name = Name(friend, id);
+			}
+			if (method != HttpMethod.GET || name == null || path.Length > 2)
+				return new GraphResult(null, null, "Unsupported " + method.ToString().ToLower() + " request: " + query);
+			if (path.Length == 1)
+				return new GraphResult(User(id, name, fields), null, null);
+			if (path[1] == "picture")
+			{
+				int size = args.ContainsKey("type") && args["type"] == "large" ? 200 : args.ContainsKey("type") && args["type"] == "small" ? 50 : 100;
+				Texture2D picture = new Texture2D(size, size);
+				picture.name = id + "_" + (args.ContainsKey("type") ? args["type"] : "normal");
+				return new GraphResult(new Dictionary<string, object>(), picture, null);
+			}
+			if (path[1] == "friends" && id == TestUser)
+			{
+				List<object> data = new List<object>();
+				foreach (string friend in TestFriends)
+					data.Add(User(Id(friend), Name(friend, Id(friend)), fields));
+				Dictionary<string, object> summary = new Dictionary<string, object> { { "total_count", (long)data.Count } };
+				return new GraphResult(new Dictionary<string, object> { { "data", data }, { "summary", summary } }, null, null);
+			}
+			return new GraphResult(null, null, "Unsupported get request: " + query);
+		}
+
+		// A user's node with the asked fields (id, name, picture or picture.type(T)); a picture is a silhouette's placeholder.
+		static Dictionary<string, object> User(string id, string name, string fields)
+		{
+			Dictionary<string, object> user = new Dictionary<string, object>();
+			foreach (string field in fields.Split(','))
+			{
+				if (field == "id")
+					user["id"] = id;
+				else if (field == "name")
+					user["name"] = name;
+				else if (field.StartsWith("picture"))
+				{
+					string type = field.StartsWith("picture.type(") ? field.Substring(13).TrimEnd(')') : "small";
+					Dictionary<string, object> picture = new Dictionary<string, object> { { "url", "placeholder://facebook/" + id + "/picture?type=" + type }, { "is_silhouette", true } };
+					user["picture"] = new Dictionary<string, object> { { "data", picture } };
+				}
+			}
+			return user;
+		}
+
+		internal static string ToJson(object value)
+		{
+			return JsonConvert.SerializeObject(value);
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)

@@ -1,6 +1,7 @@
-// Stands in for the Facebook SDK for Unity 7.x result types and AccessToken (Facebook.Unity): the answers of a dialog the user closed.
+// Stands in for the Facebook SDK for Unity 7.x result types and AccessToken (Facebook.Unity): the answers of a dialog the user closed, and of the Graph API (FB.API).
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Facebook.Unity
 {
@@ -24,6 +25,29 @@ namespace Facebook.Unity
 
 	public interface IAppInviteResult : IResult
 	{
+	}
+
+	public interface IGraphResult : IResult
+	{
+		IList<object> ResultList { get; }
+		Texture2D Texture { get; }
+	}
+
+	// A Graph API answer: its JSON as dictionaries and lists (MiniJSON's shapes), a picture's texture, or an error.
+	internal class GraphResult : IGraphResult
+	{
+		public GraphResult(IDictionary<string, object> answer, Texture2D texture, string error)
+		{
+			ResultDictionary = answer;
+			Texture = texture;
+			Error = error;
+		}
+		public string Error { get; private set; }
+		public IDictionary<string, object> ResultDictionary { get; private set; }
+		public string RawResult { get { return Error != null ? "{\"error\":{\"message\":" + FB.ToJson(Error) + "}}" : FB.ToJson(ResultDictionary); } }
+		public bool Cancelled { get { return false; } }
+		public IList<object> ResultList { get { return null; } }
+		public Texture2D Texture { get; private set; }
 	}
 
 	// What every dialog answers on this device: cancelled, no error, no token, no post (a test user's login: its token).

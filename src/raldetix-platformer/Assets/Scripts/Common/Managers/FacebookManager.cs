@@ -10,6 +10,8 @@ using UnityEngine;
 public class FacebookManager
 {
     private static readonly List<string> Permissions = new List<string> { "public_profile", "email", "user_friends" };
+    private const string ProfileQuery = "/me?fields=id,name";
+    private const string FriendsQuery = "/me/friends?fields=id,name,picture.type(large)&limit=100";
     private const int LoginRewardGems = 50;
 
     private static FacebookManager _instance;
@@ -101,6 +103,8 @@ public class FacebookManager
             if (FB.IsLoggedIn)
             {
                 FB.ActivateApp();
+                LoadProfile();
+                LoadFriends(null);
             }
         });
         return true;
@@ -133,9 +137,14 @@ public class FacebookManager
             return;
         }
         TelemetryManager.ProcessFBLogin(true);
-        List<ServerRequestCallback> callbacks = new List<ServerRequestCallback>();
-        callbacks.Add(HandleServerLogin);
-        AccountManager.Instance.LogInFromFacebook(result.AccessToken.TokenString, callbacks);
+        string token = result.AccessToken.TokenString;
+        LoadProfile();
+        LoadFriends(delegate
+        {
+            List<ServerRequestCallback> callbacks = new List<ServerRequestCallback>();
+            callbacks.Add(HandleServerLogin);
+            AccountManager.Instance.LogInFromFacebook(token, callbacks);
+        });
     }
 
     private void HandleServerLogin(bool success)
@@ -198,6 +207,80 @@ public class FacebookManager
     #endregion
 
     #region Friends
+    /// <summary>
+    /// The player's name and pictures from the Graph API.
+    /// </summary>
+    private void LoadProfile()
+    {
+        FB.API(ProfileQuery, HttpMethod.GET, delegate(IGraphResult result)
+        {
+            if (result == null || !string.IsNullOrEmpty(result.Error) || !result.ResultDictionary.ContainsKey("name"))
+            {
+                Logger.Log("[Facebook]: Profile not loaded" + (result != null && result.Error != null ? ": " + result.Error : "."), 2, LogTag.Server);
+                return;
+            }
+            mProfileName = (string)result.ResultDictionary["name"];
+        });
+        LoadPicture("me", PictureSize.normal, delegate(Texture2D picture) { mPictures[PictureSize.normal] = picture; });
+        LoadPicture("me", PictureSize.large, delegate(Texture2D picture) { mPictures[PictureSize.large] = picture; });
+    }
+
+    /// <summary>
+    /// The player's friends who play, with their names, picture URLs and pictures; then the highest levels the last login gave for them.
+    /// </summary>
+    private void LoadFriends(Action done)
+    {
+        FB.API(FriendsQuery, HttpMethod.GET, delegate(IGraphResult result)
+        {
+            if (result == null || !string.IsNullOrEmpty(result.Error) || !result.ResultDictionary.ContainsKey("data"))
+            {
+                Logger.Log("[Facebook]: Friends not loaded" + (result != null && result.Error != null ? ": " + result.Error : "."), 2, LogTag.Server);
+            }
+            else
+            {
+                List<object> data = (List<object>)result.ResultDictionary["data"];
+                for (int i = 0; i < data.Count; i++)
+                {
+                    Dictionary<string, object> entry = (Dictionary<string, object>)data[i];
+                    FacebookFriend loaded = new FacebookFriend((string)entry["id"], (string)entry["name"]);
+                    if (entry.ContainsKey("picture"))
+                    {
+                        Dictionary<string, object> picture = (Dictionary<string, object>)((Dictionary<string, object>)entry["picture"])["data"];
+                        loaded.AddUrl(PictureSize.large, (string)picture["url"]);
+                    }
+                    FacebookFriend friend = GetFriendWithFBID(loaded.AccountID);
+                    if (friend == null)
+                    {
+                        friend = loaded;
+                        mFriends.Add(friend);
+                    }
+                    else
+                    {
+                        friend.CompareValues(loaded);
+                    }
+                    LoadPicture(friend.AccountID, PictureSize.large, delegate(Texture2D texture) { friend.AddTexture(PictureSize.large, texture); });
+                }
+                Logger.Log("[Facebook]: " + mFriends.Count + " friends: " + FriendCSVList, 1, LogTag.Server);
+                if (AccountManager.Instance.HasFriendsLevelList)
+                {
+                    UpdateFriendHighScores(AccountManager.Instance.Login.friends.friends_max_levels);
+                }
+            }
+            if (done != null) done();
+        });
+    }
+
+    private void LoadPicture(string id, PictureSize size, Action<Texture2D> loaded)
+    {
+        FB.API("/" + id + "/picture?type=" + size, HttpMethod.GET, delegate(IGraphResult result)
+        {
+            if (result != null && string.IsNullOrEmpty(result.Error) && result.Texture != null)
+            {
+                loaded(result.Texture);
+            }
+        });
+    }
+
     public FacebookFriend GetFriendWithFBID(string id)
     {
         for (int i = 0; i < mFriends.Count; i++)
