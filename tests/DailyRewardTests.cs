@@ -27,6 +27,8 @@ public class DailyRewardTests
             string[] screens = run.Screen.Split("=== screen");
             Assert.Contains("\"DAY 1\"  UICanvas/MenuPanelDialog/Content/ModulePanel/MP_RetentionModule/Scroll/Content/RET_TodayRewardModule", screens[1]);
             Assert.Single(Regex.Matches(run.Log, "Inventory\\]: Gem \\+2"));
+            Assert.DoesNotContain("Could not find spine prefab", run.Log);
+            Assert.Contains("retcal_open_tiny", run.Log);
             Assert.Contains("no object MainButton", run.Screen);
             Assert.Contains("\"You earned / a Bomb Booster\"", screens[2]);
             Assert.Contains("[Inventory]: PGBomb +1 = 1", run.Log);

@@ -36,7 +36,7 @@ public class EventTests : IClassFixture<ServerFixture>
         Assert.Contains("\"TIER 1: 1/1 LEVELS - PRIZE PowerUpBreak x2, Gem x5\"", screens[4]);
         Assert.Contains("\"CLAIM THE TIER 1 PRIZE FIRST\"  UICanvas/ChallengeEvent/Status", screens[4]);
         Assert.Contains("\"TIER 1: 1/1 LEVELS - PRIZE PowerUpBreak x2, Gem x5 (CLAIMED)\"", screens[5]);
-        Assert.Contains("\"TIER 2 - LEVEL 1: ", screens[5]);
+        Assert.Contains("\"TIER 2 - LEVEL 1: TIMED\"  UICanvas/ChallengeEvent/Status", screens[5]);
         Assert.Contains("[Inventory]: Gem +5 = 5", run.Log);
         Assert.Contains("[Inventory]: PowerUpBreak +2 = 2", run.Log);
     }

@@ -280,6 +280,7 @@ public class ChallengeManager
         else
         {
             _localData.CurrentTier += 1;
+            _localData.TiersData[_localData.CurrentTier].LevelStates[_localData.CurrentLevel] = EventObject.State.TIMED;
             _challengeEvent.SetEventState(_localData.CurrentTier, _localData.CurrentLevel, EventObject.State.TIMED);
         }
 
