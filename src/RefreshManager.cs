@@ -5,8 +5,8 @@ using System.Text;
 
 /// <summary>
 /// Decides when the game's data must be refreshed while it runs: each login tells the server's manifest and redirect change times;
-/// when they are newer than our last manifest download, DataRefresh downloads what changed, and the systems built from the data
-/// (levels, episodes) are rebuilt at the next safe point.
+/// when they are newer than our last manifest download, DataRefresh downloads what changed and restarts the managers that read
+/// it; the systems built from the data (levels, episodes, tutorials) are rebuilt at the next safe point.
 /// </summary>
 public class RefreshManager
 {
@@ -26,6 +26,7 @@ public class RefreshManager
 
 	private bool mLevelsNeedRefresh;
 	private bool mEpisodesNeedRefresh;
+	private bool mTutorialsNeedRefresh;
 
 	private bool mRefreshing;
 	private int mPendingDownloads;
@@ -85,6 +86,7 @@ public class RefreshManager
 		mRedirectChangeTime = default(DateTime);
 		mLevelsNeedRefresh = false;
 		mEpisodesNeedRefresh = false;
+		mTutorialsNeedRefresh = false;
 		mRefreshing = false;
 		mRefreshed.Clear();
 		return true;
@@ -200,6 +202,28 @@ public class RefreshManager
 			{
 				AssetBundleManager.Instance.ReStartUp();
 			}
+			// the managers that read their data only at start-up take the new files through the boot's start-up calls
+			if (mRefreshed.Contains(DataType.Phrases) || mRefreshed.Contains(DataType.Likes))
+			{
+				QuoteManager.Instance.StartUp();
+			}
+			if (mRefreshed.Contains(DataType.Store) || mRefreshed.Contains(DataType.Shop))
+			{
+				StoreManager.Instance.StartUp();
+			}
+			if (mRefreshed.Contains(DataType.Retention))
+			{
+				DailyLoginManager.Instance.Init();
+			}
+			if (mRefreshed.Contains(DataType.Rate))
+			{
+				RateAppManager.Instance.Setup();
+			}
+			if (mRefreshed.Contains(DataType.Tutorials))
+			{
+				mTutorialsNeedRefresh = true;
+				RefreshTutorials();
+			}
 
 			mLevelsNeedRefresh = true;
 			mEpisodesNeedRefresh = true;
@@ -240,6 +264,18 @@ public class RefreshManager
 
 		mLevelsNeedRefresh = false;
 		Game.Instance.Progress.ReloadLevels();
+		RefreshTutorials();
+	}
+
+	/// <summary>
+	/// Reloads the tutorials from the refreshed data once none is running (a reload cancels every tutorial chain).
+	/// </summary>
+	private void RefreshTutorials()
+	{
+		if (!mTutorialsNeedRefresh || Game.Instance.Tutorials.IsActive) { return; }
+
+		mTutorialsNeedRefresh = false;
+		Game.Instance.Tutorials.RefreshTutorials();
 	}
 
 	#endregion // SYSTEMS_REFRESH

@@ -43,17 +43,19 @@ public sealed class PlayerRun
         return dir;
     }
 
-    /// <summary>Plays the commands (one a line); serverUrl null means no server is listening; scene a tool scene instead of the boot.</summary>
-    public static PlayerRun Play(string commands, string serverUrl = null, string saveFolder = null, string scene = null)
+    /// <summary>Plays the commands (one a line); serverUrl null means no server is listening; scene a tool scene instead of the boot;
+    /// atPause, when given, runs once the first "pause" command has run (the app in the background), before the commands after it.</summary>
+    public static PlayerRun Play(string commands, string serverUrl = null, string saveFolder = null, string scene = null, Action atPause = null)
     {
         PlayerRun run = new PlayerRun();
         run.SaveFolder = saveFolder ?? NewFolder();
         string script = Path.Combine(run.SaveFolder, "commands.txt");
         string log = Path.Combine(run.SaveFolder, "game.log");
         File.WriteAllText(script, commands.Replace(";", "\n") + "\nquit\n");
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + script + "\" --log \"" + log + "\"" + (scene != null ? " --scene " + scene : ""));
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" " + (atPause == null ? "\"" + script + "\" " : "") + "--log \"" + log + "\"" + (scene != null ? " --scene " + scene : ""));
         info.WorkingDirectory = Root;
         info.RedirectStandardOutput = true;
+        info.RedirectStandardInput = atPause != null;
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(run.SaveFolder, "pd");
         info.Environment["GAME_SERVER_URL"] = serverUrl ?? "http://127.0.0.1:" + FreePort() + "/";
         // A player that died before its last command (an exception on a network thread ends a .NET process; seen now and
@@ -62,12 +64,31 @@ public sealed class PlayerRun
         {
             using (Process p = Process.Start(info))
             {
-                run.Screen = p.StandardOutput.ReadToEnd();
+                run.Screen = atPause != null ? Interact(p, File.ReadAllText(script), atPause) : p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
             }
         }
         run.Log = File.Exists(log) ? File.ReadAllText(log) : "";
         return run;
+    }
+
+    /// <summary>Feeds the script on stdin: after the pause the player waits for its next line while atPause runs.</summary>
+    static string Interact(Process p, string script, Action atPause)
+    {
+        int cut = script.IndexOf("\npause\n") + "\npause\n".Length;
+        p.StandardInput.Write(script.Substring(0, cut) + "frames 1\n");
+        p.StandardInput.Flush();
+        StringBuilder screen = new StringBuilder();
+        bool paused = false;
+        for (string line = p.StandardOutput.ReadLine(); line != null && !(paused && line.StartsWith("> ")); line = p.StandardOutput.ReadLine())
+        {
+            screen.Append(line + "\n");
+            paused = paused || line == "> pause";
+        }
+        atPause();
+        p.StandardInput.Write(script.Substring(cut));
+        p.StandardInput.Close();
+        return screen + p.StandardOutput.ReadToEnd();
     }
 
     public static int FreePort()
@@ -80,19 +101,26 @@ public sealed class PlayerRun
     }
 }
 
-/// <summary>The game-server stand-in on a free port with its own accounts, for the tests that talk to it.</summary>
+/// <summary>The game-server stand-in on a free port with its own accounts, for the tests that talk to it. It serves its own
+/// copy of the data host's files (Root), which a test may change as a developer would put new data on the server.</summary>
 public sealed class ServerFixture : IDisposable
 {
     public readonly string Url;
+    public readonly string Root = PlayerRun.NewFolder();
     readonly Process mServer;
 
     public ServerFixture()
     {
         int port = PlayerRun.FreePort();
         Url = "http://127.0.0.1:" + port + "/";
-        string www = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "GameServer", "www");
+        string www = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "GameServer", "www"));
+        foreach (string file in Directory.GetFiles(www, "*", SearchOption.AllDirectories))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Root, Path.GetRelativePath(www, file))));
+            File.Copy(file, Path.Combine(Root, Path.GetRelativePath(www, file)));
+        }
         ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "GameServer.dll") + "\" --port " + port
-            + " --root \"" + Path.GetFullPath(www) + "\" --state \"" + PlayerRun.NewFolder() + "\"");
+            + " --root \"" + Root + "\" --state \"" + PlayerRun.NewFolder() + "\"");
         info.RedirectStandardOutput = true;
         mServer = Process.Start(info);
         mServer.StandardOutput.ReadLine();

@@ -392,6 +392,11 @@ public class ProgressManager
             }
         }
 
+        // every level is won and no goal marker follows: the player stays on the last level won
+        if (current == null)
+        {
+            current = lastComplete;
+        }
         mCurrentPlayerMarker = current;
         if (previous != null && previous != current)
         {
