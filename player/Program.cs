@@ -28,8 +28,15 @@ public static class Player
         }
         if (log != null)
         {
-            PlayerHost.Log = new StreamWriter(log, false) { AutoFlush = true };
+            PlayerHost.Log = TextWriter.Synchronized(new StreamWriter(log, false) { AutoFlush = true });
         }
+        // As in Unity's player: an exception no code catches on another thread (a job's worker, a network callback) is
+        // logged and the game goes on, where .NET would end the process.
+        System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e =>
+        {
+            Debug.LogException(e);
+            return true;
+        });
         Boot(scene);
         TextReader input = file != null ? new StreamReader(file) : Console.In;
         string line;
@@ -49,6 +56,7 @@ public static class Player
         }
         PlayerHost.SendApplicationQuit();
         PlayerHost.Log.Flush();
+        Environment.Exit(0);   // as Unity's player: quitting ends the process whatever threads still run (a tool scene's job queue)
         return 0;
     }
 

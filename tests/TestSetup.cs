@@ -56,15 +56,10 @@ public sealed class PlayerRun
         info.RedirectStandardOutput = true;
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(run.SaveFolder, "pd");
         info.Environment["GAME_SERVER_URL"] = serverUrl ?? "http://127.0.0.1:" + FreePort() + "/";
-        // A player that died before its last command (an exception on a network thread ends a .NET process; seen now and
-        // then under load) is run once more on the same save, as a user would restart the app.
-        for (int attempt = 0; attempt < 2 && (run.Screen == null || !run.Screen.Contains("> quit")); attempt++)
+        using (Process p = Process.Start(info))
         {
-            using (Process p = Process.Start(info))
-            {
-                run.Screen = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-            }
+            run.Screen = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
         }
         run.Log = File.Exists(log) ? File.ReadAllText(log) : "";
         return run;

@@ -136,10 +136,11 @@ namespace UnityEngine
         }
     }
 
-    // The cache of downloaded asset bundles (the folders unpacked by AssetBundle.LoadFromFile/LoadFromMemory).
+    // The cache of downloaded asset bundles (the folders unpacked by AssetBundle.LoadFromFile/LoadFromMemory). As Unity's, it
+    // belongs to the app: under the device's own folder (persistentDataPath/UnityCache/Shared, where Unity keeps it on Android).
     public static class Caching
     {
-        internal static string Folder { get { return Path.Combine(Path.GetTempPath(), "unity-bundles"); } }
+        internal static string Folder { get { return Path.Combine(Application.persistentDataPath, "UnityCache", "Shared"); } }
 
         public static bool ClearCache()
         {
