@@ -572,7 +572,7 @@ public static class CascadeUtil
             List<GameTile> possibles = new List<GameTile>();
             for (int i = 0; i < newTiles.Count; i++)
             {
-                if (newTiles[i].IsColorTile && newTiles[i].Letter == LetterType.None && (newTiles[i].Boost == BoostType.None || newTiles[i].Boost == BoostType.Normal))
+                if (newTiles[i].IsColorTile && newTiles[i].Letter == LetterType.None && newTiles[i].Boost == BoostType.None)
                 {
                     possibles.Add(newTiles[i]);
                 }
@@ -632,7 +632,7 @@ public static class CascadeUtil
             newTileList.Add(tile);
 
             //track tiles that have the potential to spawn a color letter
-            if(tile.IsColorTile && (tile.Boost == BoostType.None || tile.Boost == BoostType.Normal) && Game.Instance.CurrentLevel.DropItemManager.CheckSpawnColorLetter())
+            if(tile.IsColorTile && tile.Boost == BoostType.None && Game.Instance.CurrentLevel.DropItemManager.CheckSpawnColorLetter())
             {
                 numberOfLetters ++;
             }
@@ -1005,7 +1005,7 @@ public static class CascadeUtil
                 }
                 
                 //Assign color letters through drop item manager
-                if (tile.IsColorTile &&  (tile.Boost == BoostType.None || tile.Boost == BoostType.Normal)
+                if (tile.IsColorTile &&  tile.Boost == BoostType.None 
                     && Game.Instance.CurrentLevel.DropItemManager.CheckSpawnColorLetter())
                 {
                     Game.Instance.CurrentLevel.LetterManager

@@ -10,11 +10,12 @@ public class QuoteManager
 {
     public class Quote
     {
-        /// <summary>
-        /// How many players like the quote, the player's own favourite included; favouriting it is liking it.
-        /// </summary>
         public PhraseData Data;
         public LifeFocusType Theme;
+        /// <summary>
+        /// How many other players like the quote (LikesData); the player's own like is the saved favourite, which the
+        /// quote browser adds (a thumbnail for a favourite, the detail view when the heart is toggled).
+        /// </summary>
         public int Likes;
         private bool mFavorite;
 
@@ -31,7 +32,6 @@ public class QuoteManager
             {
                 if (mFavorite == value) return;
                 mFavorite = value;
-                Likes += value ? 1 : -1;
                 SaveUtils.SaveQuoteFavorite(Data.UniqueID, value);
                 TelemetryManager.ProcessFavoriteQuote(Data.UniqueID, value);
             }
@@ -77,8 +77,6 @@ public class QuoteManager
                     {
                         quote.Likes = count;
                     }
-                    // The server's count is the other players' likes; the player's own favourite is a like too.
-                    quote.Likes += quote.Favorite ? 1 : 0;
                     mQuotes[quote.Data.UniqueID] = quote;
                 }
             }

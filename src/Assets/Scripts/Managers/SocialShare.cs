@@ -27,8 +27,19 @@ public static class SocialShare
         {
             message += " " + Game.Instance.Tuning.URL.OtherMediaMessage;
         }
-        Debug.Log("[Share] Share sheet: " + message);
-        Shared(data, SocialPlatform.Other, "ShareSheet", source);
+        ShareSheet(data, message, SocialPlatform.Other, "ShareSheet", source);
+    }
+
+    // The device's share sheet: the quote counts as shared once the sheet was shown.
+    private static void ShareSheet(PhraseData data, string message, SocialPlatform platform, string activity, string source)
+    {
+        NativeShareSheet.ShareText(message, delegate(bool shown)
+        {
+            if (shown)
+            {
+                Shared(data, platform, activity, source);
+            }
+        });
     }
 
     public static void ShareQuoteDirect(long quoteId, string type, string source)
@@ -53,8 +64,8 @@ public static class SocialShare
                 Application.OpenURL("https://www.pinterest.com/pin/create/button/?description=" + text + "&url=" + Uri.EscapeDataString(link ?? string.Empty));
                 break;
             default:
-                Debug.Log("[Share] " + type + ": " + QuoteText(data));
-                break;
+                ShareSheet(data, QuoteText(data), platform, type, source);
+                return;
         }
         Shared(data, platform, type, source);
     }

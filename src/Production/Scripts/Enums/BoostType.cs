@@ -1,7 +1,7 @@
 public enum BoostType
 {
-	None = 0,
-	Normal = 1,
+	Normal = 0, // a plain tile; named first so that its name (tile sprites Red_Normal...) is Normal
+	None = Normal,
 	Horz = 2,
 	Vert = 3,
 	Cross = 4,

@@ -422,7 +422,7 @@ public class ChallengeManager
 
         _requests = 2;
         LoadLocalData();
-        LoadEventList();
+        DownloadEventList();
     }
 
     void CacheAssetbundleAndEventData()
@@ -784,6 +784,26 @@ public class ChallengeManager
     #endregion
 
     #region EventList
+    void DownloadEventList()
+    {
+        Downloader.Instance.Download(Globals.URL + "ChallengeEvents/", "ChallengeEventList.json", (bool success, byte[] data) =>
+        {
+            if (success)
+            {
+                string directory = _dataDirectory + @"/Files/JSON";
+                Directory.CreateDirectory(directory);
+                File.WriteAllBytes(directory + @"/ChallengeEventList.json", data);
+                Debug.LogWarning("[ChallengeEvent]: Event list successfully downloaded");
+            }
+            else
+            {
+                Debug.LogWarning("[ChallengeEvent]: Unable to download event list, local copy kept");
+            }
+
+            LoadEventList();
+        });
+    }
+
     void LoadEventList()
     {
         _eventList = null;
@@ -793,8 +813,6 @@ public class ChallengeManager
             try
             {
                 string directory = _dataDirectory + @"/Files/JSON";
-                try { Directory.CreateDirectory(directory); using (WebClient client = new WebClient()) File.WriteAllText(directory + @"/ChallengeEventList.json", client.DownloadString(Globals.URL + "ChallengeEvents/ChallengeEventList.json")); }
-                catch (Exception e) { Debug.LogWarning("[EventList]: Unable to download, local copy kept\n" + e.Message); }
 
                 if (Directory.Exists(directory) == false || 
                     File.Exists(directory + @"/ChallengeEventList.json") == false)

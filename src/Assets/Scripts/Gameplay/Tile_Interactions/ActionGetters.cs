@@ -396,7 +396,7 @@ public class ActionGetters
                         continue;
                     }
 
-                    if (gTile.Boost != BoostType.None && gTile.Boost != BoostType.Normal && gTile.Boost != BoostType.Letter)
+                    if (gTile.Boost != BoostType.None && gTile.Boost != BoostType.Letter)
                     {
                         continue;
                     }
@@ -655,7 +655,7 @@ public class ActionGetters
                         continue;
                     }
 
-                    if (potential.Boost != BoostType.None && potential.Boost != BoostType.Normal && potential.Boost != BoostType.Letter)
+                    if (potential.Boost != BoostType.None && potential.Boost != BoostType.Letter)
                     {
                         continue;
                     }
@@ -838,7 +838,7 @@ public class ActionGetters
                 continue;
             }
 
-            if (target.Boost != BoostType.None && target.Boost != BoostType.Normal && target.Boost != BoostType.Letter)
+            if (target.Boost != BoostType.None && target.Boost != BoostType.Letter)
             {
                 continue;
             }
@@ -950,7 +950,7 @@ public class ActionGetters
                 continue;
             }
 
-            if (gTile.Boost != BoostType.None && gTile.Boost != BoostType.Normal && gTile.Boost != BoostType.Letter)
+            if (gTile.Boost != BoostType.None && gTile.Boost != BoostType.Letter)
             {
                 continue;
             }
@@ -1835,7 +1835,7 @@ public class ActionGetters
 
             removeTile.Lock ();
 
-            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Normal && removeTile.Boost != BoostType.Letter )
+            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Letter )
             {
                 continue;
             }
@@ -1895,7 +1895,7 @@ public class ActionGetters
 
             removeTile.Lock ();
 
-            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Normal && removeTile.Boost != BoostType.Letter )
+            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Letter )
             {
                 continue;
             }
@@ -1942,7 +1942,7 @@ public class ActionGetters
                 continue;
             }
 
-            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Normal && removeTile.Boost != BoostType.Letter )
+            if( removeTile.Boost != BoostType.None && removeTile.Boost != BoostType.Letter )
             {
                 continue;
             }

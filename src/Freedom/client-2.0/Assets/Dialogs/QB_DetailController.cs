@@ -1,12 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public class QB_DetailController : QB_QuoteCardController 
 {
     [HideInInspector]
     public float Position = 0;
-    public Text QuoteText;
-    public Text AuthorText;
 
     public override bool Initialize( string name )
     {
@@ -36,9 +33,6 @@ public class QB_DetailController : QB_QuoteCardController
     public override void SetData(long quoteID)
     {
         base.SetData(quoteID);
-        PhraseData data = QuoteManager.Instance.GetQuoteById(quoteID).Data;
-        QuoteText.text = data.Full.Replace('^', ' ');
-        AuthorText.text = "- " + data.Source;
     }
 
     public override void LoadCard()

@@ -56,6 +56,7 @@ public class QB_ThumbnailController : QB_QuoteCardController
         if(QuoteManager.Instance.GetQuoteById(QuoteID).Favorite == true)
         {
             FilledHeart.transform.localScale = Vector3.one;
+            LikeNumber++;
             mFavorite = true;
             EmptyHeart.SetActive(false);
         } else

@@ -77,7 +77,7 @@ public class PowerUpBreakTile : BaseGamePowerup
 
         ActionGroup group = new ActionGroup("TileSelectPowerUp", Game.Instance.TileActions);
         ActionGetters.GetTileBreakPowerSpecialEffect(tile.Index, group);
-        if (tile.Boost == BoostType.None || tile.Boost == BoostType.Normal || tile.Boost == BoostType.Letter)
+        if (tile.Boost == BoostType.None || tile.Boost == BoostType.Letter)
         {
             ActionGetters.GetTileBreakPowerActions(tile.Index, group);
         }

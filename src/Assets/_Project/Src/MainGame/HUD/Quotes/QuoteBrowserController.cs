@@ -1413,6 +1413,9 @@ public class QuoteBrowserController : DialogController
 	// Modifies the like count accurately
 	private void SetDetailLikeCount(bool? increment = null)
 	{
+		if (increment != null)
+		    QuoteManager.Instance.GetQuoteById(CurrentQuote).Likes += (bool)increment ? 1 : -1;
+		
 		DetailLikeCountText.text = QuoteManager.Instance.GetQuoteById(CurrentQuote).Likes.ToString("N0");
 	}
 	
