@@ -45,6 +45,12 @@ public class LetterTileManager
         {
             letter = mLevel.Quote.GetRandomAvailableLetter(false);
         }
+        // a wild letter ("?") as often as the level's LetterSpawnWildChance (percent) says: collected, it opens the guess
+        int wildChance = mLevel.GamePlay.LetterSpawnWildChance;
+        if (letter != LetterType.None && wildChance > 0 && UnityEngine.Random.Range(0, 100) < wildChance)
+        {
+            letter = LetterType.Wild;
+        }
         if (letter == LetterType.None)
         {
             return;

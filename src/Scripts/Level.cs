@@ -741,6 +741,59 @@ public class Level
 
     public void MakeGuess(bool resetMeter)
     {
+        if (guessActive || Quote.CorrectGuessableLettersCount == 0)
+        {
+            return;
+        }
+
+        guessActive = true;
+        GuessHudActive = true;
+        Lock();
+
+        // the guess HUD offers the letters still to try, laid out as the solve HUD lays them
+        LetterHudController hud = (LetterHudController)DialogManager.Instance.Show("GuessHUD", (Action)null);
+        hud.CanGuess = true;
+        hud.HighlightQuote();
+        List<LetterType> letters = Quote.GetPlayableLetters();
+        for (int i = 0; i < letters.Count; i++)
+        {
+            LetterButtonController module = (LetterButtonController)DialogManager.Instance.AddModuleOld("LetterButtonModule", hud, null);
+            module.gameObject.name = "Letter" + letters[i].ToString().ToUpper() + "ButtonModule";
+            int index = i < 24 ? i : i + 2;
+            float x = (index % 6) * 0.156f + 0.11f;
+            float y = 1 - ((i / 6) * 0.21f + 0.105f);
+            module.SetAnchoredPosition(new Vector2(x, y), new Vector2(x, y));
+            module.SetLetter(letters[i], 32);
+            module.SetParent(hud);
+        }
+
+        // the letter picked is placed in the quote as a solve pick places it; then play goes on
+        Action<LetterType> pick = null;
+        pick = delegate(LetterType letter)
+        {
+            Signal.RemoveListener<LetterType>(SigType.LetterGuess, pick);
+            if (Game.Instance.CurrentLevel != this || !guessActive || !DialogManager.Instance.IsActiveUI("GuessHUD"))
+            {
+                return;
+            }
+            hud.CanGuess = false;
+            bool result = Quote.FillAllAvailableLetters(letter, GuessTarget, false);
+            if (result)
+            {
+                Quote.IncomingGuess = letter;
+            }
+            TelemetryManager.ProcessLetterGuess(letter, Data.ID, result);
+            // the HUD goes once the picked button has refreshed itself
+            Wait.For(0f, delegate
+            {
+                hud.ResumeQuote();
+                DialogManager.Instance.Remove("GuessHUD");
+                GuessHudActive = false;
+                UseGuess(resetMeter);
+                if (LevelState != "Stopped") { Resume(); }
+            });
+        };
+        Signal.AddListener<LetterType>(SigType.LetterGuess, pick);
     }
 
     public void UseGuess(bool resetMeter)

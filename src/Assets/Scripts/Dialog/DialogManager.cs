@@ -184,6 +184,8 @@ public class DialogManager
 			{
 				setup(dialog);
 			}
+			// shown again (the HUD after the out-of-moves offer): its bound values are read anew, as when it was first shown
+			UIBindings.Instance.Bind(dialog.transform);
 
 			if (dialog.IsEntered && !dialog.IsExiting)
 			{

@@ -131,8 +131,11 @@ public class SceneManager
 		}
 	}
 
+	// the fallback for a level scene that could not load (its bundle missing): the game names the scene it really has,
+	// so that the level's end finds it (Level.HideBackground, Layout read Game.Scene)
 	public void LoadDefaultEnvironment(bool additive, Action onComplete)
 	{
+		Game.Instance.Scene = Globals.DefaultEnvironment;
 		LoadScene(Globals.DefaultEnvironment, additive, onComplete);
 	}
 

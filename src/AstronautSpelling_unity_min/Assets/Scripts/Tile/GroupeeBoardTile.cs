@@ -15,6 +15,13 @@ public class GroupeeBoardTile : ObstacleTile
 
     //-----------------------------------------------------------------/
     // Lifecycle Functions
+	public override void Initialize(GameTileData data)
+	{
+		base.Initialize(data);
+		mType = data.Board;
+		Intrusive = true;
+	}
+
     public override void SetSprite()
     {
 		if (mGroupType == TileGroupType.KoiPond) {

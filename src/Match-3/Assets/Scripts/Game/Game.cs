@@ -240,6 +240,10 @@ public class Game
 		{
 			return mScene;
 		}
+		set
+		{
+			mScene = value;
+		}
 	}
 
 	public Vector2 GridDimensions

@@ -195,6 +195,7 @@ public class Layout
             Game.Instance.CurrentLevel.DropItemManager.SetInitialCounts();
         }
         PlaceObstacles(level);
+        PlaceGroups(level);
         PlaceDeepTiles(level);
         InitializeRandomTiles(level, editor);
         mMatches.Clear();
@@ -392,6 +393,28 @@ public class Layout
                 SetEdges(i);
             }
         }
+    }
+
+    /// <summary>
+    /// The level's tile groups (volcano, koi pond): their Groupee tiles learn their group, the level keeps the group.
+    /// </summary>
+    private void PlaceGroups(LevelData level)
+    {
+        if (level.Groups == null)
+            return;
+
+        for (int i = 0; i < level.Groups.Count; i++) {
+            TileGroupData group = level.Groups[i];
+            for (int j = 0; j < group.Indices.Count; j++) {
+                GroupeeBoardTile groupee = Grid.GetObstacleTileAt(group.Indices[j]) as GroupeeBoardTile;
+                if (groupee != null) {
+                    groupee.SetSettings(new string[] { group.Type.ToString(), group.SourceIndex.ToString(), (group.Indices[j] == group.SourceIndex).ToString() });
+                    groupee.SetSprite();
+                }
+            }
+            Game.Instance.CurrentLevel.AddGroup(group);
+        }
+        InitializeGroupVisuals(level.Groups);
     }
 
     private void InitializeGroupVisuals(List<TileGroupData> groups)
@@ -835,6 +858,7 @@ public class Layout
                 break;
             case BoardTileType.Groupee:
                 obj = ResourceManager.Create("GroupeeTile");
+                tile = obj.GetComponent<GroupeeBoardTile>();
                 break;
             case BoardTileType.LetterLock:
                 obj = ResourceManager.Create("RockTile");

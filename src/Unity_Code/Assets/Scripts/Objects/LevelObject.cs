@@ -14,6 +14,7 @@ public class LevelData
     public List<SpawnData> SpawnTiles;
     public NewSpawnerData Spawners;
     public List<GameTileData> Grid;
+    public List<TileGroupData> Groups;
     public List<PowerUpType> BlockedPowers;
     public ThemeType Theme;
 

@@ -32,6 +32,8 @@ public class TileSinkAction : TileAction
     {
         if (mTile != null)
         {
+            // a sunk item counts for its objective (acorns: DropSeeds), its collect effect flying to the counter
+            Globals.Level.Goals.SetupCollectObjectiveEffect(GameUtils.GetObjectiveTypeFromGameTile(mTile.Type), mTile.transform.position);
             Globals.Board.DestroyTileObject(mTile, mTile.Index, true);
         }
         End();
