@@ -33,8 +33,8 @@ public class LeaderboardTests
                 Assert.Contains("\"LOG OUT\"  UICanvas/MenuPanelDialog", signedIn.Screen);
                 string letters = "";
                 foreach (char c in "EVRYATISWFNMU") letters += "click UICanvas/SolveHUD/Content/Letters/Letter" + c + "ButtonModule/Button;wait 0.5;";
-                PlayerRun run = PlayerRun.Play("wait 22;drag 300 960 800 960;wait 2;touch 540 960;wait 4;screen;click UICanvas/PreGameDialog/Main/Panel/Close;"
-                    + "wait 3;drag 800 960 300 960;wait 2;touch 540 960;wait 4;click UICanvas/PreGameDialog/Main/Panel/Play;wait 14;"
+                PlayerRun run = PlayerRun.Play("wait 22;drag 300 960 640 960;wait 2;touch 540 960;wait 4;screen;click UICanvas/PreGameDialog/Main/Panel/Close;"
+                    + "wait 3;drag 640 960 300 960;wait 2;touch 540 960;wait 4;click UICanvas/PreGameDialog/Main/Panel/Play;wait 14;"
                     + "drag 693 1182 693 1028;wait 3;drag 1000 1182 847 1182;wait 5;touch 540 1680;wait 2;" + letters + "wait 8;screen",
                     server.Url, signedIn.SaveFolder);
                 string[] screens = run.Screen.Split("=== screen");
