@@ -67,6 +67,7 @@ public class DownloadUtil : MonoBehaviour
             return;
         }
 
+        lock (this.ActiveDownloads)   // downloads start on job threads and end on the thread pool
         if(this.ActiveDownloads.ContainsKey(name))
         {
             Logger.Log("Already downloading this file.",2, LogTag.Default);
@@ -81,6 +82,7 @@ public class DownloadUtil : MonoBehaviour
     {
         this.CancelAll = true;
 
+        lock (this.ActiveDownloads)   // downloads start on job threads and end on the thread pool
         foreach(KeyValuePair<string, DownloadRequest> kvp in this.ActiveDownloads)
         {
             if(kvp.Value.Client != null)
@@ -96,6 +98,7 @@ public class DownloadUtil : MonoBehaviour
         if(this.RemoveDownloads.Count > 0)
             this.RemoveDownloads.Clear();
 
+        lock (this.ActiveDownloads)   // downloads start on job threads and end on the thread pool
         foreach(KeyValuePair<string, DownloadRequest> kvp in this.ActiveDownloads)
         {
             DownloadRequest request = kvp.Value;
@@ -121,6 +124,7 @@ public class DownloadUtil : MonoBehaviour
             }
         }
 
+        lock (this.ActiveDownloads)   // downloads start on job threads and end on the thread pool
         for(int i = 0; i < this.RemoveDownloads.Count; ++i)
         {
             this.ActiveDownloads.Remove(this.RemoveDownloads[i]);
@@ -145,7 +149,7 @@ public class DownloadUtil : MonoBehaviour
     private void DownloadAsync<T>(DownloadRequest request, bool urlIncluded) where T : DataFile
     {
         Logger.Log("Begin Download Async", 1, LogTag.Data);
-        this.ActiveDownloads.Add(request.FileName, request);
+        lock (this.ActiveDownloads) this.ActiveDownloads.Add(request.FileName, request);
 
         WebClient client = new WebClient();
         string url = request.FileName;
@@ -185,6 +189,7 @@ public class DownloadUtil : MonoBehaviour
     private void OpenReadCallback<T>(OpenReadCompletedEventArgs e, DownloadRequest request) where T : DataFile
     {
         Logger.Log("Open Read Callback for: " + request.FileName, 1, LogTag.Default);
+        lock (this.ActiveDownloads)   // downloads start on job threads and end on the thread pool
         if (this.ActiveDownloads.ContainsKey(request.FileName))
         {
             this.ActiveDownloads.Remove(request.FileName);
@@ -250,6 +255,7 @@ public class DownloadUtil : MonoBehaviour
             if (e != null && e.Result != null)
                 e.Result.Close();
 
+            lock (this.ActiveDownloads)   // downloads start on job threads and end on the thread pool
             if (this.ActiveDownloads.ContainsKey(request.FileName))
             {
                 this.ActiveDownloads.Remove(request.FileName);
