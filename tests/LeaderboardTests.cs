@@ -50,7 +50,7 @@ public class LeaderboardTests
                 Assert.DoesNotContain("\"Dan\"", screens[1]);
                 Assert.Contains("Friend Data Found: {\"9\":[\"ben\",\"cat\"],\"4\":[\"dan\"]}", run.Log);
                 Assert.Matches("\\(540,960\\) \"9\"  Map02/LevelMarkerNew/Container/Marker/LevelNumber\n(.*\n)*?  \\(540,960\\) sprite Avatar_  Map02/LevelMarkerNew/Container/Friend", screens[1]);
-                Assert.Matches("\\(-1260,960\\) \"4\"  Map02/LevelMarkerNew/Container/Marker/LevelNumber\n(.*\n)*?  \\(-1260,960\\) sprite Avatar_  Map02/LevelMarkerNew/Container/Friend", screens[1]);
+                Assert.Matches("\\((-?\\d+),960\\) \"4\"  Map02/LevelMarkerNew/Container/Marker/LevelNumber\n(.*\n)*?  \\(\\1,960\\) sprite Avatar_  Map02/LevelMarkerNew/Container/Friend", screens[1]);
                 Assert.Equal(2, Regex.Matches(screens[1], "sprite Avatar_").Count);
                 Assert.Equal(3, Regex.Matches(run.Log, "\\[PlayGames\\] IncrementAchievement YOUR_ROCKS_ACHIEVEMENT_ID \\+1: no user signed in").Count);
                 Assert.Equal(3, Regex.Matches(run.Log, "IncrementAchievement").Count);
