@@ -7,7 +7,7 @@ public class DailyRewardTests
 {
     /// <summary>A player whose levels 1-3 are won (the game's save on the server) claims the daily gift once (a second claim finds
     /// no gift to open), then plays the slice-complete sequence: the prize lands, the theme already chosen is refused, Nature is
-    /// chosen, and the server keeps both the streak and the new slice theme.</summary>
+    /// chosen (level 4 then opens its pre-game at once), and the server keeps both the streak and the new slice theme.</summary>
     [Fact]
     public void DailyGiftOnceAndCompletedSliceChoosesTheNextTheme()
     {
@@ -23,7 +23,7 @@ public class DailyRewardTests
                 + "click UICanvas/MenuPanelDialog/Content/OtherTabs/RetentionTab;wait 2;click UICanvas/MenuPanelDialog/Content/OtherTabs/RetentionTab;wait 2;"
                 + "click MainButton;click UICanvas/MenuPanelDialog/Content/MainTab;wait 2;touch 540 960;wait 8;screen;click CollectButton;wait 8;"
                 + "click UICanvas/ThemeSelectionDialog/Content/Wellness/ThemeSelectModule;wait 1;"
-                + "click UICanvas/ThemeSelectionDialog/Content/Nature/ThemeSelectModule;wait 8;screen", server.Url, first.SaveFolder);
+                + "click UICanvas/ThemeSelectionDialog/Content/Nature/ThemeSelectModule;wait 8;screen;touch 540 960;wait 5;touch 540 960;wait 3;screen", server.Url, first.SaveFolder);
             string[] screens = run.Screen.Split("=== screen");
             Assert.Contains("\"DAY 1\"  UICanvas/MenuPanelDialog/Content/ModulePanel/MP_RetentionModule/Scroll/Content/RET_TodayRewardModule", screens[1]);
             Assert.Single(Regex.Matches(run.Log, "Inventory\\]: Gem \\+2"));
@@ -33,6 +33,7 @@ public class DailyRewardTests
             Assert.Contains("\"You earned / a Bomb Booster\"", screens[2]);
             Assert.Contains("[Inventory]: PGBomb +1 = 1", run.Log);
             Assert.Contains("\"Quotes from the quiet wisdom of the natural world.\"", screens[3]);
+            Assert.Contains("\"LEVEL4\"  UICanvas/PreGameDialog/Main/Panel/Top/LevelTitle", screens[4]);
             string profile = http.GetStringAsync(server.Url + "api/v1/profile/").Result;
             Assert.Contains("\"0:1\":2", profile);
             Assert.Contains("\"10304\":1", profile);

@@ -24,6 +24,7 @@ public class SelectEnvelopeAction : BaseAction
         dialog.HideGifts();
         dialog.ShowSelected();
         Game.Instance.Progress.SelectATheme(mData.Pie, mData.Slice, Game.Instance.CurrentMapManager.ProgressSequence.NewSelectedTheme, true);
+        Game.Instance.CurrentMapManager.SetThemeOnLevels(Game.Instance.Progress.GetLevelsInProgressPack(mData.Pie, mData.Slice), Game.Instance.CurrentMapManager.ProgressSequence.NewSelectedTheme);
         Game.Instance.CurrentMapManager.CompleteProgressMarker(mData.Pie, mData.Slice, Game.Instance.CurrentMapManager.ProgressSequence.NewSelectedTheme);
  
         Game.Instance.CurrentMapManager.Intro();

@@ -274,6 +274,7 @@ public class MapManager : MonoBehaviour {
 		}
 
 		marker.Initialize(data, order, percent);
+		marker.IsCurrent = data.Id == Game.Instance.Progress.CurrentActiveLevel;
 		marker.SetTheme(Game.Instance.Progress.GetSliceTheme(data.Pie, data.Slice));
 		marker.DrawOrder = Mathf.RoundToInt(500f + (35f - position.z) * 4f);
 
