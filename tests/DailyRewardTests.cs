@@ -29,6 +29,7 @@ public class DailyRewardTests
             Assert.Single(Regex.Matches(run.Log, "Inventory\\]: Gem \\+2"));
             Assert.DoesNotContain("Could not find spine prefab", run.Log);
             Assert.Contains("retcal_open_tiny", run.Log);
+            Assert.DoesNotContain("Couldn't find AudioCue", run.Log);
             Assert.Contains("no object MainButton", run.Screen);
             Assert.Contains("\"You earned / a Bomb Booster\"", screens[2]);
             Assert.Contains("[Inventory]: PGBomb +1 = 1", run.Log);

@@ -51,6 +51,7 @@ public class PowerUpTests
                 Assert.Equal(Tile(screens[2], 847), Tile(screens[3], 1000));
                 Assert.Equal(Tile(screens[2], 1000), Tile(screens[3], 847));
                 Assert.Contains("Insuficient PowerBreak Power Ups", run.Log);
+                Assert.DoesNotContain("Couldn't find AudioCue", run.Log);
                 Assert.Contains("UICanvas/PowerUpStoreDialog/Content/Title", screens[4]);
                 Assert.Contains("PowerUpsUnlocks", File.ReadAllText(Path.Combine(first.SaveFolder, "pd", "GameSave", "Save01.rbd"), Encoding.Latin1));
                 string profile = http.PostAsync("api/v1/login/", Form(login)).Result.Content.ReadAsStringAsync().Result;
