@@ -104,11 +104,6 @@ public class InputManager : MonoBehaviour
 			}
 		}
 
-		if (mInputSelected)
-		{
-			return;
-		}
-
 		if (down && !mTouching)
 		{
 			mTouching = true;
@@ -117,7 +112,8 @@ public class InputManager : MonoBehaviour
 			mLastPos = pos;
 			Drag = Vector2.zero;
 			LastTouch = pos;
-			mOnUI = PointerInput.RaycastUI(pos) != null;
+			// a selected input (an editor dialog) takes every touch as one on the UI: its drag still moves a number scroll
+			mOnUI = mInputSelected || PointerInput.RaycastUI(pos) != null;
 			if (!mOnUI)
 			{
 				Signal.Send<Vector2>(SigType.TouchDown, pos);

@@ -10,6 +10,18 @@ public class ConsumerOptionsController : DialogController
         set { mCount = value < 1 ? 1 : value; UIBindings.Instance.Refresh("Count"); }
     }
 
+    public override void Enter()
+    {
+        base.Enter();
+        Entered();
+    }
+
+    public override void Exit(bool terminate = false)
+    {
+        base.Exit(terminate);
+        Exited();
+    }
+
     public void SetTile(ObstacleTile tile)
     {
         mTile = tile;

@@ -20,6 +20,18 @@ public class DispenserOptionsController : DialogController
         set { mInterval = value < 0 ? 0 : value; UIBindings.Instance.Refresh("Interval"); }
     }
 
+    public override void Enter()
+    {
+        base.Enter();
+        Entered();
+    }
+
+    public override void Exit(bool terminate = false)
+    {
+        base.Exit(terminate);
+        Exited();
+    }
+
     public void SetTile(ObstacleTile tile, SpawnData data)
     {
         mTile = (DispenserObstacle)tile;
