@@ -7,7 +7,7 @@ public class SolveTests
     // A player with levels 1-9 won plays level 10 (two moves, a fixed board): two matching swaps run the moves out; +5 moves
     // bought for gems show on the HUD at once, five more swaps run them out again and the offer opens the Solve button. A
     // right letter fills every place it occurs, a wrong one ('Z') shows the first-fail dialog, Continue resumes, the last
-    // letter wins the level.
+    // letter wins the level. Next slides the map to level 11 and opens its pre-game; closed, a tap on the 11 there opens it again.
     [Fact]
     public void OutOfMovesThenWrongLetterShowsFailDialogAndLastLetterWins()
     {
@@ -31,7 +31,8 @@ public class SolveTests
                     + "drag 79 1335 232 1335;wait 4;drag 232 1335 232 1182;wait 4;drag 386 1335 539 1335;wait 4;drag 539 1335 693 1335;wait 4;"
                     + "drag 847 721 1000 721;wait 5;touch 540 1680;wait 2;"
                     + hud + "EButtonModule/Button;wait 1;screen;" + hud + "ZButtonModule/Button;wait 2;screen;"
-                    + "click UICanvas/FirstSolveFailDialog/Content/Panel/ContinueButton;wait 1;" + letters + "wait 3;screen", server.Url, first.SaveFolder);
+                    + "click UICanvas/FirstSolveFailDialog/Content/Panel/ContinueButton;wait 1;" + letters + "wait 3;screen;wait 5;"
+                    + "click UICanvas/LevelCompleteDialog/Content/Buttons/Next;wait 8;click UICanvas/PreGameDialog/Main/Panel/Close;wait 3;touch 540 960;wait 4;screen", server.Url, first.SaveFolder);
 
                 string[] screens = run.Screen.Split("=== screen");
                 // chapter 2's level environment comes only in an asset bundle, downloaded from the server as the level starts
@@ -42,6 +43,7 @@ public class SolveTests
                 Assert.Contains("\"NO LETTER 'Z'\"  UICanvas/FirstSolveFailDialog/Content/Panel/Title", screens[4]);
                 Assert.Contains("*** The Game is Won! ***", run.Log);
                 Assert.Contains("Game Won!!!", run.Log);
+                Assert.Contains("\"LEVEL11\"  UICanvas/PreGameDialog/Main/Panel/Top/LevelTitle", screens[6]);
             }
         }
         finally

@@ -132,11 +132,14 @@ public class SequenceManager
     /// After the level complete dialog: collect the quote card (while the map loads) and go back to the map
     /// (and on to the next level when advancing). The collect keeps the map HUD that the transition shows:
     /// removing it while the transition waits for it to show would stall the sequence, and ResumeMapAction
-    /// shows it anyway.
+    /// shows it anyway. Advancing, the map resumes and slides on only once the quote reveal's camera push
+    /// (MapManager.AnimateCameraPush, 2.5 s) has landed, as the reveal's own end waits for it: a slide under
+    /// the push ends off the rail, and taps then miss the markers.
     /// </summary>
     public void ContinueLevelComplete(bool autoAdvance)
     {
         int area = Game.Instance.CurrentArea;
+        float afterPush = autoAdvance ? 2.5f : 0f;
         ActionGroup group = mLevelActions.CreateGroup("LevelCompleteContinueSequence");
         Add(group, new CollectQuoteCardAction(false));
         Add(group, new TransitionOutToMapAction(autoAdvance));
@@ -146,11 +149,11 @@ public class SequenceManager
         }
         if (StoreManager.Instance.IsChapterOfferUnlocked(area) && !Game.Instance.Progress.Chapters[area].SeenSpecialOffer)
         {
-            Add(group, autoAdvance ? (BaseAction)new SpecialOfferAfterAdvanceAction() : new ShowSpecialOfferAction());
+            Add(group, autoAdvance ? (BaseAction)new SpecialOfferAfterAdvanceAction() : new ShowSpecialOfferAction(), afterPush);
         }
         else
         {
-            Add(group, new ResumeMapAction());
+            Add(group, new ResumeMapAction(), afterPush);
             if (autoAdvance)
             {
                 Add(group, new AutoPlayNextLevelAction());
@@ -196,8 +199,10 @@ public class SequenceManager
     }
     #endregion
 
-    void Add(ActionGroup group, BaseAction action)
+    void Add(ActionGroup group, BaseAction action, float delay = 0f)
     {
-        group.AddActionSetToBack(action.GetType().Name).AddAction(action);
+        ActionSet set = group.AddActionSetToBack(action.GetType().Name);
+        set.Delay = delay;
+        set.AddAction(action);
     }
 }
