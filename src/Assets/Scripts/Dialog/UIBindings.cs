@@ -73,6 +73,19 @@ public class UIBindings
 		}
 	}
 
+	/// <summary>
+	/// Writes a value edited in a view (an editor drop-down or text field) back to the property of that name on its dialog.
+	/// </summary>
+	public void Store(Component view, string propertyName, object value)
+	{
+		DialogController owner = view.GetComponentInParent<DialogController>();
+		PropertyInfo prop = owner != null ? owner.GetType().GetProperty(propertyName) : null;
+		if (prop != null && prop.CanWrite)
+		{
+			prop.SetValue(owner, value, null);
+		}
+	}
+
 	private void RefreshUnder(Transform root, string propertyName)
 	{
 		if (root == null)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -57,12 +56,6 @@ public class DropDownListController : MonoBehaviour
     {
         mActiveDropDown.SetActive(false);
         Label.text = value;
-
-        DialogController owner = GetComponentInParent<DialogController>();
-        PropertyInfo prop = owner != null ? owner.GetType().GetProperty(Property) : null;
-        if (prop != null && prop.CanWrite)
-        {
-            prop.SetValue(owner, value, null);
-        }
+        UIBindings.Instance.Store(this, Property, value);
     }
 }

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -32,11 +31,6 @@ public class InputFieldController : MonoBehaviour
 
     private void Store(string value)
     {
-        DialogController owner = GetComponentInParent<DialogController>();
-        PropertyInfo prop = owner != null ? owner.GetType().GetProperty(Property) : null;
-        if (prop != null && prop.CanWrite)
-        {
-            prop.SetValue(owner, value, null);
-        }
+        UIBindings.Instance.Store(this, Property, value);
     }
 }
