@@ -719,6 +719,7 @@ public class ChallengeManager
                 {
                     tier = ti;
                     level = le;
+                    lastState = EventObject.State.LOCKED;
                 }
             }
         }
