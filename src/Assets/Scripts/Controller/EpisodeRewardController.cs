@@ -306,7 +306,7 @@ public class EpisodeRewardController : DialogController
             RectTransform popupRect = mRCRUIs[i].gameObject.GetComponent<RectTransform>();
             Vector3 destVec = mRCRUIs[i].FinalDestination;
 
-            TweenSequence seq1 = mOpenComp.AddSequence(mRCRUIs[i].gameObject, onComplete, startDelay);
+            TweenSequence seq1 = mOpenComp.AddSequence(mRCRUIs[i].gameObject, i == 0 ? onComplete : null, startDelay);
             seq1.AddClip(Tween.ScaleTo(Vector3.one * 1.7f, 0.6f, EaseType.EaseOutQuad, 0.0f));
             seq1.AddClip(Tween.ScaleTo(Vector3.one * 1.2f, 0.4f, EaseType.EaseInQuad, 0.0f));
 

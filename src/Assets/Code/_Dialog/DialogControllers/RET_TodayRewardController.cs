@@ -283,7 +283,7 @@ public class RET_TodayRewardController : DialogController
 			Vector3 fin = mRCRUIs [i].FinalDestination;
 
 			//scale to 2.f then back
-			TweenSequence ts1 = mOpenComp.AddSequence (mRCRUIs [i].gameObject, onComplete, rewardDelay);
+			TweenSequence ts1 = mOpenComp.AddSequence (mRCRUIs [i].gameObject, i == 0 ? onComplete : null, rewardDelay);
 			ts1.AddClip (Tween.ScaleTo (Vector3.one * 2.0f, 0.6f, EaseType.EaseOutQuad)); //scale up quad
 			ts1.AddClip (Tween.ScaleTo (Vector3.one * (1.5f), 0.4f, EaseType.EaseInQuad)); //scale down quad
 
