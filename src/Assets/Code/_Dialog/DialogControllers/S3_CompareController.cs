@@ -33,9 +33,9 @@ public class S3_CompareController : DialogModule
         int lineCount = 0;
         float maxWidth = 0;
 
-        for (int i = 0; i < input.Length; ++i)
+        for (int i = 0; i <= input.Length; ++i)
         {
-            if (input[i] == '\n')
+            if (i == input.Length ? builder.Length > 0 : input[i] == '\n')
             {
                 var textLine = MakeTextLine(textSize, lineHeight, lineCount);
 
@@ -53,7 +53,7 @@ public class S3_CompareController : DialogModule
                 mLines.Add(textLine);
                 builder.Remove(0, builder.Length);
             }
-            else
+            else if (i < input.Length)
             {
                 builder.Append(input[i]);
             }
@@ -97,7 +97,7 @@ public class S3_CompareController : DialogModule
                         return false;
                     }
                 }
-                return true;
+                return i + line.Length == toCheck.Length || toCheck[i + line.Length] == '\n';
             }
             else
             {
