@@ -123,7 +123,7 @@ public class TweenClip
 
     public void LateUpdate()
     {
-        if (mType == TweenClipType.LateUpdate)
+        if (mType == TweenClipType.LateUpdate && Initialized)
         {
             EvaluateUpdate();
         }
@@ -196,6 +196,9 @@ public class TweenClip
                     ActivateForScale();
                     break;
                 case TweenClipType.Update:
+                    ActivateForUpdate();
+                    break;
+                case TweenClipType.LateUpdate:
                     ActivateForUpdate();
                     break;
             }
