@@ -65,6 +65,7 @@ public class TweenComp
 
     public void Stop()
     {
+        bool hadSequences = mSequences.Count > 0;
         for(int i = 0; i < mSequences.Count; ++i)
         {
             if(!mSequences[i].IsComplete)
@@ -72,7 +73,10 @@ public class TweenComp
                 mSequences[i].ForceKill();
             }
         }
-        SequenceComplete();
+        if (!hadSequences || mSequences.Count > 0)
+        {
+            SequenceComplete();
+        }
     }
 
     public void Kill()
