@@ -118,7 +118,7 @@ public class TweenClipShake : TweenClip
             
         }
 
-        mThisStepRot = UnityEngine.Random.Range(0.0f, RotationMagnitude);
+        mThisStepRot = mOrigin.z + UnityEngine.Random.Range(-RotationMagnitude, RotationMagnitude);
 
         if(Math.Abs(mThisStepRot - mLastStepRot) < RotationMagnitude * 0.25f)
         {
@@ -141,7 +141,7 @@ public class TweenClipShake : TweenClip
             CurrentOffset = Easing.EaseVector(mFunction, mLastStepPos, Vector3.zero, factor);
             Sequence.Object.transform.localPosition = mStartPos + InitialOffset + CurrentOffset;
             float z2 = mFunction(mLastStepRot, mOrigin.z, factor);
-            Sequence.Object.transform.localEulerAngles = new Vector3(0.0f, 0.0f, z2);
+            Sequence.Object.transform.localEulerAngles = new Vector3(mOrigin.x, mOrigin.y, z2);
         }
         else
         {
@@ -149,7 +149,7 @@ public class TweenClipShake : TweenClip
             CurrentOffset = Easing.EaseVector(mFunction, mLastStepPos, mThisStepPos, factor);
             Sequence.Object.transform.localPosition = mStartPos + InitialOffset + CurrentOffset;
             float z = mFunction(mLastStepRot, mThisStepRot, factor);
-            Sequence.Object.transform.localEulerAngles = new Vector3(0.0f, 0.0f, z);
+            Sequence.Object.transform.localEulerAngles = new Vector3(mOrigin.x, mOrigin.y, z);
         }
     }
 }
