@@ -346,9 +346,7 @@ namespace Analytics {
                 return;
             }
 
-            Task.Run(() => {
-                ParseJson(File.ReadAllText(_directory + "/" + FILE_NAME));
-            });
+            ParseJson(File.ReadAllText(_directory + "/" + FILE_NAME));
         }
 
         // save current tracking to file
@@ -356,9 +354,7 @@ namespace Analytics {
             if (!Directory.Exists(_directory)) {
                 Directory.CreateDirectory(_directory);
             }
-            Task.Run(() => {
-                File.WriteAllText(_directory + "/" + FILE_NAME, ToJson());
-            });
+            File.WriteAllText(_directory + "/" + FILE_NAME, ToJson());
         }
     }
 }
