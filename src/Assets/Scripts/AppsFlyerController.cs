@@ -50,7 +50,7 @@ namespace AppsFlyerContol{
 
             Dictionary<string, string> values = new Dictionary<string, string>();
             values.Add("af_currency", currency);
-            values.Add("af_revenue", price.ToString());
+            values.Add("af_revenue", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
             values.Add("af_quantity", quantity.ToString());
             values.Add("af_content_type", contentType);
             values.Add("af_content_id", contentId);
