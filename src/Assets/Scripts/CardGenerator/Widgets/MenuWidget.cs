@@ -31,7 +31,7 @@ public class MenuWidget : BaseWidget
     public void RefreshQuotes(string[] quotes)
     {
         _quotes = quotes;
-        SetupDropdown(_quotes, _dropdownQuote, null);
+        SetupQuoteDropdown(_quotes, _dropdownQuote, null);
         OnDropDownValueChangeQuote(0);
     }
 
