@@ -44,7 +44,7 @@ public class OptionWidget : BaseWidget
         RenderTexture.active = rt;
 
         Texture2D screenShot = new Texture2D(Screen.width * 2, Screen.width * 2, TextureFormat.RGB24, false);
-        screenShot.ReadPixels(new Rect(0f, (Screen.height - Screen.width) * 2, Screen.width * 2, Screen.height * 2), 0, 0);
+        screenShot.ReadPixels(new Rect(0f, (Screen.height - Screen.width) * 2, Screen.width * 2, Screen.width * 2), 0, 0);
         screenShot.Apply();
         
         // cleanup temp textures
