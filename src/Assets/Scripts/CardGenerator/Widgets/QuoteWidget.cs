@@ -125,6 +125,7 @@ public class QuoteWidget : BaseWidget
     public void SetValues(TextDetails quote, TextDetails author)
     {
         _quoteObject.Quote.text = quote.Text;
+        _quoteDetails.Text = quote.Text;
         _scalerQuoteButton.SetValue(quote.Size);
         _moverQuoteButton.SetValue(quote.AnchoredPosition);
         _colorTintAlphaQuote.SetColor(quote.Color);
@@ -132,6 +133,7 @@ public class QuoteWidget : BaseWidget
         SetAnchor(quote.Anchor, onDropdownQuoteAlignmentValueChange);
 
         _quoteObject.Author.text = author.Text;
+        _authorDetails.Text = author.Text;
         _scalerAuthorButton.SetValue(author.Size);
         _moverAuthorButton.SetValue(author.AnchoredPosition);
         _colorTintAlphaAuthor.SetColor(author.Color);
