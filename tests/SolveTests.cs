@@ -31,7 +31,7 @@ public class SolveTests
                     + "drag 79 1335 232 1335;wait 4;drag 232 1335 232 1182;wait 4;drag 386 1335 539 1335;wait 4;drag 539 1335 693 1335;wait 4;"
                     + "drag 847 721 1000 721;wait 5;touch 540 1680;wait 2;"
                     + hud + "EButtonModule/Button;wait 1;screen;" + hud + "ZButtonModule/Button;wait 2;screen;"
-                    + "click UICanvas/FirstSolveFailDialog/Content/Panel/ContinueButton;wait 1;" + letters + "wait 3;screen;wait 5;"
+                    + "touch 540 589;wait 1;" + letters + "wait 3;screen;wait 5;"
                     + "click UICanvas/LevelCompleteDialog/Content/Buttons/Next;wait 8;click UICanvas/PreGameDialog/Main/Panel/Close;wait 3;touch 540 960;wait 4;screen", server.Url, first.SaveFolder);
 
                 string[] screens = run.Screen.Split("=== screen");

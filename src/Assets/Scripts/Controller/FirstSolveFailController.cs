@@ -40,7 +40,7 @@ public class FirstSolveFailController : DialogController
         base.Enter();
         Game.Instance.CurrentLevel.Lock();
 
-        SlideUp(Content, Screen.height, 0.75f, Entered, 0.2f, EaseType.EaseOutQuint);
+        SlideUp(Content, 1100, 0.75f, Entered, 0.2f, EaseType.EaseOutQuint);
         Fade(Darken, 0.0f, 0.75f, 0.3f, null, 0.0f, EaseType.EaseOutSine);
 
         Signal.AddListener(SigType.BackButton, HandleBackButton);
