@@ -116,7 +116,7 @@ public class FacebookFriend
           if ( ImageURLs[keys[i]] != i_other.ImageURLs[keys[i]] )
           {
             ImageURLs[keys[i]] = i_other.ImageURLs[keys[i]];
-            ProfileImagesBytes[keys[i].ToString()] = null;
+            ProfileImagesBytes.Remove( keys[i].ToString() );
           }
         }
       }
