@@ -140,6 +140,10 @@ public class FireFlyObstacle : ObstacleTile
     {
         if (!mArmed)
         {
+            if(end != null)
+            {
+                end();
+            }
             return;
         }
         
