@@ -786,7 +786,7 @@ public class Grid
                 continue;
             }
             bool letterType = GetGameTileAt(i).Letter != LetterType.None;
-            bool hasLetterBool = (letterType && hasLetter || (!hasLetter && !hasLetter));
+            bool hasLetterBool = (letterType && hasLetter || (!hasLetter && !letterType));
 
             if(!hasLetterBool)
             {
@@ -1708,7 +1708,7 @@ public class Grid
     }
     public bool IsDeepIntrusive(int index)
     {
-        if(GetObstacleTileAt(index) != null && GetObstacleTileAt(index).Type == global::BoardTileType.Slick)
+        if(GetObstacleTileAt(index) != null && GetObstacleTileAt(index).DeepIntrusive)
             return true;
 
         return false;
