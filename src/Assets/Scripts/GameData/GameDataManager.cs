@@ -99,7 +99,7 @@ namespace GameData {
       }
 
       Debug.LogError("[GameDataManager]: Unable to load " + chapter + " from all sources -- return default");
-      return GetChapter("Chapter1");
+      return chapter == "Chapter1" ? null : GetChapter("Chapter1");
     }
 
     public string ChapterFromLevel(int level) {
@@ -158,8 +158,8 @@ namespace GameData {
           Json = Reader.ReadToEnd();
           errorJson = Json;
         }
-        File.WriteAllText(_chapterDataDirectory + file, Json);
         ParseJsonChapterData(Json);
+        File.WriteAllText(_chapterDataDirectory + file, Json);
 
         return true;
       } catch (Exception e) {
