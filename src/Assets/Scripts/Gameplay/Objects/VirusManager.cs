@@ -94,6 +94,9 @@ public class VirusManager
 		if(InfectIndexInGroup(true)){
 			mRage--;
 		}
+		else{
+			mRage = 0;
+		}
 
 
 		if(Enraged){
