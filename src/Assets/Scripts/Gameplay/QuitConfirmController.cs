@@ -165,7 +165,10 @@ public class QuitConfirmController : DialogController
             var episode = Game.Instance.CurrentLevel.Source == LevelSource.Episode;
             LifeManager.Instance.SetDoom(episode);
             
-            Inventory.Add(RCRID.Life, 1);
+            if (Game.Instance.CurrentLevel.Source != LevelSource.Event)
+            {
+                Inventory.Add(RCRID.Life, 1);
+            }
         }
 
         DialogManager.Instance.Show("GameHUD", null);
