@@ -81,9 +81,9 @@ public static class AffectedIndexGetters
     List<int> affected = new List<int>();
     List<int> cols = new List<int>();
 
-    affected = (Globals.Board.Grid.GetIndicesAtRows(col, source, true));
+    affected = (Globals.Board.Grid.GetIndicesAtRows(row, source, true));
 
-    cols = Globals.Board.Grid.GetIndicesAtCol(row, source, true);
+    cols = Globals.Board.Grid.GetIndicesAtCol(col, source, true);
 
     for (int i = 0, max = cols.Count; i < max; i++)
     {
@@ -104,9 +104,9 @@ public static class AffectedIndexGetters
     List<int> affected = new List<int>();
     List<int> cols = new List<int>();
 
-    affected = (Globals.Board.Grid.GetIndicesAtRow(col, source, true));
+    affected = (Globals.Board.Grid.GetIndicesAtRow(row, source, true));
 
-    cols = Globals.Board.Grid.GetIndicesAtCols(row, source, true);
+    cols = Globals.Board.Grid.GetIndicesAtCols(col, source, true);
 
     for (int i = 0, max = cols.Count; i < max; i++)
     {
