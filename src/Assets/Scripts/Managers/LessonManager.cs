@@ -121,6 +121,8 @@ public class LessonManager
 
 		saveRecord.GetSaveLoadField(token).Boolean = true;
 
+		mSeenLesson.Add(type);
+
 		SaveLoadManager.Instance.RequestSave();
 
 		// store the GO as the current lesson 
