@@ -501,6 +501,10 @@ public class SaveLoadManager
             catch ( Exception ex )
             {
                 Debug.LogWarning( "Warning: Error saveing " + saveName + " exception: " + ex.ToString() );
+                Wait.For( 0.0f, delegate ()
+                {
+                    mSaveInProgress = false;
+                }, true );
             }
         } )
         );
@@ -997,10 +1001,17 @@ public class SaveLoadManager
         {
             mId.Save( writer );
 
-            int numFields = mFields.Count;
+            int numFields = 0;
+            for ( int i = 0; i < mFields.Count; ++i )
+            {
+                if ( mFields[ i ].BeginStreamRead() != null )
+                {
+                    ++numFields;
+                }
+            }
 
             writer.Write( numFields );
-            for ( int i = 0; i < numFields; ++i )
+            for ( int i = 0; i < mFields.Count; ++i )
             {
                 mFields[ i ].Save( writer );
             }
