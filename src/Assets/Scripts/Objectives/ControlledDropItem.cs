@@ -130,6 +130,9 @@ public class ControlledDropItem
 
         for( int i = 0; i < newDropCount; ++i )
         {
+            if( this.TotalCount >= this.Data.Max )
+                break;
+
             if( !this.DropNewItem() )
                 continue;
 
