@@ -178,7 +178,7 @@ public class AssetBundleManager
     /// </summary>
     public void PreloadAssetBundle(string bundleName, Action onSuccess, Action onFail)
     {
-        if (mLoaded.ContainsKey(bundleName) || (IsLocalCurrent(bundleName) && LoadBundle(bundleName) != null))
+        if (IsLocalCurrent(bundleName) && (mLoaded.ContainsKey(bundleName) || LoadBundle(bundleName) != null))
         {
             if (onSuccess != null) { onSuccess(); }
             return;
@@ -253,7 +253,7 @@ public class AssetBundleManager
         string[] bundles = ChapterOfferBundles(chapter);
         for (int i = 0; i < bundles.Length; i++)
         {
-            if (!mLoaded.ContainsKey(bundles[i]))
+            if (!IsLocalCurrent(bundles[i]) || !mLoaded.ContainsKey(bundles[i]))
             {
                 return false;
             }
