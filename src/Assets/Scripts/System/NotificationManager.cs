@@ -175,6 +175,7 @@ public class NotificationManager
     private void LinkFirebaseActions()
     {
         FirebaseManager.MessageReceivedCallback(OnMessageReceived);
+        FirebaseMessaging.TokenReceived += OnTokenReceived;
 
         Logger.Log("[NotificationManager]: Firebase actions linked", Logger.Level.FLOW, LogTag.Notifications);
     }
