@@ -325,7 +325,7 @@ public static class VFXUtil
 			for(int i = 1; i < (int)numSegs; i++)
 			{
 				float f = invNumSegs * i;
-				points[i] = start + (dirVector * (dirMag * f)) + Mathf.Sin( f) * radius * perpVector;
+				points[i] = start + (dirVector * (dirMag * f)) + Mathf.Sin(Mathf.PI * f) * radius * perpVector;
 			}
 			
 		}
