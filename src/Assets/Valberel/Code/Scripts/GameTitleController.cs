@@ -80,7 +80,7 @@ public class GameTitleController : BaseTitleController
         Color h = new Color(1,1,1, f);
         for (int i = 0; i < mLetters.Count; ++i )
         {
-            mLetterSprites[i].color = h;
+            mLetters[i].GetComponent<SpriteRenderer>().color = h;
         }
     }
 
