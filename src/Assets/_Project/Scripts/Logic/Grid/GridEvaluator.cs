@@ -1054,7 +1054,9 @@ public static class GridEvaluator
         {
             if (origBoostType == BoostType.Horz || origBoostType == BoostType.Vert)
             {
+                int movesBefore = mPossibleMoves.Count;
                 EvaluateColorCrossClear(index);
+                foundMatch = mPossibleMoves.Count > movesBefore;
             }
         }
         #endregion
