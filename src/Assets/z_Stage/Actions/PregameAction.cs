@@ -39,6 +39,12 @@ public class PregameAction : BaseAction
                 mCurrentPower.OnComplete(StartNextPGPowerUp);
                 mCurrentPower.Activate();
             }
+            else
+            {
+                mCurrentIndex++;
+                StartNextPGPowerUp();
+                return;
+            }
             mCurrentIndex++;
         }
         else
