@@ -387,7 +387,10 @@ public class MenuPanelController : DialogController
 		if (!mLockInputs)
 		{
 			SlideToHide();
-			Game.Instance.CurrentMapManager.ModalUnlock();
+			if (Game.Instance.CurrentMapManager != null)
+			{
+				Game.Instance.CurrentMapManager.ModalUnlock();
+			}
 		}
 	}
 }
