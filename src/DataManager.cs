@@ -1647,6 +1647,7 @@ public class DataManager
 		}
 
 		FileLockData fileLock = GetFileLockData();
+		if ( fileLock == null || !fileLock.Locks.ContainsKey( type.ToString() ) ) { return string.Empty; }
 		return fileLock.Locks[type.ToString()];
 	}
 
