@@ -10,6 +10,7 @@ public class ActionGroup
     bool Active = false;
     ActionManager mManager;
     public bool mSetOnDeck = false;
+    bool mForceEnding = false;
 
     public ActionGroup(string n, ActionManager man)
 	{
@@ -114,10 +115,12 @@ public class ActionGroup
             return;
         }
 
+        mForceEnding = true;
             for (int i = mCurrentSet; i < mActionSets.Count; i++)
         {
             mActionSets[i].Kill();
         }
+        mForceEnding = false;
     }
 
     public void RemoveActionSet(ActionSet set)
@@ -129,6 +132,10 @@ public class ActionGroup
         mCurrentSet++;
         if (mActionSets.Count > mCurrentSet)
         {
+            if (mForceEnding)
+            {
+                return;
+            }
             if (mManager.Running)
             {
                 PlayActionSet(mActionSets[mCurrentSet]);
@@ -299,9 +306,10 @@ public class ActionManager : MonoBehaviour
     public void ResumeSequencer()
     {
         Running = true;
-        for (int i = 0; i < mActiveGroups.Count; i++)
+        List<ActionGroup> groups = new List<ActionGroup>(mActiveGroups);
+        for (int i = 0; i < groups.Count; i++)
         {
-            mActiveGroups[i].ResumePlay();
+            groups[i].ResumePlay();
         }
     }
 
@@ -358,9 +366,10 @@ public class ActionManager : MonoBehaviour
 
     public void ForceEndAllActions()
     {
-        for (int i = 0; i < mActiveGroups.Count; i++)
+        List<ActionGroup> groups = new List<ActionGroup>(mActiveGroups);
+        for (int i = 0; i < groups.Count; i++)
         {
-            mActiveGroups[i].EndActionsInGroup();
+            groups[i].EndActionsInGroup();
         }
         mActiveGroups.Clear(); 
         mBaseActions.Clear();
