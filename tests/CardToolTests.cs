@@ -17,10 +17,12 @@ public class CardToolTests
         Directory.CreateDirectory(Path.Combine(pd, "S3", "dev"));
         Directory.CreateDirectory(Path.Combine(pd, "S3", "prod"));
         File.WriteAllText(Path.Combine(pd, "GameData", "AmazonLoginData.txt"), "{\"Version\":1,\"AccessKey\":\"k\",\"SecretKey\":\"s\",\"DevBucket\":\"dev\",\"ProdBucket\":\"prod\"}");
+        Directory.CreateDirectory(Path.Combine(pd, "CardGenerator", "Images", "Nature"));
+        File.WriteAllText(Path.Combine(pd, "CardGenerator", "Images", "Nature", "leaf.png"), "");
 
         PlayerRun run = PlayerRun.Play("wait 1;type Menu/Quote 3;click Options/PushToProduction;screen;type Menu/Language Spanish;"
             + "click Options/Save;click Options/PushToProduction;wait 1;click Menu/Cards;click Selection/SelectionButton(Clone);wait 1;screen;"
-            + "type Menu/Quote 2;click Options/Save;type Menu/Quote 3;click Options/Save", null, folder, "CardGenerator");
+            + "type Menu/Quote 2;click Menu/AddImage;click Options/Save;type Menu/Quote 3;click Options/Save", null, folder, "CardGenerator");
 
         Assert.Contains("Card not pushed: save the card first", run.Screen);
         string card = Path.Combine(pd, "S3", "prod", "Quotes", "2018", "3");
@@ -32,6 +34,8 @@ public class CardToolTests
         string saved = File.ReadAllText(Path.Combine(pd, "CardGenerator", "Cards", "3", "Spanish.json"));
         Assert.True(saved.Contains("\"Spanish\":\"Benjamin Franklin\"") && !saved.Contains("Virgil") && saved.Split("background.png").Length == 2, saved);
         Assert.Contains("\"Spanish\":\"Virgil\"", File.ReadAllText(Path.Combine(pd, "CardGenerator", "Cards", "2", "Spanish.json")));
+        // Its image layer, a picture in a theme's folder of the images, is saved beside it.
+        Assert.True(File.Exists(Path.Combine(pd, "CardGenerator", "Cards", "2", "leaf.png")));
     }
 
     // The uploader scene with its default Test and Staging on, the buckets holding the data host's files as README says: a

@@ -243,9 +243,9 @@ public partial class CardGeneratorManager
         for (int i = 0; i < _widgets.Count; ++i)
         {
             ImageWidget image = _widgets[i] as ImageWidget;
-            if (image != null && File.Exists(ImagesPath + image.Details.ImageName))
+            if (image != null && File.Exists(image.FindFolderOfImage(image.Details.ImageName) + image.Details.ImageName))
             {
-                File.Copy(ImagesPath + image.Details.ImageName, _currentCardPath + image.Details.ImageName, true);
+                File.Copy(image.FindFolderOfImage(image.Details.ImageName) + image.Details.ImageName, _currentCardPath + image.Details.ImageName, true);
                 files.Add(image.Details.ImageName);
             }
         }

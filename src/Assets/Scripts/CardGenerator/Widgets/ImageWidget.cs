@@ -109,7 +109,7 @@ public class ImageWidget : BaseWidget
         StartCoroutine(GetTexture(_imageObject.MainImage, imageName, FindFolderOfImage(imageName)));
     }
 
-    string FindFolderOfImage(string image)
+    public string FindFolderOfImage(string image)
     {
         string basePath = _imagesPath;
         if(!System.IO.File.Exists(basePath + image) )
