@@ -1557,9 +1557,9 @@ public class Game
 			int levelIndexFromUnorderedList = GetLevelIndexFromUnorderedList(id);
 			TransitionToLevel(levelIndexFromUnorderedList, false);
 		}
-		else if (ChapterList[CurrentArea].Markers.Count > levelIndexFromCurrentArea + 1)
+		else if (GetNextLevelIndexFromCurrentArea(LastLevel) > levelIndexFromCurrentArea)
 		{
-			long id2 = ChapterList[CurrentArea].Markers[levelIndexFromCurrentArea + 1].Id;
+			long id2 = ChapterList[CurrentArea].Markers[GetNextLevelIndexFromCurrentArea(LastLevel)].Id;
 			int levelIndexFromUnorderedList2 = GetLevelIndexFromUnorderedList(id2);
 			TransitionToLevel(levelIndexFromUnorderedList2, false);
 		}
