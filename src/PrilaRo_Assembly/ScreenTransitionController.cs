@@ -114,6 +114,7 @@ public class ScreenTransitionController : DialogController
 		{
 			Logger.Log("ScreenTrans warning: Something is null when trying to EXIT", 2, LogTag.Dialogs);
 			Exited();
+			return;
 		}
 
 		base.Exit(terminate);
