@@ -568,6 +568,8 @@ public class MapManager : MonoBehaviour {
 		mLevels.RemoveAt(index);
 
 		IntroMarker intro = PlaceIntroMarker(data, position, percent);
+		mLevels.Remove(intro);
+		mLevels.Insert(index, intro);
 		intro.Show(0.5f, 0f, () => ShowPlayer(true));
 		mLastCompletedSliceMarker = intro;
 		mFocusMarker = intro;
@@ -595,7 +597,9 @@ public class MapManager : MonoBehaviour {
 		Destroy(mLevels[index].gameObject);
 		mLevels.RemoveAt(index);
 
-		PlaceProgressMarker(index, data, position, percent);
+		ProgressMarker progress = PlaceProgressMarker(index, data, position, percent);
+		mLevels.Remove(progress);
+		mLevels.Insert(index, progress);
 	}
 
 	public int GetNextProgressMarker(int startIndex)
@@ -1034,7 +1038,10 @@ public class MapManager : MonoBehaviour {
 			SnapSequence.ForceKill();
 		}
 		SnapSequence = null;
-		Rest();
+		if (mState.CurrentState != "Intro")
+		{
+			Rest();
+		}
 		Signal.Send<long>(SigType.MapSettleOnMarker, mFocusMarker == null ? 0L : mFocusMarker.Id);
 	}
 
