@@ -35,6 +35,12 @@ public static class AnimationExtensions
         {
             UnityEngine.Object.DestroyImmediate(alphaAnimation);
         }
+
+        var sizeAnimation = target.GetComponent<AnimateSize>();
+        if (sizeAnimation != null)
+        {
+            UnityEngine.Object.DestroyImmediate(sizeAnimation);
+        }
     }
 
     public static void AnimateScaleTo(this GameObject target, Vector3 endValue, float time, EaseMode easeMode,
