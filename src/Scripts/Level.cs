@@ -1206,7 +1206,7 @@ public static class LevelDificultyUtil
         Difficulties.Clear();
         for(int i = 0; i < Game.Instance.LevelsList.Count; i++)
         {
-            Difficulties.Add(Game.Instance.LevelsList[i].ID, EvaluateDifficulty(Game.Instance.LevelsList[i]));
+            Difficulties[Game.Instance.LevelsList[i].ID] = EvaluateDifficulty(Game.Instance.LevelsList[i]);
         }
     }
 
