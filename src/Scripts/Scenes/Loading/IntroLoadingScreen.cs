@@ -48,7 +48,7 @@ public class IntroLoadingScreen : MonoBehaviour
 			}
 
 			//wait a little before resuming
-			yield return loading;
+			yield return null;
 		}
 		Logger.Log("Loading scene Main", LogType.Info);
 	}
