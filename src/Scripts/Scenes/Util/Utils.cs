@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class JsonUtil
@@ -48,7 +49,7 @@ public class JsonUtil
         string str = null;
         if (!JsonObjectToString(toParse, out str))
             return false;
-        if (!float.TryParse(str, out value))
+        if (!float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
         {
             Debug.LogWarning("[JsonUtil]: Unable to parse " + str + " to float");
             return false;
@@ -85,12 +86,12 @@ public class JsonUtil
             Debug.LogWarning("[ParseVector2]: Split caused more/less than 2 values");
             return false;
         }
-        if (!float.TryParse(strings[0], out vector.x))
+        if (!float.TryParse(strings[0], NumberStyles.Float, CultureInfo.InvariantCulture, out vector.x))
         {
             Debug.LogWarning("[ParseVector2]: Float parse failed on x");
             return false;
         }
-        if (!float.TryParse(strings[1], out vector.y))
+        if (!float.TryParse(strings[1], NumberStyles.Float, CultureInfo.InvariantCulture, out vector.y))
         {
             Debug.LogWarning("[ParseVector2]: Float parse failed on y");
             return false;
