@@ -404,7 +404,8 @@ public static class CascadeUtil
             int cumulativeWeight = 0;
             for (int j = 0; j < TilesData.Count; j++)
             {
-                if( !mTilesData[j].Active) continue;
+                if(!allowSpecialTiles && (!Game.Instance.Tiles.IsColor(mTilesData[j].Type)) ) continue;
+                if( !mTilesData[j].Active || Game.Instance.CurrentLevel.Goals.ObjectiveStopDrop(mTilesData[j].Type)) continue;
                 
                 cumulativeWeight += mTilesData[j].Weight;
                 if (randVal < cumulativeWeight)
@@ -1061,14 +1062,16 @@ public static class CascadeUtil
         if (mCascadeLiteQueued)
         {
             mCascadeLiteQueued = false;
-            mCustomEndAction = mCustomQueuedEndAction;
+            System.Action queuedEnd = mCustomQueuedEndAction;
             mCustomQueuedEndAction = null;
-            CascadeLite();
+            CascadeLite(queuedEnd);
+            return;
         }
         
         ProcessCascadeData(true);
         if (DropList.Count > 0)
         {
+           mCascadeInProgress = true;
            AnimateCascade(true);
         }
         else
@@ -1096,16 +1099,16 @@ public static class CascadeUtil
         if (mCascadeLiteQueued)
         {
             mCascadeLiteQueued = false;
-            mCustomEndAction = mCustomQueuedEndAction;
+            System.Action queuedEnd = mCustomQueuedEndAction;
             mCustomQueuedEndAction = null;
-            EndCascadeLite();
+            CascadeLite(queuedEnd);
         }
         else if (mCascadeQueued)
         {
             mCascadeQueued = false;
             mCustomEndAction = mCustomQueuedEndAction;
             mCustomQueuedEndAction = null;
-            CascadeTiles();
+            CascadeTiles(mCustomEndAction);
         }
         else
         {
@@ -1153,9 +1156,9 @@ public static class CascadeUtil
         {
             mCascadeInProgress = false;
             mCascadeLiteQueued = false;
-            mCustomEndAction = mCustomQueuedEndAction;
+            System.Action queuedEnd = mCustomQueuedEndAction;
             mCustomQueuedEndAction = null;
-            EndCascadeLite();
+            CascadeLite(queuedEnd);
             return;
         }
         
