@@ -444,7 +444,10 @@ public class SaveUtils {
 
 			staticRecord.GetSaveLoadField("RatedBefore", true).Boolean = false;
 			SaveLoadManager.Instance.RequestSave();
-			return false;
+			if (i_rated == false) {
+				return false;
+			}
+			ratedBefore = false;
 		}
 
 		if(ratedBefore == false && i_rated == true) {
