@@ -758,6 +758,7 @@ public class LevelCompleteController : DialogController
             }
             else
             {
+                this.mState.ForceSetState("Advancing");
                 this.StartStarsSequenceQuick();
             }
             
