@@ -1359,7 +1359,6 @@ public class Layout
                 regular = true;
                 ActionGetters.GetNormalSwapActions(t1, t2, set);
                 group.SetCallback(() => {
-                    CascadeUtil.SwapsInProgress--;
                     t1.mStates.ForceSetState("Rest");
                     HandleNormalSwap(t1, index1, t2, index2, force);
                 });
@@ -1625,7 +1624,7 @@ public class Layout
         }
 
         if (oldTile != null) {
-            TileUnselectAction unsel = new TileUnselectAction(newTile);
+            TileUnselectAction unsel = new TileUnselectAction(oldTile);
             set.AddAction(unsel);
         }
         group.Play();
