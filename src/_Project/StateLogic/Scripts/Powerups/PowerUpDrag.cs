@@ -177,7 +177,8 @@ public class PowerUpDrag : BaseGamePowerup
     {
         int current = mIndices[mIndices.Count - 1];
         int delta = current - index;
-        if (delta != 1 && delta != -1 && delta != Globals.Grid.Width && delta != -Globals.Grid.Width)
+        bool sameRow = current / Globals.Grid.Width == index / Globals.Grid.Width;
+        if (((delta != 1 && delta != -1) || !sameRow) && delta != Globals.Grid.Width && delta != -Globals.Grid.Width)
         {
             CancelSelection();
             return;
