@@ -167,7 +167,7 @@ public class AmazonManager {
 				{
 					if ( onFail != null )
 						onFail();
-					Logger.Log ( "Exception while posting the result object: " + string.Format( "\n receieved error {0}", responseObj.Response.HttpStatusCode.ToString()), Logger.Level.ERROR, LogTag.Amazon);
+					Logger.Log ( "Exception while posting the result object: " + string.Format( "\n receieved error {0}", responseObj.Exception.ToString()), Logger.Level.ERROR, LogTag.Amazon);
 				}
 			});
 		}
@@ -185,7 +185,7 @@ public class AmazonManager {
 				{
 					if ( onFail != null )
 						onFail();
-					Logger.Log ( "Exception while posting the result object: " + string.Format( "\n receieved error {0}", responseObj.Response.HttpStatusCode.ToString()), Logger.Level.ERROR, LogTag.Amazon);
+					Logger.Log ( "Exception while posting the result object: " + string.Format( "\n receieved error {0}", responseObj.Exception.ToString()), Logger.Level.ERROR, LogTag.Amazon);
 				}
 			});
 		}
