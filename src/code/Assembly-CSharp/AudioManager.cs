@@ -328,6 +328,7 @@ public class AudioManager
               this.mAudioSources[1].maxDistance = cue.m3DFalloffDist;
               this.mCue.Clips = new AudioClip[this.mCue.mClipDescs.Length];
               this.mDelay = delay;
+              this.mNumClipsPlayed = 0;
               this.mState = AudioManager.PlayingCueState.Waiting;
               this.mLoopCount = this.mCue.mLoops;
               if (this.mLoopCount == -1)
@@ -555,7 +556,7 @@ public class AudioManager
           ++this.mCurrentSuffle;
           if (this.mCurrentSuffle >= this.mShuffledClips.Length)
             this.mCurrentSuffle = 0;
-          mClipIndex = this.mShuffledClips[this.mCurrentSuffle];
+          mClipIndex = this.mShuffledClips.Length > 0 ? this.mShuffledClips[this.mCurrentSuffle] : (this.mCue.mEndClip != -1 ? this.mCue.mEndClip : this.mCue.mStartClip);
         }
       }
       if ((UnityEngine.Object) this.mCue.Clips[mClipIndex] == (UnityEngine.Object) null)
