@@ -33,7 +33,7 @@ public class TutorialRewardAction : BaseAction
         }
         base.Start();
 
-        Game.Instance.Tutorials.RegisterAction(TutorialManager.TutorialActionType.Alert, this);
+        Game.Instance.Tutorials.RegisterAction(TutorialManager.TutorialActionType.Reward, this);
         Game.Instance.Tutorials.UISwitch(true);
 
         RewardAlertController c = (RewardAlertController)DialogManager.Instance.Show("RewardAlertDialog", null);
