@@ -11,8 +11,8 @@ public class PowerUpTests
     // A player with levels 1-9 won (chapter 2's slices themed), a hammer, a swap and the four pre-game boosters (granted
     // through the server's profile) picks all four boosters for level 10: its line-clear, bomb (sunflower) and purge
     // (butterfly) tiles are on the board at the start and the star fall has broken tiles; the unlocks are saved. The hammer
-    // breaks a tile and the swap exchanges two tiles (each count drops to 0 on the HUD, the server's grants are cleared);
-    // a second tap on the empty hammer opens the power-up store instead.
+    // breaks a tile and the swap exchanges two tiles, once a first pick tapped again is let go (each count drops to 0 on the HUD,
+    // the server's grants are cleared); a second tap on the empty hammer opens the power-up store instead.
     [Fact]
     public void BoostersShowAtTheStartPowerUpsChangeTheBoardThenTheStoreOpens()
     {
@@ -32,7 +32,8 @@ public class PowerUpTests
 
                 PlayerRun run = PlayerRun.Play("wait 24;touch 540 960;wait 4;touch 236 1247;touch 439 1247;touch 641 1247;touch 844 1247;"
                     + "click UICanvas/PreGameDialog/Main/Panel/Play;wait 14;screen;touch 539 414;wait 1;click UICanvas/GameHUD/BotPanel/PowerBreak;wait 1;"
-                    + "touch 539 721;wait 4;screen;click UICanvas/GameHUD/BotPanel/PowerSwap;wait 1;touch 847 1182;wait 1;touch 1000 1182;wait 4;screen;"
+                    + "touch 539 721;wait 4;screen;click UICanvas/GameHUD/BotPanel/PowerSwap;wait 1;touch 693 1182;wait 1;touch 693 1182;"
+                    + "touch 847 1182;wait 1;touch 1000 1182;wait 4;screen;"
                     + "click UICanvas/GameHUD/BotPanel/PowerBreak;wait 3;screen", server.Url, first.SaveFolder);
                 string[] screens = run.Screen.Split("=== screen");
                 Assert.Contains("\"Level 10\"  UICanvas/GameInfoHUD/TopPanel/LevelName", screens[1]);

@@ -187,14 +187,14 @@ public class PowerUpSwapAny : BaseGamePowerup
 
         if(mSwapA != null)
         {
+            GameTile tile = mSwapA;
             Action shake = null;
             if(i_shake)
             {
                 shake = () => 
                 {
-                    mSwapA.transform.rotation = Quaternion.Euler(Vector3.zero);
-                    StartShake(mSwapA);
-                    mSwapA = null;
+                    tile.transform.rotation = Quaternion.Euler(Vector3.zero);
+                    StartShake(tile);
                     mTweenSequence = null;
                 };
             }
@@ -203,6 +203,8 @@ public class PowerUpSwapAny : BaseGamePowerup
             mTweenSequence.AddClip(Tween.RotateTo(new Vector3(0, 0, 0), 0.5f, EaseType.EaseOutBack, 0)).Play();
             mSwapA.transform.position = mPreAnimationPosition;
             mSwapA.TileSprite.sortingOrder = mPreSortOrder;
+            if(i_shake)
+                mSwapA = null;
         }
     }
 
