@@ -210,6 +210,8 @@ public static class MoveEvaluator
 
     private static void SetFireFlyPriority()
     {
+        FireFlyPriority = 0;
+
         if (Globals.Level.Goals.HasObjective(ObjectiveType.FireFly))
         {
             FireFlyPriority = 10;
@@ -854,7 +856,7 @@ public static class MoveEvaluator
                 }
             }
 
-            depthVal = ((float)d) / ((float)(Game.Instance.CurrentLevel.FlyManager.TotalCount - 1));
+            depthVal = ((float)d) / ((float)Mathf.Max(Game.Instance.CurrentLevel.FlyManager.TotalCount - 1, 1));
             if(numAdjacent == 0)
             {
                 depthVal = 1 - depthVal;
@@ -1213,7 +1215,7 @@ public static class MoveEvaluator
             {
                 int predictedIndex = PredictFinalLocation(source);
                 int distFromSource = mLayout.VirtualGrid.GetOrthogonalDistanceBetween(predictedIndex, goalMinDist);
-                float sizeDifference = (float)System.Math.Max(shortestDist - distFromSource, 0) / (float)shortestDist;
+                float sizeDifference = (float)System.Math.Max(shortestDist - distFromSource, 0) / (float)System.Math.Max(shortestDist, 1);
                 totalImprovement += sizeDifference;
             }
         }
