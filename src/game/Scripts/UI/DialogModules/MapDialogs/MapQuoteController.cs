@@ -63,8 +63,9 @@ public class MapQuoteController : DialogController
         }
         else
         {
-            if( CurrentQuote != null && CurrentQuote.State == "Visible" )
+            if( CurrentQuote != null )
             {
+                DialogManager.Instance.RemoveModuleOld( TransitionQuote, this );
                 TransitionQuote = CurrentQuote;
                 TransitionQuote.Hide();   
             }
@@ -97,6 +98,7 @@ public class MapQuoteController : DialogController
             return;
         }
 
+        DialogManager.Instance.RemoveModuleOld( TransitionQuote, this );
         TransitionQuote = CurrentQuote;
         CurrentQuote = null;
 
