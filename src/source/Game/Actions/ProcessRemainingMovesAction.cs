@@ -39,7 +39,6 @@ public class ProcessRemainingMovesAction : BaseAction
         else
         {
             EndShowBonusDialog();
-            DoEnd();
         }
     }
 
