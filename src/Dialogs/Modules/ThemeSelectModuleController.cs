@@ -26,8 +26,8 @@ public class ThemeSelectModuleController : DialogController
     public override bool Initialize(string name)
     {
 		base.Initialize(name);
-        GameObject lepop = ResourceManager.Create("Envelope");
-		Letter = lepop.GetComponent<EnvelopeControl>();
+        GameObject envelope = ResourceManager.Create("Envelope");
+		Letter = envelope.GetComponent<EnvelopeControl>();
         return true;
     }
 

@@ -98,8 +98,8 @@ public class TileEditorData
         Tiles.Add(itemStrong);
         index++;
 
-        TileEditData virala = new TileEditData(BoardTileType.Virus, GameTileType.None, BoardTileType.Normal, BoostType.Normal, 0, 0, index, false, ResourceManager.GetSprite("Thorns"));
-        Tiles.Add(virala);
+        TileEditData virus = new TileEditData(BoardTileType.Virus, GameTileType.None, BoardTileType.Normal, BoostType.Normal, 0, 0, index, false, ResourceManager.GetSprite("Thorns"));
+        Tiles.Add(virus);
         index++;
 
         TileEditData frozen3 = new TileEditData(BoardTileType.Frozen, GameTileType.None, BoardTileType.Normal, BoostType.Normal, 3, 0, index, false, ResourceManager.GetSprite("Frozen_3"));

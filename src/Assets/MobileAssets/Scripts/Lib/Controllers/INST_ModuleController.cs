@@ -7,11 +7,11 @@ public class INST_ModuleController : DialogController
 
     public override bool Initialize(string name)
     {
-        Graphic[] brgs = gameObject.GetComponentsInChildren<Graphic>();
-        for (int i = 0; i < brgs.Length; i++)
+        Graphic[] graphics = gameObject.GetComponentsInChildren<Graphic>();
+        for (int i = 0; i < graphics.Length; i++)
         {
-            Color c = brgs[i].color;
-            brgs[i].color = new Color(c.r, c.g, c.b, 0);
+            Color c = graphics[i].color;
+            graphics[i].color = new Color(c.r, c.g, c.b, 0);
         }
 
         base.Initialize(name);
