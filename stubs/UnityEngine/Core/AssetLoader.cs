@@ -173,7 +173,7 @@ namespace UnityEngine
                     if (v != null && !(v is Object && !(Object)v)) continue;
                     Type ft = f.FieldType;
                     Type e = Engine.ElementType(ft);
-                    if (e != null) f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(e, 0) : Activator.CreateInstance(ft));
+                    if (e != null) f.SetValue(c, ft.IsArray ? Array.CreateInstance(e, 0) : Activator.CreateInstance(ft));
                     else if (typeof(Object).IsAssignableFrom(ft)) f.SetValue(c, Blank(ft, f.Name, c.mGameObject, depth));
                     else if (!ft.IsValueType && ft != typeof(string)) f.SetValue(c, Engine.NewInstance(ft));
                 }
@@ -270,7 +270,7 @@ namespace UnityEngine
             Type e = Engine.ElementType(t);
             if (arr != null && e != null)
             {
-                IList list = t.IsArray ? (IList)Array.CreateInstance(e, arr.Count) : (IList)Activator.CreateInstance(t);
+                IList list = t.IsArray ? Array.CreateInstance(e, arr.Count) : (IList)Activator.CreateInstance(t);
                 for (int i = 0; i < arr.Count; i++)
                 {
                     object x = Convert(arr[i], e, root);

@@ -301,7 +301,7 @@ public abstract class DialogController : MonoBehaviour
 		}
 		set.Track(0, true).AddUIMoveBy(rt, amount, time, ease);
 		set.Play();
-		if (onComplete == (Action)Entered)
+		if (onComplete == Entered)
 		{
 			mEnterSlide = set;
 		}

@@ -255,7 +255,7 @@ public class DialogManager
 			return null;
 		}
 
-		GameObject obj = (GameObject)UnityEngine.Object.Instantiate(prefab, parent, false);
+		GameObject obj = UnityEngine.Object.Instantiate(prefab, parent, false);
 		obj.name = name;
 		return obj;
 	}

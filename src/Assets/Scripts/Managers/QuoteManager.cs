@@ -173,7 +173,7 @@ public class QuoteManager
     public List<long> GetQuoteIds(LifeFocusType theme, LifeFocusType exclude, FavoriteFilter filter, bool includeHidden)
     {
         List<long> ids = new List<long>();
-        IEnumerable<long> source = includeHidden ? (IEnumerable<long>)mQuotes.Keys : mUnlocked;
+        IEnumerable<long> source = includeHidden ? mQuotes.Keys : mUnlocked;
         foreach (long id in source)
         {
             Quote quote = mQuotes[id];

@@ -119,7 +119,7 @@ public class ResourceManager
 			return null;
 		}
 
-		GameObject obj = (GameObject)Object.Instantiate(prefab);
+		GameObject obj = Object.Instantiate(prefab);
 		obj.name = name;
 		if (pool != null)
 		{
@@ -186,7 +186,7 @@ public class ResourceManager
 
 		while (pool.Count < count)
 		{
-			GameObject obj = (GameObject)Object.Instantiate(prefab, PoolParent.transform, false);
+			GameObject obj = Object.Instantiate(prefab, PoolParent.transform, false);
 			obj.name = name;
 			obj.SetActive(false);
 			mPooledObjects[obj] = name;

@@ -61,7 +61,7 @@ public class SpineAnimManager
 				Logger.Log("Error! Could not find spine prefab " + kSpinePrefabFolder + prefab, 3, LogTag.FileLoading);
 				return null;
 			}
-			GameObject obj = (GameObject)Object.Instantiate(source);
+			GameObject obj = Object.Instantiate(source);
 			obj.name = prefab;
 			anim = new SpineAnim(prefab, obj);
 		}

@@ -149,7 +149,7 @@ public class SequenceManager
         }
         if (StoreManager.Instance.IsChapterOfferUnlocked(area) && !Game.Instance.Progress.Chapters[area].SeenSpecialOffer)
         {
-            Add(group, autoAdvance ? (BaseAction)new SpecialOfferAfterAdvanceAction() : new ShowSpecialOfferAction(), afterPush);
+            Add(group, autoAdvance ? new SpecialOfferAfterAdvanceAction() : new ShowSpecialOfferAction(), afterPush);
         }
         else
         {

@@ -939,11 +939,11 @@ public static class GridEvaluator
                 MatchType mt;
                 if (i == 0)
                 {
-                    mt = (MatchType)(matchCount >= 5 ? MatchType.VFive : matchCount >= 4 ? MatchType.VFour : MatchType.VThree);
+                    mt = matchCount >= 5 ? MatchType.VFive : matchCount >= 4 ? MatchType.VFour : MatchType.VThree;
                 }
                 else
                 {
-                    mt = (MatchType)(matchCount >= 5 ? MatchType.HFive : matchCount >= 4 ? MatchType.HFour : MatchType.HThree);
+                    mt = matchCount >= 5 ? MatchType.HFive : matchCount >= 4 ? MatchType.HFour : MatchType.HThree;
                 }
                 Match m = new Match(line, -1, mt, tileType);
                 if (!MatchIds.Contains(m.Id))
