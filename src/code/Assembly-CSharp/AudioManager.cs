@@ -82,7 +82,7 @@ public class AudioManager
   {
     if (!allowMultiple && this.IsCuePlaying(cueName))
       return -1;
-    return this.PlayCue(this.GetCue(cueName), delay, (GameObject) null, allowMultiple);
+    return this.PlayCue(this.GetCue(cueName), delay, null, allowMultiple);
   }
 
   public int PlayCue(string cueName, int delay, GameObject obj, bool allowMultiple = true)
@@ -94,12 +94,12 @@ public class AudioManager
 
   public int PlayCue(AudioCue cue, int delay, bool allowMultiple)
   {
-    return this.PlayCue(cue, delay, (GameObject) null, allowMultiple);
+    return this.PlayCue(cue, delay, null, allowMultiple);
   }
 
   public int PlayCue(AudioCue cue, int delay, GameObject obj, bool allowMultiple)
   {
-    if (!((UnityEngine.Object) cue != (UnityEngine.Object) null) || !allowMultiple && this.IsCuePlaying(cue) || this.mUnique.Contains(cue))
+    if (!(cue != null) || !allowMultiple && this.IsCuePlaying(cue) || this.mUnique.Contains(cue))
       return 0;
     AudioManager.PlayingCue playingCue = this.GetPlayingCue();
     playingCue.mNext = this.mActiveCues;
@@ -158,13 +158,13 @@ public class AudioManager
 
   public void SetAudioListenerParent(Transform transform)
   {
-    if ((UnityEngine.Object) transform != (UnityEngine.Object) null)
+    if (transform != null)
     {
       this.mAudioListener.transform.SetParent(transform, false);
     }
     else
     {
-      this.mAudioListener.transform.SetParent((Transform) null, false);
+      this.mAudioListener.transform.SetParent(null, false);
       this.mAudioListener.transform.position = Vector3.zero;
       this.mAudioListener.transform.rotation = Quaternion.identity;
     }
@@ -175,7 +175,7 @@ public class AudioManager
     if (this.mClipCache.ContainsKey(clipName))
       return this.mClipCache[clipName];
     AudioClip audioClip = Resources.Load<AudioClip>(clipName);
-    if ((UnityEngine.Object) audioClip != (UnityEngine.Object) null)
+    if (audioClip != null)
       this.mClipCache.Add(clipName, audioClip);
     return audioClip;
   }
@@ -204,19 +204,19 @@ public class AudioManager
   private AudioCue GetCue(string name)
   {
     if (this.mCueCache == null)
-      return (AudioCue) null;
+      return null;
     if (this.mCueCache.ContainsKey(name))
       return this.mCueCache[name];
     this.mStringBuilder.Length = 0;
     this.mStringBuilder.Append(name);
     AudioCue audioCue = Resources.Load<AudioCue>(this.mStringBuilder.ToString());
-    if ((UnityEngine.Object) audioCue != (UnityEngine.Object) null)
+    if (audioCue != null)
     {
       audioCue.Name = name;
       this.mCueCache.Add(name, audioCue);
     }
     else
-      Logger.Log(string.Format("Warning! Couldn't find AudioCue '{0}'", (object) name), LogPriority.Warning, LogTag.Default);
+      Logger.Log(string.Format("Warning! Couldn't find AudioCue '{0}'", name), LogPriority.Warning, LogTag.Default);
     return audioCue;
   }
 
@@ -224,7 +224,7 @@ public class AudioManager
   {
     for (AudioManager.PlayingCue mActiveCue = this.mActiveCues; mActiveCue != null; mActiveCue = mActiveCue.mNext)
     {
-      if ((UnityEngine.Object) mActiveCue.Cue != (UnityEngine.Object) null && mActiveCue.Cue.Name == name)
+      if (mActiveCue.Cue != null && mActiveCue.Cue.Name == name)
         return true;
     }
     return false;
@@ -234,7 +234,7 @@ public class AudioManager
   {
     for (AudioManager.PlayingCue mActiveCue = this.mActiveCues; mActiveCue != null; mActiveCue = mActiveCue.mNext)
     {
-      if ((UnityEngine.Object) mActiveCue.Cue == (UnityEngine.Object) cue)
+      if (mActiveCue.Cue == cue)
         return true;
     }
     return false;
@@ -287,14 +287,14 @@ public class AudioManager
 
     public void Play(AudioCue cue, GameObject gameObject, int delay)
     {
-      if ((UnityEngine.Object) cue == (UnityEngine.Object) null)
+      if (cue == null)
       {
         Logger.Log("Error - Coul not play the audio cue because it is null.", LogPriority.Error, LogTag.Audio);
         this.mState = AudioManager.PlayingCueState.Finished;
       }
       else
       {
-        this.mCue = (AudioCue) null;
+        this.mCue = null;
         if (cue.mClipDescs == null || cue.mClipDescs.Length == 0)
         {
           Logger.Log("Invalid Audio Cue, No clips: " + cue.Name, LogPriority.Error, LogTag.Audio);
@@ -361,7 +361,7 @@ public class AudioManager
                 this.mShuffledClips[index3] = mShuffledClip;
               }
               this.mCurrentSuffle = 0;
-              if ((UnityEngine.Object) this.mGameObject != (UnityEngine.Object) null)
+              if (this.mGameObject != null)
                 this.mAudioGameObject.transform.localPosition = this.mGameObject.transform.localPosition;
               this.Update(0);
             }
@@ -390,7 +390,7 @@ public class AudioManager
 
     public void Update(float dTime)
     {
-      if ((UnityEngine.Object) this.mGameObject != (UnityEngine.Object) null)
+      if (this.mGameObject != null)
         this.mAudioGameObject.transform.localPosition = this.mGameObject.transform.localPosition;
       this.Update((int) (dTime * 1000f));
     }
@@ -403,7 +403,7 @@ public class AudioManager
           this.mDelay -= time;
           if (this.mDelay > 0)
             break;
-          if ((UnityEngine.Object) this.mCue == (UnityEngine.Object) null)
+          if (this.mCue == null)
           {
             this.mState = AudioManager.PlayingCueState.Finished;
             break;
@@ -559,9 +559,9 @@ public class AudioManager
           mClipIndex = this.mShuffledClips.Length > 0 ? this.mShuffledClips[this.mCurrentSuffle] : (this.mCue.mEndClip != -1 ? this.mCue.mEndClip : this.mCue.mStartClip);
         }
       }
-      if ((UnityEngine.Object) this.mCue.Clips[mClipIndex] == (UnityEngine.Object) null)
+      if (this.mCue.Clips[mClipIndex] == null)
         this.mCue.Clips[mClipIndex] = AudioManager.Instance.GetClip(this.mCue.mClipDescs[mClipIndex].mClipName);
-      if ((UnityEngine.Object) this.mCue.Clips[mClipIndex] != (UnityEngine.Object) null)
+      if (this.mCue.Clips[mClipIndex] != null)
       {
         this.mClipTime[which] = time;
         this.mClipIndex[which] = mClipIndex;
@@ -588,7 +588,7 @@ public class AudioManager
       int index = 0;
       if (this.mCue.mClipDescs.Length > 1)
         index = UnityEngine.Random.Range(0, this.mCue.mClipDescs.Length);
-      if ((UnityEngine.Object) this.mCue.Clips[index] == (UnityEngine.Object) null)
+      if (this.mCue.Clips[index] == null)
         this.mCue.Clips[index] = AudioManager.Instance.GetClip(this.mCue.mClipDescs[index].mClipName);
       return this.mCue.Clips[index];
     }

@@ -81,7 +81,7 @@ public class MusicManager
     if (this.mCurrentMusic != null)
       this.mFadingOut = this.mCurrentMusic;
     AudioCue cue = this.GetCue(cueName);
-    if ((UnityEngine.Object) cue == (UnityEngine.Object) null)
+    if (cue == null)
       return -1;
     int num = this.PlayCue(cue);
     this.mFadingIn = this.mMusicCues[num];
@@ -104,7 +104,7 @@ public class MusicManager
 
   private int PlayCue(AudioCue cue)
   {
-    if ((UnityEngine.Object) cue != (UnityEngine.Object) null)
+    if (cue != null)
     {
       MusicManager.MusicCue musicCue = new MusicManager.MusicCue(this.mMusicParent);
       musicCue.Id = this.mNextId++;
@@ -120,7 +120,7 @@ public class MusicManager
     if (this.mCueCache.ContainsKey(name))
       return this.mCueCache[name];
     AudioCue audioCue = Resources.Load<AudioCue>("Audio/Cues/" + name);
-    if ((UnityEngine.Object) audioCue != (UnityEngine.Object) null)
+    if (audioCue != null)
     {
       audioCue.name = name;
       this.mCueCache.Add(name, audioCue);
@@ -139,7 +139,7 @@ public class MusicManager
     audioCue.mClipDescs = new AudioCue.AudioCueClipDesc[1];
     audioCue.mClipDescs[0] = new AudioCue.AudioCueClipDesc();
     audioCue.mClipDescs[0].mVolume = 1f;
-    if ((UnityEngine.Object) audioCue != (UnityEngine.Object) null)
+    if (audioCue != null)
     {
       audioCue.name = name;
       this.mCueCache.Add(name, audioCue);
@@ -225,13 +225,13 @@ public class MusicManager
 
     public void Play(AudioCue cue)
     {
-      if ((UnityEngine.Object) cue == (UnityEngine.Object) null || cue.mClipDescs.Length == 0)
+      if (cue == null || cue.mClipDescs.Length == 0)
       {
         Logger.Log("Error - Cannot Play Music Cue because cue is null.", LogPriority.Error, LogTag.Audio);
       }
       else
       {
-        if ((UnityEngine.Object) this.MusicPlayer == (UnityEngine.Object) null)
+        if (this.MusicPlayer == null)
         {
           Logger.Log("Error - Cannot Play Music Cue because Music Player Is Null", LogPriority.Error, LogTag.Audio);
         }
@@ -239,7 +239,7 @@ public class MusicManager
         {
           this.MusicPlayer.clip = UnityEngine.Resources.Load<AudioClip>(cue.mClipDescs[0].mClipName);
           this.mCueVolue = cue.mClipDescs[0].mVolume;
-          this.Name = ((UnityEngine.Object) cue).name;
+          this.Name = cue.name;
           if (cue.mLoops == -1)
             this.MusicPlayer.loop = true;
           MusicManager.Instance.mCurrentMusic = this;
@@ -251,15 +251,15 @@ public class MusicManager
 
     public void Stop()
     {
-      if ((UnityEngine.Object) this.MusicPlayer == (UnityEngine.Object) null)
+      if (this.MusicPlayer == null)
         return;
       this.MusicPlayer.Stop();
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.AudioObject);
+      UnityEngine.Object.Destroy(this.AudioObject);
     }
 
     public void SetVolume(float volume)
     {
-      if ((UnityEngine.Object) this.MusicPlayer == (UnityEngine.Object) null)
+      if (this.MusicPlayer == null)
         return;
       this.mVolume = volume;
       this.MusicPlayer.volume = this.mCueVolue * this.mVolume * MusicManager.Instance.Volume;

@@ -10,7 +10,7 @@ public class PlayAudioCueOnClick : MonoBehaviour
   private void Start()
   {
     this.mButton = this.gameObject.GetComponent<UnityEngine.UI.Button>();
-    if (!((UnityEngine.Object) this.mButton != (UnityEngine.Object) null))
+    if (!(this.mButton != null))
       return;
     this.mButton.onClick.AddListener(new UnityAction(this.ButtonClicked));
   }
