@@ -62,7 +62,7 @@ public static class CLZF2
 			int ctrl = input[ip++];
 			int count;
 			int from;
-			if (ctrl < 32)
+			if (ctrl < MaxLiteral)
 			{
 				count = ctrl + 1;
 				if (ip + count > input.Length)

@@ -437,7 +437,7 @@ public class Game
 		{
 			if (mLevelIndex >= 0)
 			{
-				if (mLevelIndex > 10000)
+				if (mLevelIndex > Globals.EpisodeBaseOffset)
 				{
 					return EpisodeManager.Instance.SelectedLevelData.ID;
 				}
@@ -2199,7 +2199,7 @@ public class Game
 		GameObject gameObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 		MeshRenderer component = gameObject.GetComponent<MeshRenderer>();
 		Material material = component.material;
-		gameObject.layer = 5;
+		gameObject.layer = LayerID.UI;
 		if (i == 1)
 		{
 			material.color = Color.red;

@@ -19,7 +19,7 @@ public class EpisodeSchedule
         StartDay = day;
         Duration = 1;
         LevelCount = 1;
-        LevelIndexOffset = 10000;
+        LevelIndexOffset = Globals.EpisodeBaseOffset;
     }
 
     /****** Data 1 **********
