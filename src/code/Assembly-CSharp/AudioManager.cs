@@ -413,12 +413,12 @@ public class AudioManager
           this.mState = AudioManager.PlayingCueState.Playing;
           break;
         case AudioManager.PlayingCueState.Playing:
-          bool flag1 = false;
-          bool flag2 = false;
+          bool fadingOut0 = false;
+          bool fadingOut1 = false;
           if (this.mClipIndex[0] != -1)
-            flag1 = this.UpdateClipVolume(0, time);
+            fadingOut0 = this.UpdateClipVolume(0, time);
           if (this.mClipIndex[1] != -1)
-            flag2 = this.UpdateClipVolume(1, time);
+            fadingOut1 = this.UpdateClipVolume(1, time);
           if (this.mLoopCount > 0)
           {
             if (this.mClipIndex[0] == -1 && this.mClipIndex[1] == -1)
@@ -427,13 +427,13 @@ public class AudioManager
               this.UpdateClipVolume(0, 0);
               break;
             }
-            if (flag1 && this.mClipIndex[1] == -1)
+            if (fadingOut0 && this.mClipIndex[1] == -1)
             {
               this.PlayNextClip(1, this.mClipTime[0] - (this.mCue.mClipDescs[this.mClipIndex[0]].mEnd - this.mCue.mClipDescs[this.mClipIndex[0]].mStart - this.mCue.mCrossFade));
               this.UpdateClipVolume(1, 0);
               break;
             }
-            if (!flag2 || this.mClipIndex[0] != -1)
+            if (!fadingOut1 || this.mClipIndex[0] != -1)
               break;
             this.PlayNextClip(0, this.mClipTime[1] - (this.mCue.mClipDescs[this.mClipIndex[1]].mEnd - this.mCue.mClipDescs[this.mClipIndex[1]].mStart - this.mCue.mCrossFade));
             this.UpdateClipVolume(0, 0);
@@ -448,7 +448,7 @@ public class AudioManager
 
     private bool UpdateClipVolume(int which, int time)
     {
-      bool flag = false;
+      bool fadingOut = false;
       int index = this.mClipIndex[which];
       if (index != -1)
       {
@@ -460,82 +460,82 @@ public class AudioManager
         }
         else
         {
-          float num1 = 1f;
+          float fade = 1f;
           if (this.mClipIndex[0] != -1 && this.mClipIndex[1] == -1 || this.mClipIndex[0] == -1 && this.mClipIndex[1] != -1)
           {
             if (this.mNumClipsPlayed == 1 && this.mLoopCount == 0)
             {
               if ((double) this.mClipTime[which] < (double) this.mCue.mStartFade)
               {
-                float num2 = 1f;
+                float fadeRate = 1f;
                 if ((double) this.mCue.mStartFade > 0.0)
-                  num2 = 1f / this.mCue.mStartFade;
-                num1 = (float) this.mClipTime[which] * num2;
+                  fadeRate = 1f / this.mCue.mStartFade;
+                fade = (float) this.mClipTime[which] * fadeRate;
               }
               else if ((double) this.mClipTime[which] > (double) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart) - (double) this.mCue.mEndFade)
               {
-                float num2 = 1f;
+                float fadeRate = 1f;
                 if ((double) this.mCue.mEndFade > 0.0)
-                  num2 = 1f / this.mCue.mEndFade;
-                flag = true;
-                num1 = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mEndFade)) * num2;
+                  fadeRate = 1f / this.mCue.mEndFade;
+                fadingOut = true;
+                fade = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mEndFade)) * fadeRate;
               }
             }
             else if (this.mLoopCount == 0)
             {
               if ((double) this.mClipTime[which] < (double) this.mCue.mCrossFade)
               {
-                float num2 = 1f;
+                float fadeRate = 1f;
                 if ((double) this.mCue.mCrossFade > 0.0)
-                  num2 = 1f / this.mCue.mCrossFade;
-                num1 = (float) this.mClipTime[which] * num2;
+                  fadeRate = 1f / this.mCue.mCrossFade;
+                fade = (float) this.mClipTime[which] * fadeRate;
               }
               else if ((double) this.mClipTime[which] > (double) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart) - (double) this.mCue.mEndFade)
               {
-                float num2 = 1f;
+                float fadeRate = 1f;
                 if ((double) this.mCue.mEndFade > 0.0)
-                  num2 = 1f / this.mCue.mEndFade;
-                flag = true;
-                num1 = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mEndFade)) * num2;
+                  fadeRate = 1f / this.mCue.mEndFade;
+                fadingOut = true;
+                fade = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mEndFade)) * fadeRate;
               }
             }
             else if ((double) this.mClipTime[which] < (double) this.mCue.mCrossFade)
             {
-              float num2 = 1f;
+              float fadeRate = 1f;
               if ((double) this.mCue.mCrossFade > 0.0)
-                num2 = 1f / this.mCue.mCrossFade;
-              num1 = (float) this.mClipTime[which] * num2;
+                fadeRate = 1f / this.mCue.mCrossFade;
+              fade = (float) this.mClipTime[which] * fadeRate;
             }
             else if ((double) this.mClipTime[which] > (double) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart) - (double) this.mCue.mCrossFade)
             {
-              float num2 = 1f;
+              float fadeRate = 1f;
               if ((double) this.mCue.mCrossFade > 0.0)
-                num2 = 1f / this.mCue.mCrossFade;
-              flag = true;
-              num1 = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mCrossFade)) * num2;
+                fadeRate = 1f / this.mCue.mCrossFade;
+              fadingOut = true;
+              fade = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mCrossFade)) * fadeRate;
             }
           }
           else if ((double) this.mClipTime[which] < (double) this.mCue.mCrossFade)
           {
-            float num2 = 1f;
+            float fadeRate = 1f;
             if ((double) this.mCue.mCrossFade > 0.0)
-              num2 = 1f / this.mCue.mCrossFade;
-            num1 = (float) this.mClipTime[which] * num2;
+              fadeRate = 1f / this.mCue.mCrossFade;
+            fade = (float) this.mClipTime[which] * fadeRate;
           }
           else if ((double) this.mClipTime[which] > (double) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart) - (double) this.mCue.mCrossFade)
           {
-            float num2 = 1f;
+            float fadeRate = 1f;
             if ((double) this.mCue.mCrossFade > 0.0)
-              num2 = 1f / this.mCue.mCrossFade;
-            flag = true;
-            num1 = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mCrossFade)) * num2;
+              fadeRate = 1f / this.mCue.mCrossFade;
+            fadingOut = true;
+            fade = 1f - ((float) this.mClipTime[which] - (float) (this.mCue.mClipDescs[index].mEnd - this.mCue.mClipDescs[index].mStart - this.mCue.mCrossFade)) * fadeRate;
           }
-          this.mAudioSources[which].volume = AudioManager.Instance.GetVolume(this.mCue.mType) * this.mCue.mClipDescs[index].mVolume * num1;
+          this.mAudioSources[which].volume = AudioManager.Instance.GetVolume(this.mCue.mType) * this.mCue.mClipDescs[index].mVolume * fade;
           if (this.mCue.mType == AudioCue.CueType.PitchEffect)
             this.mAudioSources[which].pitch = AudioManager.Instance.GetPitch();
         }
       }
-      return flag;
+      return fadingOut;
     }
 
     private void PlayNextClip(int which, int time)

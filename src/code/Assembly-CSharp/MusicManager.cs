@@ -41,7 +41,7 @@ public class MusicManager
     else
     {
       this.mCrossFadeTime -= Time.deltaTime;
-      float num = this.mCrossFadeTime / this.mFullCrossFadeTime;
+      float remaining = this.mCrossFadeTime / this.mFullCrossFadeTime;
       if (this.mFadingIn == null)
       {
         this.mCrossFade = false;
@@ -53,7 +53,7 @@ public class MusicManager
           this.mCrossFade = false;
           this.mFadingIn.SetVolume(1f);
         }
-        else if ((double) num <= 0.0)
+        else if ((double) remaining <= 0.0)
         {
           this.mCrossFade = false;
           this.mFadingIn.SetVolume(1f);
@@ -61,8 +61,8 @@ public class MusicManager
         }
         else
         {
-          this.mFadingOut.SetVolume(num);
-          this.mFadingIn.SetVolume(1f - num);
+          this.mFadingOut.SetVolume(remaining);
+          this.mFadingIn.SetVolume(1f - remaining);
         }
       }
     }
@@ -83,10 +83,10 @@ public class MusicManager
     AudioCue cue = this.GetCue(cueName);
     if (cue == null)
       return -1;
-    int num = this.PlayCue(cue);
-    this.mFadingIn = this.mMusicCues[num];
+    int index = this.PlayCue(cue);
+    this.mFadingIn = this.mMusicCues[index];
     this.mFadingIn.SetVolume(0.0f);
-    return num;
+    return index;
   }
 
   private void SetCrossFade(float time)

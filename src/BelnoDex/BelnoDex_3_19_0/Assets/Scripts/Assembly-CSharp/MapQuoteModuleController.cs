@@ -118,19 +118,19 @@ public class MapQuoteModuleController : DialogController
 	public void ParsePhraseData()
 	{
 		string naturalThemeName = GameUtils.GetNaturalThemeName(mTheme);
-		int num = 0;
+		int height = 0;
 		UnfinishedQuoteContainer.SetActive(!mData.Complete);
 		QuoteContainer.SetActive(mData.Complete);
 		if (mData.Complete)
 		{
-			num = SetFullText();
+			height = SetFullText();
 		}
 		else
 		{
-			num = SetGameTiles();
+			height = SetGameTiles();
 		}
-		num += 20;
-		SourceContainer.anchoredPosition = new Vector2(0f, -num);
+		height += 20;
+		SourceContainer.anchoredPosition = new Vector2(0f, -height);
 		string[] array = mPhrase.Source.Split(new char[1] { '^' }, StringSplitOptions.RemoveEmptyEntries);
 		if (array.Length > 0)
 		{
@@ -140,11 +140,11 @@ public class MapQuoteModuleController : DialogController
 		{
 			SourceText.text = array[1];
 		}
-		num += 60;
-		if (num < 300)
+		height += 60;
+		if (height < 300)
 		{
-			float num2 = (300 - num) * 0.5f;
-			ContentRect.anchoredPosition = new Vector2(0f, 0f - num2);
+			float offset = (300 - height) * 0.5f;
+			ContentRect.anchoredPosition = new Vector2(0f, 0f - offset);
 		}
 	}
 
@@ -156,7 +156,7 @@ public class MapQuoteModuleController : DialogController
 
 	private int SetGameTiles()
 	{
-		int num = 0;
+		int height = 0;
 		string[] array = mPhrase.Phrase.Split(new char[1] { '^' }, StringSplitOptions.RemoveEmptyEntries);
 		for (int i = 0; i < array.Length; i++)
 		{
@@ -172,16 +172,16 @@ public class MapQuoteModuleController : DialogController
 					component.anchoredPosition = new Vector2(x, y);
 				}
 			}
-			num += 55;
+			height += 55;
 		}
 		TileTemplate.SetActive(false);
-		return num;
+		return height;
 	}
 
 	private int SetFullText()
 	{
 		string[] array = mPhrase.Full.Split(new char[1] { '^' }, StringSplitOptions.RemoveEmptyEntries);
-		int num = 0;
+		int height = 0;
 		for (int i = 0; i < array.Length; i++)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate(SimpleQuoteLine) as GameObject;
@@ -189,12 +189,12 @@ public class MapQuoteModuleController : DialogController
 			Text component = gameObject.GetComponent<Text>();
 			component.text = array[i];
 			RectTransform component2 = gameObject.GetComponent<RectTransform>();
-			component2.anchoredPosition = new Vector2(0f, 0f - num);
-			num += 32;
+			component2.anchoredPosition = new Vector2(0f, 0f - height);
+			height += 32;
 		}
 		SimpleQuoteLine.SetActive(false);
 		BoldQuoteLine.SetActive(false);
-		return num;
+		return height;
 	}
 
 	public void Show()
