@@ -1043,14 +1043,14 @@ public class Game
 	public RewardData GetRewardForSlice(int pie, int slice)
 	{
 		int rewardTrack = SaveUtils.GetRewardTrack();
-		int num = pie * 6 + slice;
-		if (mRewards.Tracks[rewardTrack].Rewards.Count <= num)
+		int index = pie * 6 + slice;
+		if (mRewards.Tracks[rewardTrack].Rewards.Count <= index)
 		{
-			int num2 = num % 6;
-			num = mRewards.Tracks[rewardTrack].Rewards.Count - 7 + num2;
+			int sliceOfPie = index % 6;
+			index = mRewards.Tracks[rewardTrack].Rewards.Count - 7 + sliceOfPie;
 		}
-		Debug.LogWarning("[RewardData]: Tack: " + rewardTrack + " Index: " + num);
-		return mRewards.Tracks[rewardTrack].Rewards[num];
+		Debug.LogWarning("[RewardData]: Tack: " + rewardTrack + " Index: " + index);
+		return mRewards.Tracks[rewardTrack].Rewards[index];
 	}
 
 	public void SetState(GameState state)
@@ -1501,27 +1501,27 @@ public class Game
 
 	public int GetNextLevelIndexFromCurrentArea(long id)
 	{
-		int num = -1;
+		int markerIndex = -1;
 		for (int i = 0; i < ChapterList[CurrentArea].Markers.Count; i++)
 		{
 			if (id == ChapterList[CurrentArea].Markers[i].Id)
 			{
-				num = i;
-				if (num + 1 >= ChapterList[CurrentArea].Markers.Count)
+				markerIndex = i;
+				if (markerIndex + 1 >= ChapterList[CurrentArea].Markers.Count)
 				{
-					return num;
+					return markerIndex;
 				}
 				break;
 			}
 		}
-		for (int j = num + 1; j < ChapterList[CurrentArea].Markers.Count; j++)
+		for (int j = markerIndex + 1; j < ChapterList[CurrentArea].Markers.Count; j++)
 		{
 			if (ChapterList[CurrentArea].Markers[j].Type == MapMarkerType.Level)
 			{
 				return j;
 			}
 		}
-		return num;
+		return markerIndex;
 	}
 
 	public IntroData GetIntroDataById(long id)
@@ -1659,9 +1659,9 @@ public class Game
 	public long AssignNewLevelID()
 	{
 		DateTime now = DateTime.UtcNow;
-		long num = now.ToBinary();
-		Logger.Log("Time = " + num, 0);
-		return num;
+		long id = now.ToBinary();
+		Logger.Log("Time = " + id, 0);
+		return id;
 	}
 
 	public void WriteLevelsData()
@@ -1755,8 +1755,8 @@ public class Game
 	public void TransitionToSliceOnMap(int pie, int slice)
 	{
 		int areaOfSlice = Progress.GetAreaOfSlice(pie, slice);
-		bool flag = areaOfSlice == CurrentArea;
-		if (flag && CurrentMapManager != null)
+		bool inThisChapter = areaOfSlice == CurrentArea;
+		if (inThisChapter && CurrentMapManager != null)
 		{
 			CurrentMapManager.SlideToSlice(pie, slice);
 		}
@@ -1770,8 +1770,8 @@ public class Game
 
 	public void TransitionToPercentOnMap(int chapter, float percent)
 	{
-		bool flag = chapter == CurrentArea;
-		if (flag && CurrentMapManager != null)
+		bool inThisChapter = chapter == CurrentArea;
+		if (inThisChapter && CurrentMapManager != null)
 		{
 			CurrentMapManager.SlideToPercent(percent);
 		}
@@ -1786,8 +1786,8 @@ public class Game
 	public void TransitionToLevelOnMap(long id)
 	{
 		int areaOfMarkerId = Progress.GetAreaOfMarkerId(id);
-		bool flag = areaOfMarkerId == CurrentArea;
-		if (flag && CurrentMapManager != null)
+		bool inThisChapter = areaOfMarkerId == CurrentArea;
+		if (inThisChapter && CurrentMapManager != null)
 		{
 			CurrentMapManager.SlideToMarkerId(id);
 		}
@@ -1967,61 +1967,61 @@ public class Game
 	private static bool SyncLevelScores(Dictionary<string, int> i_server, ref Dictionary<string, int> o_dirty, ref bool updateMap)
 	{
 		bool result = false;
-		bool flag = false;
+		bool progressChanged = false;
 		foreach (KeyValuePair<string, int> item in i_server)
 		{
-			int num = int.Parse(item.Key);
-			long num2 = 0L;
-			if (num < Globals.EpisodeBaseOffset)
+			int levelNumber = int.Parse(item.Key);
+			long levelId = 0L;
+			if (levelNumber < Globals.EpisodeBaseOffset)
 			{
-				num2 = Instance.LevelSequence[num - 1];
+				levelId = Instance.LevelSequence[levelNumber - 1];
 			}
 			else
 			{
-				num2 = num;
+				levelId = levelNumber;
 			}
-			if (num2 < 0 || item.Value == 0)
+			if (levelId < 0 || item.Value == 0)
 			{
 				continue;
 			}
-			LevelSaveData levelSaveData = SaveUtils.GetLevelSaveData(num2);
+			LevelSaveData levelSaveData = SaveUtils.GetLevelSaveData(levelId);
 			int score = levelSaveData.Score;
 			int starCount = levelSaveData.StarCount;
-			int num3 = BitUtil.ReadBitsAsInt(0, 22, item.Value);
-			int num4 = BitUtil.ReadBitsAsInt(22, 2, item.Value);
-			int num5 = num4;
-			bool flag2 = false;
-			if (num3 > 0 && num5 == 0 && num < Globals.EpisodeBaseOffset)
+			int serverScore = BitUtil.ReadBitsAsInt(0, 22, item.Value);
+			int serverStars = BitUtil.ReadBitsAsInt(22, 2, item.Value);
+			int stars = serverStars;
+			bool starsRecalculated = false;
+			if (serverScore > 0 && stars == 0 && levelNumber < Globals.EpisodeBaseOffset)
 			{
-				GameUtils.CalculateStarsTheOldWay(num2, num3, ref num5);
-				if (num5 > num4)
+				GameUtils.CalculateStarsTheOldWay(levelId, serverScore, ref stars);
+				if (stars > serverStars)
 				{
-					flag2 = true;
+					starsRecalculated = true;
 				}
 			}
-			if (num3 > 0 && (num5 > starCount || (num5 == starCount && num3 > score)))
+			if (serverScore > 0 && (stars > starCount || (stars == starCount && serverScore > score)))
 			{
-				Instance.Progress.SaveLevelProgress(num2, num3, num5, false);
-				flag = true;
+				Instance.Progress.SaveLevelProgress(levelId, serverScore, stars, false);
+				progressChanged = true;
 			}
-			if (score <= 0 || (!flag2 && starCount <= num4 && (num4 != starCount || score <= num3)))
+			if (score <= 0 || (!starsRecalculated && starCount <= serverStars && (serverStars != starCount || score <= serverScore)))
 			{
 				continue;
 			}
-			int num6 = 0;
-			BitUtil.SetBits(0, 22, score, ref num6);
-			BitUtil.SetBits(22, 2, (!flag2) ? starCount : num5, ref num6);
+			int localValue = 0;
+			BitUtil.SetBits(0, 22, score, ref localValue);
+			BitUtil.SetBits(22, 2, (!starsRecalculated) ? starCount : stars, ref localValue);
 			if (o_dirty.ContainsKey(item.Key))
 			{
-				if (o_dirty[item.Key] < num6)
+				if (o_dirty[item.Key] < localValue)
 				{
-					o_dirty[item.Key] = num6;
+					o_dirty[item.Key] = localValue;
 					result = true;
 				}
 			}
 			else
 			{
-				o_dirty.Add(item.Key, num6);
+				o_dirty.Add(item.Key, localValue);
 				result = true;
 			}
 		}
@@ -2047,18 +2047,18 @@ public class Game
 				result = true;
 			}
 		}
-		if (flag)
+		if (progressChanged)
 		{
 			Instance.Progress.UpdateLevelChanges();
 		}
-		updateMap = flag;
+		updateMap = progressChanged;
 		return result;
 	}
 
 	private static bool SyncPacks(Dictionary<string, int> i_server, ref Dictionary<string, int> o_dirty, ref bool updateMap)
 	{
 		bool result = false;
-		bool flag = false;
+		bool progressChanged = false;
 		foreach (KeyValuePair<string, int> item in i_server)
 		{
 			string[] array = item.Key.Split(':');
@@ -2067,7 +2067,7 @@ public class Game
 			if (SaveUtils.GetSliceSaveData(i_pie, i_slice).Theme != (LifeFocusType)item.Value)
 			{
 				Instance.Progress.SaveThemeProgress(i_pie, i_slice, (LifeFocusType)item.Value, false);
-				flag = true;
+				progressChanged = true;
 			}
 		}
 		Dictionary<string, int> o_PieData = new Dictionary<string, int>();
@@ -2091,33 +2091,33 @@ public class Game
 				result = true;
 			}
 		}
-		if (flag)
+		if (progressChanged)
 		{
 			Instance.Progress.UpdateThemeChanges();
 		}
-		updateMap |= flag;
+		updateMap |= progressChanged;
 		return result;
 	}
 
 	public static bool SyncLocalAndServer(Dictionary<string, int> server_levels, Dictionary<string, int> server_packs, ref Dictionary<string, int> o_levels, ref Dictionary<string, int> o_packs)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool updateMap = false;
+		bool dirty = false;
 		if (server_levels.Count == 0)
 		{
-			flag = true;
+			updateMap = true;
 			SaveLoadManager.Instance.ClearSave();
 		}
 		else
 		{
-			flag2 = SyncLevelScores(server_levels, ref o_levels, ref flag);
-			flag2 |= SyncPacks(server_packs, ref o_packs, ref flag);
+			dirty = SyncLevelScores(server_levels, ref o_levels, ref updateMap);
+			dirty |= SyncPacks(server_packs, ref o_packs, ref updateMap);
 		}
-		if (flag && Instance.CurrentState == GameState.Intro)
+		if (updateMap && Instance.CurrentState == GameState.Intro)
 		{
 			Instance.ResetMap();
 		}
-		return flag2;
+		return dirty;
 	}
 
 	public void ResetMap()
@@ -2130,32 +2130,32 @@ public class Game
 	public static void UpdateLocalDataFromServer(Dictionary<string, int> server_levels, Dictionary<string, int> server_packs)
 	{
 		Logger.Log("Updating local files from server", 1);
-		bool flag = false;
+		bool levelsChanged = false;
 		Dictionary<string, int> dictionary = new Dictionary<string, int>();
 		foreach (KeyValuePair<string, int> server_level in server_levels)
 		{
-			int num = int.Parse(server_level.Key) - 1;
-			if (num >= 0 && num <= 10000)
+			int levelIndex = int.Parse(server_level.Key) - 1;
+			if (levelIndex >= 0 && levelIndex <= 10000)
 			{
-				long l = Instance.LevelSequence[num];
+				long l = Instance.LevelSequence[levelIndex];
 				LevelSaveData levelSaveData = SaveUtils.GetLevelSaveData(l);
 				if (levelSaveData.Score < server_level.Value && server_level.Value > 0)
 				{
 					levelSaveData.Score = server_level.Value;
-					flag = true;
+					levelsChanged = true;
 					LevelData levelDataByID = Instance.GetLevelDataByID(l);
 					int starCount = levelSaveData.StarCount;
-					int num2 = 0;
+					int starsReached = 0;
 					for (int i = 0; i < levelDataByID.StarGoals.Count; i++)
 					{
 						if (server_level.Value > levelDataByID.StarGoals[i])
 						{
-							num2++;
+							starsReached++;
 						}
 					}
-					if (num2 - 1 > starCount)
+					if (starsReached - 1 > starCount)
 					{
-						levelSaveData.StarCount = num2 - 1;
+						levelSaveData.StarCount = starsReached - 1;
 					}
 					Instance.Progress.SaveLevelProgress(l, server_level.Value, levelSaveData.StarCount, false);
 				}
@@ -2165,7 +2165,7 @@ public class Game
 				}
 			}
 		}
-		bool flag2 = false;
+		bool slicesChanged = false;
 		foreach (KeyValuePair<string, int> server_pack in server_packs)
 		{
 			string[] array = server_pack.Key.Split(':');
@@ -2174,15 +2174,15 @@ public class Game
 			if (SaveUtils.GetSliceSaveData(i_pie, i_slice).Theme != (LifeFocusType)server_pack.Value)
 			{
 				Logger.Log("UPDATE LOCAL SLICE FROM SERVER", 1, LogTag.Default);
-				flag2 = true;
+				slicesChanged = true;
 				Instance.Progress.SaveThemeProgress(i_pie, i_slice, (LifeFocusType)server_pack.Value, false);
 			}
 		}
-		if (flag2)
+		if (slicesChanged)
 		{
 			Instance.Progress.UpdateAllProgress();
 		}
-		else if (flag)
+		else if (levelsChanged)
 		{
 			Instance.Progress.UpdateLevelChanges();
 		}
