@@ -1043,10 +1043,10 @@ public class Game
 	public RewardData GetRewardForSlice(int pie, int slice)
 	{
 		int rewardTrack = SaveUtils.GetRewardTrack();
-		int index = pie * 6 + slice;
+		int index = pie * ProgressManager.SlicesPerPie + slice;
 		if (mRewards.Tracks[rewardTrack].Rewards.Count <= index)
 		{
-			int sliceOfPie = index % 6;
+			int sliceOfPie = index % ProgressManager.SlicesPerPie;
 			index = mRewards.Tracks[rewardTrack].Rewards.Count - 7 + sliceOfPie;
 		}
 		Debug.LogWarning("[RewardData]: Tack: " + rewardTrack + " Index: " + index);
