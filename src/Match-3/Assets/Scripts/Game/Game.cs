@@ -1435,19 +1435,19 @@ public class Game
 	private void InitActionManagers()
 	{
 		GameObject parentObject = SceneManager.Instance.GetParentObject();
-		GameObject gameObject = new GameObject("GameActions");
-		gameObject.transform.position = Vector3.zero;
-		gameObject.transform.SetParent(parentObject.transform, worldPositionStays: false);
-		GameObject gameObject2 = new GameObject("TileActions");
-		gameObject2.transform.position = Vector3.zero;
-		gameObject2.transform.SetParent(gameObject.transform, worldPositionStays: false);
-		TileActions = gameObject2.AddComponent<ActionManager>();
+		GameObject gameActionsObject = new GameObject("GameActions");
+		gameActionsObject.transform.position = Vector3.zero;
+		gameActionsObject.transform.SetParent(parentObject.transform, worldPositionStays: false);
+		GameObject tileActionsObject = new GameObject("TileActions");
+		tileActionsObject.transform.position = Vector3.zero;
+		tileActionsObject.transform.SetParent(gameActionsObject.transform, worldPositionStays: false);
+		TileActions = tileActionsObject.AddComponent<ActionManager>();
 		TileActions.Initialize();
-		SequenceManager.Instance.Initialize(gameObject);
-		GameObject gameObject3 = new GameObject("TutorialActions");
-		gameObject3.transform.position = Vector3.zero;
-		gameObject3.transform.SetParent(gameObject.transform, worldPositionStays: false);
-		ActionManager actionManager = gameObject3.AddComponent<ActionManager>();
+		SequenceManager.Instance.Initialize(gameActionsObject);
+		GameObject tutorialActionsObject = new GameObject("TutorialActions");
+		tutorialActionsObject.transform.position = Vector3.zero;
+		tutorialActionsObject.transform.SetParent(gameActionsObject.transform, worldPositionStays: false);
+		ActionManager actionManager = tutorialActionsObject.AddComponent<ActionManager>();
 		actionManager.Initialize();
 		Tutorials = new TutorialManager(actionManager);
 		Tutorials.Initialize();
@@ -2027,23 +2027,23 @@ public class Game
 		}
 		Dictionary<string, int> o_levelData = new Dictionary<string, int>();
 		GetLocalLevelData(ref o_levelData);
-		foreach (KeyValuePair<string, int> item2 in o_levelData)
+		foreach (KeyValuePair<string, int> local in o_levelData)
 		{
-			if (i_server.ContainsKey(item2.Key))
+			if (i_server.ContainsKey(local.Key))
 			{
 				continue;
 			}
-			if (o_dirty.ContainsKey(item2.Key))
+			if (o_dirty.ContainsKey(local.Key))
 			{
-				if (o_dirty[item2.Key] < item2.Value)
+				if (o_dirty[local.Key] < local.Value)
 				{
-					o_dirty[item2.Key] = item2.Value;
+					o_dirty[local.Key] = local.Value;
 					result = true;
 				}
 			}
 			else
 			{
-				o_dirty.Add(item2.Key, item2.Value);
+				o_dirty.Add(local.Key, local.Value);
 				result = true;
 			}
 		}
@@ -2072,21 +2072,21 @@ public class Game
 		}
 		Dictionary<string, int> o_PieData = new Dictionary<string, int>();
 		GetLocalPieData(ref o_PieData);
-		foreach (KeyValuePair<string, int> item2 in o_PieData)
+		foreach (KeyValuePair<string, int> local in o_PieData)
 		{
-			if (!i_server.ContainsKey(item2.Key))
+			if (!i_server.ContainsKey(local.Key))
 			{
-				if (item2.Key == "0:0")
+				if (local.Key == "0:0")
 				{
 					continue;
 				}
-				if (o_dirty.ContainsKey(item2.Key))
+				if (o_dirty.ContainsKey(local.Key))
 				{
-					o_dirty[item2.Key] = item2.Value;
+					o_dirty[local.Key] = local.Value;
 				}
 				else
 				{
-					o_dirty.Add(item2.Key, item2.Value);
+					o_dirty.Add(local.Key, local.Value);
 				}
 				result = true;
 			}
