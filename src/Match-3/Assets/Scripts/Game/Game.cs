@@ -1068,8 +1068,8 @@ public class Game
 
 	public void InitializeAnimationPaths()
 	{
-		GameObject gameObject = Resources.Load("Animations/AnimationSplines") as GameObject;
-		iTweenPath[] componentsInChildren = gameObject.GetComponentsInChildren<iTweenPath>();
+		GameObject splines = Resources.Load("Animations/AnimationSplines") as GameObject;
+		iTweenPath[] componentsInChildren = splines.GetComponentsInChildren<iTweenPath>();
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
 			if (!mAnimationPaths.ContainsKey(componentsInChildren[i].pathName))
@@ -1679,10 +1679,10 @@ public class Game
 		{
 			mLastChapterIndex = mArea;
 			RemoveStartScreen();
-			GameObject gameObject = GameObject.Find("TempTitle");
-			if (gameObject != null)
+			GameObject tempTitle = GameObject.Find("TempTitle");
+			if (tempTitle != null)
 			{
-				gameObject.SetActive(false);
+				tempTitle.SetActive(false);
 			}
 			string map = string.Empty;
 			if (Globals.UseMapOverride)
@@ -2196,24 +2196,24 @@ public class Game
 
 	public void CreateBalls(int i)
 	{
-		GameObject gameObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-		MeshRenderer component = gameObject.GetComponent<MeshRenderer>();
+		GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+		MeshRenderer component = ball.GetComponent<MeshRenderer>();
 		Material material = component.material;
-		gameObject.layer = LayerID.UI;
+		ball.layer = LayerID.UI;
 		if (i == 1)
 		{
 			material.color = Color.red;
-			gameObject.transform.position = new Vector3(0f, 5f, 5f);
+			ball.transform.position = new Vector3(0f, 5f, 5f);
 		}
 		else if (i == 2)
 		{
 			material.color = Color.yellow;
-			gameObject.transform.position = new Vector3(0f, 2f, 5f);
+			ball.transform.position = new Vector3(0f, 2f, 5f);
 		}
 		else
 		{
 			material.color = Color.green;
-			gameObject.transform.position = new Vector3(0f, -1f, 5f);
+			ball.transform.position = new Vector3(0f, -1f, 5f);
 		}
 	}
 }

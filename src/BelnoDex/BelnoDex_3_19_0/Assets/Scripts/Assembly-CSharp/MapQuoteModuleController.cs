@@ -164,9 +164,9 @@ public class MapQuoteModuleController : DialogController
 			{
 				if (!(array[i].Substring(j, 1) == " "))
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(TileTemplate) as GameObject;
-					gameObject.transform.SetParent(TilesParent.transform, false);
-					RectTransform component = gameObject.GetComponent<RectTransform>();
+					GameObject tile = UnityEngine.Object.Instantiate(TileTemplate) as GameObject;
+					tile.transform.SetParent(TilesParent.transform, false);
+					RectTransform component = tile.GetComponent<RectTransform>();
 					float x = j * 43 - (array[i].Length - 1) * 21.5f;
 					float y = -(i * 55);
 					component.anchoredPosition = new Vector2(x, y);
@@ -184,11 +184,11 @@ public class MapQuoteModuleController : DialogController
 		int height = 0;
 		for (int i = 0; i < array.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(SimpleQuoteLine) as GameObject;
-			gameObject.transform.SetParent(QuoteContainer.transform, false);
-			Text component = gameObject.GetComponent<Text>();
+			GameObject line = UnityEngine.Object.Instantiate(SimpleQuoteLine) as GameObject;
+			line.transform.SetParent(QuoteContainer.transform, false);
+			Text component = line.GetComponent<Text>();
 			component.text = array[i];
-			RectTransform component2 = gameObject.GetComponent<RectTransform>();
+			RectTransform component2 = line.GetComponent<RectTransform>();
 			component2.anchoredPosition = new Vector2(0f, 0f - height);
 			height += 32;
 		}
