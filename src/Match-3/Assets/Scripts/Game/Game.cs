@@ -2131,19 +2131,19 @@ public class Game
 	{
 		Logger.Log("Updating local files from server", 1);
 		bool levelsChanged = false;
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> newScores = new Dictionary<string, int>();
 		foreach (KeyValuePair<string, int> server_level in server_levels)
 		{
 			int levelIndex = int.Parse(server_level.Key) - 1;
 			if (levelIndex >= 0 && levelIndex <= 10000)
 			{
-				long l = Instance.LevelSequence[levelIndex];
-				LevelSaveData levelSaveData = SaveUtils.GetLevelSaveData(l);
+				long levelId = Instance.LevelSequence[levelIndex];
+				LevelSaveData levelSaveData = SaveUtils.GetLevelSaveData(levelId);
 				if (levelSaveData.Score < server_level.Value && server_level.Value > 0)
 				{
 					levelSaveData.Score = server_level.Value;
 					levelsChanged = true;
-					LevelData levelDataByID = Instance.GetLevelDataByID(l);
+					LevelData levelDataByID = Instance.GetLevelDataByID(levelId);
 					int starCount = levelSaveData.StarCount;
 					int starsReached = 0;
 					for (int i = 0; i < levelDataByID.StarGoals.Count; i++)
@@ -2157,11 +2157,11 @@ public class Game
 					{
 						levelSaveData.StarCount = starsReached - 1;
 					}
-					Instance.Progress.SaveLevelProgress(l, server_level.Value, levelSaveData.StarCount, false);
+					Instance.Progress.SaveLevelProgress(levelId, server_level.Value, levelSaveData.StarCount, false);
 				}
 				else if (server_level.Value < levelSaveData.Score && levelSaveData.Score > 0)
 				{
-					dictionary.Add(server_level.Key, levelSaveData.Score);
+					newScores.Add(server_level.Key, levelSaveData.Score);
 				}
 			}
 		}
@@ -2187,10 +2187,10 @@ public class Game
 			Instance.Progress.UpdateLevelChanges();
 		}
 		Logger.Log("Merge of server and local complete", 1);
-		if (dictionary.Count > 0)
+		if (newScores.Count > 0)
 		{
 			Logger.Log("Updating Server with new level scores", 1);
-			AccountManager.Instance.PutProfileData(ProfileResponse.eInclude.LEVEL, dictionary);
+			AccountManager.Instance.PutProfileData(ProfileResponse.eInclude.LEVEL, newScores);
 		}
 	}
 
