@@ -243,9 +243,10 @@ public partial class CardGeneratorManager
         for (int i = 0; i < _widgets.Count; ++i)
         {
             ImageWidget image = _widgets[i] as ImageWidget;
-            if (image != null && File.Exists(image.FindFolderOfImage(image.Details.ImageName) + image.Details.ImageName))
+            string source = image == null ? null : image.FindFolderOfImage(image.Details.ImageName) + image.Details.ImageName;
+            if (source != null && File.Exists(source))
             {
-                File.Copy(image.FindFolderOfImage(image.Details.ImageName) + image.Details.ImageName, _currentCardPath + image.Details.ImageName, true);
+                File.Copy(source, _currentCardPath + image.Details.ImageName, true);
                 files.Add(image.Details.ImageName);
             }
         }
