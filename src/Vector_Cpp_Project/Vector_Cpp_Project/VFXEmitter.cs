@@ -1020,7 +1020,7 @@ public class VFXEmitter
 					dir.x *= mag;
 					dir.y *= mag;
 					dir.z *= mag;
-					forces[i] += dir * attractorStr;
+					velocities[i] += dir * attractorStr * dtime;
 				}
 			}
 			break;
