@@ -16,6 +16,7 @@ public class GamePlayLoopAction : Red.BaseAction {
         SmokeTestController.Instance.LogAction(SmokeActionType.Action, "Starting GamePlayLoop...");
         _seqId = Sequencer.CreateSeq("GamePlay", Group);
         AddMove();
+        Sequencer.Seq(_seqId).AddOnCompleteAction(() => Interrupt(ActionFailType.Error, "GamePlay sequence stopped"));
         Sequencer.Seq(_seqId).Play();
     }
 
