@@ -1239,6 +1239,7 @@ public class DataManager
 
             //Deserialize data.
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            bf.Binder = new DataBinder();
 
             using (MemoryStream ms = new MemoryStream(bytes))
             {
@@ -1251,6 +1252,35 @@ public class DataManager
         }
 
         return data;
+    }
+
+    /// <summary>
+    /// Lets a data file name only the game's own types, and primitives, strings, arrays and generic collections of them.
+    /// </summary>
+    private sealed class DataBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !IsDataType(type))
+            {
+                throw new System.Runtime.Serialization.SerializationException("Unexpected type in data file: " + typeName);
+            }
+            return type;
+        }
+
+        private static bool IsDataType(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsDataType(type.GetElementType());
+            }
+            if (type.Assembly == typeof(DataManager).Assembly || type.IsPrimitive || type == typeof(string))
+            {
+                return true;
+            }
+            return type.IsGenericType && type.Namespace == "System.Collections.Generic" && Array.TrueForAll(type.GetGenericArguments(), IsDataType);
+        }
     }
 
     #endregion // COMPRESSION
