@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 public class EventTests : IClassFixture<ServerFixture>
@@ -9,16 +10,17 @@ public class EventTests : IClassFixture<ServerFixture>
         mServer = server;
     }
 
-    // The served event list holds a past event and an open one: only the open one is loaded; with level 1 won on the account the
-    // map shows its banner, a tap opens the event screen listing both tiers. Tier 1's level (2 moves, 3 blues) is played (a restart
-    // called off there refunds no life, as it took none): the board's preset blue match meets the objective, Solve, the quote's
-    // letters win it; back on the event screen tier 1 is done, Play is refused until its prize is claimed, and the claim gives the
-    // prize and opens tier 2.
+    // The served event list holds a past event and an open one: only the open one is loaded; with level 1 won on the account (and the
+    // event's downloaded bundle gone from the device, so the next start fetches it again) the map shows its banner, a tap opens the
+    // event screen listing both tiers. Tier 1's level (2 moves, 3 blues) is played (a restart called off there refunds no life, as it
+    // took none): the board's preset blue match meets the objective, Solve, the quote's letters win it; back on the event screen
+    // tier 1 is done, Play is refused until its prize is claimed, and the claim gives the prize and opens tier 2.
     [Fact]
     public void PlayingAnEventLevelAdvancesTheTierAndGivesItsPrize()
     {
         PlayerRun first = PlayerRun.Play("wait 22", mServer.Url);
         mServer.PutProfile(first.User, "{\"level_scores\":{\"1\":4194804}}");
+        File.Delete(Path.Combine(first.SaveFolder, "pd", "StreamingAssets", "ChallengeEventAssets.unity3d"));
         string letters = "";
         foreach (char c in "KNOWTHYSELF") letters += "click UICanvas/SolveHUD/Content/Letters/Letter" + c + "ButtonModule/Button;wait 0.5;";
         PlayerRun run = PlayerRun.Play("wait 24;screen;click UICanvas/MapHUD/ChallengeEventBanner(Clone);wait 3;screen;"

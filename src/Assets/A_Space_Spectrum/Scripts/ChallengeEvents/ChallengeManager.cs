@@ -454,7 +454,7 @@ public class ChallengeManager
         if (AssetBundleManager.Instance.Contains(ASSETBUNDLE_NAME) == false)
         {
             Debug.LogWarning("[ChallengeEvent]: Downloading assetbundle, manager does not contain");
-            DownloadAssetBundle(_streamingDirectory + @"/" + ASSETBUNDLE_NAME, _eventInfo.Name, _eventInfo.AssetBundle);
+            DownloadAssetBundle(_streamingDirectory + @"/" + ASSETBUNDLE_NAME, _eventInfo.Name, "android_" + _eventInfo.AssetBundle);
         }
 
         if (FileExits(_dataDirectory, "ChallengeEventData.json") == false)
