@@ -90,7 +90,9 @@ namespace UnityEngine
             {
                 if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
                 dir = Path.Combine(Caching.Folder, Path.GetFileName(path) + "-" + File.GetLastWriteTimeUtc(path).Ticks);
-                if (!Directory.Exists(dir)) ZipFile.ExtractToDirectory(path, dir);
+                // An unreadable archive (a failed download's empty file) loads as Unity's does: an error and null.
+                try { if (!Directory.Exists(dir)) ZipFile.ExtractToDirectory(path, dir); }
+                catch (InvalidDataException) { Debug.LogError("Failed to read data for the AssetBundle " + path); return null; }
             }
             AssetBundle b = new AssetBundle();
             b.name = Path.GetFileName(path);
