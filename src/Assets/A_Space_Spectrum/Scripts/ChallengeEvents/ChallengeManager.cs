@@ -523,6 +523,7 @@ public class ChallengeManager
                 if (e.Error != null)
                 {
                     Debug.LogError("[ChallengeEvent]: Unable to download Assetbundle\n" + e.Error.ToString());
+                    File.Delete(saveLocation);
                     return;
                 }
                 if (e.Cancelled)
