@@ -93,7 +93,7 @@ public class QB_QuoteCardController : DialogController
 
     public virtual void FinishedCardLoad(long quoteID)
     {
-        if(Loaded)
+        if(Loaded || quoteID != QuoteID)
         {
             return;
         }
