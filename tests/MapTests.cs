@@ -50,7 +50,8 @@ public class MapTests : IClassFixture<ServerFixture>
         string store = Path.Combine(mServer.Root, "Data", "Store");
         PlayerRun all = PlayerRun.Play("wait 24;click UICanvas/MenuPanelDialog/Content/MainTab;wait 3;click UICanvas/MenuPanelDialog/Content/OtherTabs/MapTab;"
             + "wait 3;screen;click UICanvas/MenuPanelDialog/Content/MainTab;wait 3;pause;wait 1;resume;wait 8;touch 540 960;wait 4;screen;touch 236 1247;wait 3;"
-            + "screen;click UICanvas/PowerUpStoreDialog/Content/ButtonArea/PurchaseButtonModule;wait 4;click UICanvas/PurchaseReviewDialog/Contents/OkButton;wait 2",
+            + "screen;click UICanvas/PowerUpStoreDialog/Content/ButtonArea/PurchaseButtonModule;wait 4;click UICanvas/PurchaseReviewDialog/Contents/OkButton;wait 2;"
+            + "click UICanvas/PreGameDialog/Main/Panel/Close;wait 3;click UICanvas/MapHUD/TopContent/TopCenter/ChapterButton;wait 4;screen",
             mServer.Url, first.SaveFolder, null, () =>
             {
                 string data = File.ReadAllText(Path.Combine(store, "StoreData_1.1.1.txt")).Replace("\"Version\":1,", "\"Version\":2,");
@@ -65,5 +66,6 @@ public class MapTests : IClassFixture<ServerFixture>
         Assert.Contains("Refresh of Store done: version 2", all.Log);
         Assert.Contains("\"7\"  UICanvas/PowerUpStoreDialog/Content/ButtonArea/PurchaseButtonModule/RightText", screens[3]);
         Assert.Matches("\\[Inventory\\]: Gem -7 = \\d+", all.Log);
+        Assert.Contains("\"10/30\"  UICanvas/ChapterNavigationDialog/Scroll/Content/ChapterThumb/Content/Stars", screens[4]);
     }
 }

@@ -74,7 +74,7 @@ public class ChapterNavigationModuleController : DialogController
                 continue;
 
             {
-                LevelSaveData data = SaveUtils.GetLevelSaveData(chap.Data.Id);
+                LevelSaveData data = SaveUtils.GetLevelSaveData(level.Id);
                 int starCount = data.StarCount;
                 currStars += starCount;
                 maxStars += 3;
