@@ -33,7 +33,8 @@ public class MapTests : IClassFixture<ServerFixture>
 
         // Every level of the Levels data won and every slice themed: the boot stands the player on the last level, the map's menu
         // names the chapters, the last level's pre-game opens. Paused, the server gets a Store file (version 2) where Color Purge
-        // costs 7 instead of 9: after the resume's data refresh the booster store shows 7 and buying it charges 7.
+        // costs 7 instead of 9: after the resume's data refresh the booster store shows 7 and buying it charges 7. The chapter
+        // button's card sums the chapter's stars as the menu does.
         string manifest = File.ReadAllText(Path.Combine(mServer.Root, "ManifestData.txt"));
         string levels = File.ReadAllText(Path.Combine(mServer.Root, "Data", "Levels", Regex.Match(manifest, "\"Levels\":\"([^\"]+)").Groups[1].Value));
         MatchCollection packLengths = Regex.Matches(File.ReadAllText(Path.Combine(mServer.Root, "Data", "Content",
